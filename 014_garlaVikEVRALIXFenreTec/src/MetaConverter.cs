@@ -1,0 +1,129 @@
+using System;
+using System.Data.OleDb;
+namespace garlaVik.EVRALIX.FenreTec
+{
+	public class MetaConverter
+	{
+		private CIXMetaConnection m_metaconn;
+		public MetaConverter()
+		{
+		}
+
+		public bool MetaNetToMetaStore(CIXMetaConnection metaconn,garlaVik.Meta.MetaStore store)
+		{
+			return true;
+		}
+		/// <summary>
+		/// Order matters: notes, enum types, classes, property defs, objects, values, then
+		/// associates. Each step looks up items added by an earlier one.
+		/// </summary>
+		public bool MetaStoreToMetaNet(CIXMetaConnection metaconn,garlaVik.Meta.MetaStore store)
+		{
+			m_metaconn = metaconn;
+			store.Notes.ProcessNotes(new garlaVik.Meta.Notes.NoteFunc(this.NoteToMetaNet));
+			store.MetaClasses.ProcessEnumTypes(new garlaVik.Meta.MetaClasses.EnumTypeFunc(this.EnumTypeToMetaNet));
+			store.MetaClasses.ProcessMetaClasses(new garlaVik.Meta.MetaClasses.MetaClassFunc(this.ClassToMetaNet));
+			store.MetaClasses.ProcessPropertyDefs(new garlaVik.Meta.MetaClasses.PropertyDefFunc(this.PropertyDefToMetaNet));
+			store.MetaObjects.ProcessAllObjects(new garlaVik.Meta.MetaStore.MetaObjectFunc(this.ObjectToMetaNet));
+			store.MetaObjects.ProcessMetaValues(new garlaVik.Meta.MetaStore.MetaValueFunc(this.ValueToMetaNet));
+			store.MetaObjects.ProcessAssociates(new garlaVik.Meta.MetaStore.MetaListFunc(this.AssociateToMetaNet));
+			return true;
+		}
+
+		private void NoteToMetaNet(garlaVik.Meta.Note n)
+		{
+			m_metaconn.PutNote(n.key,n.note,n.access,n.modified);
+		}
+		private void EnumTypeToMetaNet(garlaVik.Meta.MetaEnumType met)
+		{
+			IIXEnumType iet = m_metaconn.MetaClassStore.CreateEnumType();
+			iet.ID = met.ID;
+			iet.Name = met.Name;
+			iet.Type = met.Type;
+			m_metaconn.MetaClassStore.AddEnumType(iet);
+			met.ProcessEnumValues(new garlaVik.Meta.MetaClasses.EnumValueFunc(EnumValueToMetaNet));
+		}
+		private void EnumValueToMetaNet(garlaVik.Meta.MetaEnumType met,
+			string key,
+			int value)
+		{
+			// The lookup is by ID, which works because EnumTypeToMetaNet copies met.ID before
+			// adding.
+			IIXEnumType iet = m_metaconn.MetaClassStore.GetEnumType(met.ID);
+			iet.Add(key,value);
+		}
+		private void ClassToMetaNet(garlaVik.Meta.MetaClass c)
+		{
+			IIXMetaClass imc = m_metaconn.MetaClassStore.CreateMetaClass();
+			imc.ID = c.ID;
+			imc.Name = c.Name;
+			imc.Description = c.Description;
+			m_metaconn.MetaClassStore.AddMetaClass(imc);
+		}
+		private void PropertyDefToMetaNet(garlaVik.Meta.MetaClass mo,garlaVik.Meta.MetaPropertyDef mpd)
+		{
+			// Classes are found by name. AddMetaClass renames a clashing class, so a renamed class
+			// is not what this lookup returns.
+			IIXMetaClass imc = m_metaconn.MetaClassStore.FindMetaClass(mo.Name);
+			IIXPropertyDef ipd = m_metaconn.MetaClassStore.CreatePropertyDef(imc);
+			ipd.ID = mpd.ID;
+			ipd.SeqNo = mpd.SeqNo;
+			ipd.Name = mpd.Name;
+			ipd.Description = mpd.Description;
+			ipd.PropertyType = mpd.PropertyType;
+			if(mpd.RelatedEnumType != null)
+			{
+				ipd.RelatedEnumType = m_metaconn.MetaClassStore.GetEnumType(mpd.RelatedEnumType.ID);
+			}
+			if(mpd.RelatedMetaClass != null)
+			{
+				ipd.RelatedMetaClass = m_metaconn.MetaClassStore.FindMetaClass(mpd.RelatedMetaClass.Name);
+			}
+			imc.AddPropertyDef(ipd);
+		}
+		private void ObjectToMetaNet(garlaVik.Meta.MetaObject o)
+		{
+
+			IIXMetaObject parent;
+			IIXMetaObject child = m_metaconn.MetaObjectStore.CreateMetaObject(o.MetaClass.ID);
+			child.ID = o.ID;
+			child.Name = o.Name;
+			child.Description = o.Description;
+			child.SearchString = o.SearchString;
+			child.Access = o.Access;
+			child.Created = o.Created;
+			m_metaconn.MetaObjectStore.AddMetaObject(child);
+			garlaVik.Meta.MetaList p1 = o.ParentList;
+			if(p1 != null)
+			{
+				garlaVik.Meta.MetaObject p2 = p1.Parent;
+				if(p2 != null)
+				{
+					// The parent object must already have been added by an earlier callback.
+					parent = m_metaconn.MetaObjectStore.FindById(p2.ID);
+					parent.LoadRef(p1.PropertyDef.ID,child,0);
+				}
+			}
+		}
+		private void ValueToMetaNet(garlaVik.Meta.MetaObject o,garlaVik.Meta.MetaValue v)
+		{
+			IIXMetaObject imo = m_metaconn.MetaObjectStore.FindById(o.ID);
+			IIXMetaProperty imp = imo.FindPropertyByDefId(v.PropertyDef.ID);
+			// Values whose property definition is absent on the object are skipped.
+			if(imp != null)
+			{
+				imp.Value =v.Value;
+			}
+		}
+		private void AssociateToMetaNet(garlaVik.Meta.MetaList ml)
+		{
+			garlaVik.Meta.MetaObject p2 = ml.Parent;
+			IIXMetaObject parent = m_metaconn.MetaObjectStore.FindById(p2.ID);
+			foreach(garlaVik.Meta.MetaObject n in ml)
+			{
+				IIXMetaObject child = m_metaconn.MetaObjectStore.FindById(n.ID);
+				parent.LoadRef(ml.PropertyDef.ID,child,0);
+			}
+		}
+	}
+}

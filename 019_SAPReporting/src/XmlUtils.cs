@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Text;
+
+namespace SAP.Reporting
+{
+	public class XmlUtils
+	{
+		private XmlUtils()
+		{
+		}
+
+		public static string Serialize(object obj)
+		{
+			return Serialize(obj, null, Encoding.UTF8);
+		}
+
+		public static string Serialize(object obj, string rootElement)
+		{
+			XmlAttributes attrs = new XmlAttributes();
+			XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+			attrs.XmlRoot = new XmlRootAttribute(rootElement);
+			overrides.Add(obj.GetType(), attrs);
+			return Serialize(obj, overrides, Encoding.UTF8);
+		}
+
+		public static string Serialize(object obj, XmlAttributeOverrides overrides)
+		{
+			return Serialize(obj, overrides, Encoding.UTF8);
+		}
+
+		/// <summary>
+		/// ToArray still returns the bytes after the MemoryStream is closed.
+		/// </summary>
+		public static string Serialize(object obj, XmlAttributeOverrides overrides, Encoding enc)
+		{
+			using (MemoryStream ms = new MemoryStream()) {
+				XmlTextWriter writer = new XmlTextWriter(ms, enc);
+				writer.Formatting = Formatting.Indented;
+				XmlUtils.Serialize(obj, overrides, writer.BaseStream);
+				ms.Close();
+				return enc.GetString(ms.ToArray());
+			}
+		}
+
+		public static void Serialize(object obj, TextWriter writer)
+		{
+			Serialize(obj, null, (object)writer);
+		}
+
+		public static void Serialize(object obj, XmlAttributeOverrides overrides, TextWriter writer)
+		{
+			Serialize(obj, overrides, (object)writer);
+		}
+
+		public static void Serialize(object obj, Stream stream)
+		{
+			Serialize(obj, null, (object)stream);
+		}
+
+		public static void Serialize(object obj, XmlAttributeOverrides overrides, Stream stream)
+		{
+			Serialize(obj, overrides, (object)stream);
+		}
+
+		/// <summary>
+		/// Mapping the empty prefix to the empty namespace stops the serializer from adding its xsi
+		/// and xsd namespace declarations. Anything that is not a Stream is cast to TextWriter.
+		/// </summary>
+		private static void Serialize(object obj, XmlAttributeOverrides overrides, object streamOrTextWriter)
+		{
+			try {
+				XmlSerializer ser = new XmlSerializer(obj.GetType(), overrides);
+				XmlSerializerNamespaces serNs = new XmlSerializerNamespaces();
+				serNs.Add("", "");
+				if (streamOrTextWriter is Stream) {
+					ser.Serialize((Stream)streamOrTextWriter, obj, serNs);
+				} else {
+					ser.Serialize((TextWriter)streamOrTextWriter, obj, serNs);
+				}
+			} catch (Exception e) {
+				Exception ie = e.InnerException;
+				// A bare throw keeps the original stack trace; the serializer's detail is usually
+				// in InnerException.
+				throw;
+			}
+		}
+
+		public static object Deserialize(XmlReader reader, Type objType)
+		{
+			// This resolves to the object overload, which dispatches on the reader's runtime type.
+			return Deserialize(reader, objType, null);
+		}
+
+		public static object Deserialize(TextReader reader, Type objType)
+		{
+			return Deserialize(reader, objType, null);
+		}
+
+		public static object Deserialize(string xml, Type objType)
+		{
+			// The cast selects the overrides overload; a bare null would be ambiguous with the
+			// rootElement overload.
+			return Deserialize(xml, objType, (XmlAttributeOverrides)null);
+		}
+
+		public static object Deserialize(string xml, Type objType, XmlAttributeOverrides overrides)
+		{
+			StringReader sr = new StringReader(xml);
+			return Deserialize(sr, objType, overrides);
+		}
+
+		public static object Deserialize(string xml, Type objType, string rootElement)
+		{
+			try {
+				StringReader sr = new StringReader(xml);
+				// A null rootElement keeps the root name the type declares.
+				XmlRootAttribute xra = rootElement == null ? null : new XmlRootAttribute(rootElement);
+				XmlSerializer ser = new XmlSerializer(objType, xra);
+				return ser.Deserialize(sr);
+			} catch (Exception e) {
+				Exception ie = e.InnerException;
+				throw;
+			}
+		}
+
+		/// <summary>
+		/// Anything that is not an XmlReader is cast to TextReader.
+		/// </summary>
+		public static object Deserialize(object xmlReaderOrTextReader, Type objType, XmlAttributeOverrides overrides)
+		{
+			try {
+				XmlSerializer ser = new XmlSerializer(objType, overrides);
+				if (xmlReaderOrTextReader is XmlReader) {
+					return ser.Deserialize((XmlReader)xmlReaderOrTextReader);
+				} else {
+					return ser.Deserialize((TextReader)xmlReaderOrTextReader);
+				}
+			} catch (Exception e) {
+				Exception ie = e.InnerException;
+				throw;
+			}
+		}
+	}
+}
