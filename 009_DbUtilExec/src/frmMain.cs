@@ -98,13 +98,14 @@ namespace DbUtilExec
 			// Build command line,
 			for (int i=1; i<m_args.Length; i++)
 			{
-				if (cmdLine.Length>0) cmdLine+=' ';
 				// "/now" is consumed here to run hidden and is never passed to the tool.
 				if (m_args[i]=="/now")
 				{
 					bShow=false;
+					continue;
 				}
-				else if (m_args[i].Length>0 && m_args[i][0]=='/')
+				if (cmdLine.Length>0) cmdLine+=' ';
+				if (m_args[i].Length>0 && m_args[i][0]=='/')
 				{
 					cmdLine+=m_args[i];
 				}
@@ -129,17 +130,7 @@ namespace DbUtilExec
 				Location=new Point(-1000,-1000);
 			}
 
-			string[] split=applicationPath.Split(new char[]{'\\'});
-
-			applicationPath="";
-			// Drops the last path segment, e.g. C:\Tools\DbUtilExec.exe becomes C:\Tools.
-			for (int i=0; i<split.Length-1; i++)
-			{
-				if (applicationPath.Length>0) applicationPath+='\\';
-				applicationPath+=split[i];
-			}
-
-			execLogger.Application=applicationPath+"\\DbUtil.exe";
+			execLogger.Application=System.IO.Path.Combine(System.IO.Path.GetDirectoryName(applicationPath),"DbUtil.exe");
 			execLogger.CommandLine=cmdLine;
 			execLogger.LogFile=logfile;
 			execLogger.Execute();

@@ -153,7 +153,7 @@ namespace ExecLogger
 		private string GetLastError()
 		{
 			string strReturn = "";
-			string strErrorTag = "<<DbUtil Execution Error>>\r";
+			string strErrorTag = "<<DbUtil Execution Error>>\n";
 			// Searches backwards, so only the last error tag in the log counts; a tag at the very
 			// start of the log is not taken.
 			int nPos = richLog.Find( strErrorTag, RichTextBoxFinds.Reverse );
@@ -164,7 +164,7 @@ namespace ExecLogger
 				// "Script:" after it, or to the end of the log if either is missing.
 				int nNewLine = richLog.Find( "Script:", nPos, RichTextBoxFinds.NoHighlight );
 				if ( nNewLine > 0 )
-					nNewLine = richLog.Find( "\r", nNewLine, RichTextBoxFinds.NoHighlight );
+					nNewLine = richLog.Text.IndexOf( '\n', nNewLine );
 				if ( nNewLine > 0 )
 					strReturn = richLog.Text.Substring( nPos, nNewLine-nPos );
 				else

@@ -97,7 +97,7 @@ namespace DbUtil
 				// every line read, label-skipped lines included.
 				if (0 != Operators.CompareString(strScript, "", false)) {
 					outFile.WriteLine("Script: " + strScript + "(" + Convert.ToString(nScrLine) + ")");
-					if (cmd.CommandText.Trim().Length > 0) {
+					if (cmd != null && cmd.CommandText.Trim().Length > 0) {
 						outFile.WriteLine("Command: " + cmd.CommandText);
 					}
 				}
@@ -109,7 +109,7 @@ namespace DbUtil
 				Console.WriteLine("Message: " + ex.Message);
 				if (0 != Operators.CompareString(strScript, "", false)) {
 					Console.WriteLine("Script: " + strScript + "(" + Convert.ToString(nScrLine) + ")");
-					if (cmd.CommandText.Trim().Length > 0) {
+					if (cmd != null && cmd.CommandText.Trim().Length > 0) {
 						Console.WriteLine("Command: " + cmd.CommandText);
 					}
 				}
@@ -293,7 +293,11 @@ namespace DbUtil
 			strCommand = "";
 			// Arguments are split on "/" from the raw command line, so element 0 is the program
 			// path and a lone element means no switches.
-			string sCmdLine = EncryptFile.TryUnProtectConnectString(Environment.CommandLine);
+			// The program's own path is left out of the split: under Mono it holds '/' too.
+			string sCmdLine = Environment.CommandLine;
+			string sSelf = Environment.GetCommandLineArgs()[0];
+			if (sCmdLine.StartsWith(sSelf)) sCmdLine = sCmdLine.Substring(sSelf.Length);
+			sCmdLine = EncryptFile.TryUnProtectConnectString(sCmdLine);
 			arrArgs = Strings.Split(sCmdLine, "/", - 1, CompareMethod.Binary);
 			if (Information.UBound(arrArgs, 1) == 0) {
 				Console.WriteLine();

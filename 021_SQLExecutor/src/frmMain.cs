@@ -529,24 +529,13 @@ namespace SQLExecutor
 		}
 		/// <summary>
 		/// Returns the executable's folder with a trailing backslash, e.g.
-		/// "C:\Tools\SQLExecutor.exe" gives "C:\Tools\". The last split element, the file name, is
-		/// skipped.
+		/// "C:\Tools\SQLExecutor.exe" gives "C:\Tools\".
 		/// </summary>
 		private string BuildAppPath()
 		{
-			string appPath = "";
+			string appPath = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
 
-			string exePath = Application.ExecutablePath;
-			string[] sElements = exePath.Split('\\');
-			int i;
-			for (i = 0; i < sElements.Length - 1; i++)
-			{
-				if (appPath.Length > 0)
-					appPath += '\\';
-				appPath += sElements[i];
-			}
-
-			appPath += "\\";
+			appPath += System.IO.Path.DirectorySeparatorChar;
 
 			return appPath;
 		}
@@ -582,7 +571,7 @@ namespace SQLExecutor
 			}
 
 			commandLine += "User ID=" + txtUsername.Text + ";";
-			commandLine += "password=" + txtPassword.Text + ";";
+			commandLine += "pwd=" + txtPassword.Text + ";";
 
 			commandLine += "\"";
 
