@@ -7,6 +7,7 @@ using System.Xml;
 using CrystalDecisions.Shared;
 using System.Xml.Serialization;
 using BELLERIA.Data.Adapter.CrystalReport2008;
+using FieldValueType = BELLERIA.Data.Adapter.CrystalReport2008.FieldValueType;
 
 namespace BELLERIA.Data.Adapter
 {
@@ -52,7 +53,7 @@ namespace BELLERIA.Data.Adapter
                 
                 // A new GUID per call keeps concurrent or repeated exports from overwriting each
                 // other's file.
-                strXMLFile = string.Format("{0}\\{1}.txt", Path.GetTempPath(), Guid.NewGuid().ToString());
+                strXMLFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".txt");
                 rd.ExportToDisk(ExportFormatType.TabSeperatedText, strXMLFile);
             }
             catch (IOException ioex) {
@@ -329,6 +330,7 @@ namespace BELLERIA.Data.Adapter
                     break;
                 case FieldValueType.Time:
                     fn.FormatString = ConvertTimeFormatString(fieldObj.FieldFormat.TimeFormat, out info);
+                    fn.ExtraFormatInfo = info;
                     break;
                 case FieldValueType.DateTime:
                     // Date and time parts are joined by the separator in single quotes so it is
@@ -337,6 +339,7 @@ namespace BELLERIA.Data.Adapter
                         ConvertDateFormatString(fieldObj.FieldFormat.DateTimeFormat.DateFormat),
                         fieldObj.FieldFormat.DateTimeFormat.DateTimeSeparator,
                         ConvertTimeFormatString(fieldObj.FieldFormat.DateTimeFormat.TimeFormat, out info));
+                    fn.ExtraFormatInfo = info;
                     break;
             }
         }

@@ -31,7 +31,7 @@ namespace BELLERIA.Data.Adapter
             CrystalReport2008.Report r = RPTAdapter.GetRPTTree(rptFileName);
             // The XML name comes from the report name, so exporting the same report again
             // overwrites the earlier file.
-            _xmlFile = GetTempFolder() + Path.GetFileNameWithoutExtension(rptFileName) + ".xml";
+            _xmlFile = Path.Combine(GetTempFolder(), Path.GetFileNameWithoutExtension(rptFileName) + ".xml");
             r.XMLFilePath = _xmlFile;
 
             _writer = new XmlTextWriter(_xmlFile, Encoding.UTF8);
@@ -65,11 +65,7 @@ namespace BELLERIA.Data.Adapter
         }
 
         private string GetTempFolder() {
-            string strTempPath = Environment.GetEnvironmentVariable("TEMP");
-            // GetEnvironmentVariable returns null when TEMP is unset, and then this call throws.
-            if (!strTempPath.EndsWith("\\")) {
-                strTempPath = strTempPath + "\\";
-            }
+            string strTempPath = Path.GetTempPath();
             return strTempPath;
         }
 
@@ -82,7 +78,7 @@ namespace BELLERIA.Data.Adapter
                 _reader = null;
                 return;
             }
-            String newTxtFileName = GetTempFolder() + System.Guid.NewGuid().ToString() + ".txt";
+            String newTxtFileName = Path.Combine(GetTempFolder(), System.Guid.NewGuid().ToString() + ".txt");
             using (FileStream fs = File.Open(inputTextFile, FileMode.Open)) {
                 StreamReader reader = new StreamReader(fs);
                 StreamWriter writer = new StreamWriter(newTxtFileName);
