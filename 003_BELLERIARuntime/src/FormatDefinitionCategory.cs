@@ -8,7 +8,7 @@ namespace BELLERIA.Runtime
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="urn:DalneVel:schemas:formatdefinition")]
     public enum FormatDefinitionCategory
     {
-        LL,
+        Menu,
         
         /// <remarks/>
         BSP,

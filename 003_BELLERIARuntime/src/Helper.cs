@@ -82,11 +82,11 @@ namespace BELLERIA.Runtime {
         public string TempFolder = string.Empty;
         public string TempFormatFolder = string.Empty;
 
-        public string FlowFilePath { get { return TempFormatFolder + "\\" + PackageHelper.FlowFileName; } }
-        public string FormatManifestPath { get { return TempFormatFolder + "\\" + PackageHelper.FormatManifest; } }
-        public string UIFilePath { get { return TempFormatFolder + "\\" + PackageHelper.UIFileName; } }
-        public string DataFilePath { get { return TempFormatFolder + "\\" + PackageHelper.DataFileName; } }
-        public string ZipFilePath { get { return TempFolder + "\\" + PackageHelper.ZipFileName; } }
+        public string FlowFilePath { get { return Path.Combine(TempFormatFolder, PackageHelper.FlowFileName); } }
+        public string FormatManifestPath { get { return Path.Combine(TempFormatFolder, PackageHelper.FormatManifest); } }
+        public string UIFilePath { get { return Path.Combine(TempFormatFolder, PackageHelper.UIFileName); } }
+        public string DataFilePath { get { return Path.Combine(TempFormatFolder, PackageHelper.DataFileName); } }
+        public string ZipFilePath { get { return Path.Combine(TempFolder, PackageHelper.ZipFileName); } }
 
         private XmlWriter manifestWriter = null;
         private XmlWriter flowWriter = null;
@@ -97,8 +97,8 @@ namespace BELLERIA.Runtime {
         /// folder is created at once.
         /// </summary>
         public PackageHelper() {
-            TempFolder = Environment.GetEnvironmentVariable("temp") + "\\EFM\\" + System.Guid.NewGuid();
-            TempFormatFolder = TempFolder + "\\EFM";
+            TempFolder = Path.Combine(Path.GetTempPath(), "EFM", System.Guid.NewGuid().ToString());
+            TempFormatFolder = Path.Combine(TempFolder, "EFM");
             MakeDir();
         }
 
@@ -227,12 +227,12 @@ namespace BELLERIA.Runtime {
         /// </summary>
         public void SaveRPT(byte[] bytes, String mappingID,String name,String id) {
             name=GetValidFileName(name);
-            string path = TempFormatFolder + "\\" + PackageHelper.Mapping + mappingID + "\\" + name + "_" + id + ".rpt";
+            string path = Path.Combine(TempFormatFolder, PackageHelper.Mapping + mappingID, name + "_" + id + ".rpt");
             StreamHelper.SaveToFile(StreamHelper.ReadBytes(bytes), path);
         }
         public void SaveXSD(string xss, String mappingID, String name, String id) {
             name = GetValidFileName(name);
-            string path = TempFormatFolder + "\\" + PackageHelper.Mapping + mappingID + "\\" + name + "_" + id + ".xsd";
+            string path = Path.Combine(TempFormatFolder, PackageHelper.Mapping + mappingID, name + "_" + id + ".xsd");
             StreamHelper.SaveToFile(StreamHelper.ReadString(xss), path);
         }
 
@@ -244,7 +244,7 @@ namespace BELLERIA.Runtime {
         /// name "Bank:A" and id "7" give ...\Mapping3\BankA_7.rpt.
         /// </summary>
         public string GetFilePathForRPT(String mappingID, String name, String id) {            
-            String strRptPath = TempFormatFolder + "\\" + PackageHelper.Mapping + mappingID + "\\";
+            String strRptPath = Path.Combine(TempFormatFolder, PackageHelper.Mapping + mappingID) + Path.DirectorySeparatorChar;
 
             //从Manifest文件下读取
             XmlDocument xmlF = new XmlDocument();
@@ -270,7 +270,7 @@ namespace BELLERIA.Runtime {
         /// Same lookup as GetFilePathForRPT, with the .xsd extension.
         /// </summary>
         public string GetFilePathForXSD(String mappingID, String name, String id) {
-            String strXsdPath = TempFormatFolder + "\\" + PackageHelper.Mapping + mappingID + "\\";
+            String strXsdPath = Path.Combine(TempFormatFolder, PackageHelper.Mapping + mappingID) + Path.DirectorySeparatorChar;
 
             //从Manifest文件下读取
             XmlDocument xmlF = new XmlDocument();

@@ -181,7 +181,7 @@ namespace BELLERIA.Runtime {
                                 break;
                             }
 
-                            foreach (var ph in targetRule.placeHolderContents)
+                            foreach (var ph in targetRule.placeHolderContents ?? new ruleTypePlaceHolderContent[0])
                             {
                                 if (input.MappingDic.ContainsKey(ph.placeHolderId))
                                 {
@@ -210,7 +210,10 @@ namespace BELLERIA.Runtime {
                                             string newname = String.Format("{0}_Main_{1}.xml", phid, uid);
                                             string outputphfilename = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(node), newname);
 
-                                            xslt.Transform(node, outputphfilename);
+                                            using (var phWriter = System.Xml.XmlWriter.Create(outputphfilename, xslt.OutputSettings))
+                                            {
+                                                xslt.Transform(node, paramList, phWriter);
+                                            }
 
                                             output.ContentList.Add(outputphfilename);
                                         }
@@ -324,7 +327,7 @@ namespace BELLERIA.Runtime {
         /// </summary>
         private void ClearResult()
         {
-            string foldername = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\SAP Business One\FormatDefinition2";
+            string foldername = System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP Business One", "FormatDefinition2");
             if (System.IO.Directory.Exists(foldername))
             {
                 try
@@ -422,20 +425,14 @@ namespace BELLERIA.Runtime {
                         System.IO.Directory.CreateDirectory(path);
                     }
 
-                    // Paths are joined by hand with a backslash, so this assumes Windows paths.
-                    if (!path.EndsWith("\\"))
-                    {
-                        path += "\\";
-                    }
-
-                    path += filename;
+                    path = System.IO.Path.Combine(path, filename);
 
 
                     // encoding
                     var encodingType = Output.GetProperty(PropertyNames.encoding);
                     var encoding = StreamHelper.GetEncoding(int.Parse(encodingType));
 
-                    if (Output.Type == outputTypeType.xml)
+                    if (Output.Type == TreeType.XML)
                     {
                         var settings = new System.Xml.XmlWriterSettings();
                         settings.Encoding = encoding;

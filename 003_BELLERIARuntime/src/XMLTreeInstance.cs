@@ -11,7 +11,7 @@ using System.Globalization;
 
 using System.Xml.XPath;
 
-using BELLERIA.Runtime.XmlRuleValidator;
+using XmlRuleValidator;
 
 
 namespace BELLERIA.Runtime
@@ -593,9 +593,8 @@ namespace BELLERIA.Runtime
                     this.PreProcess(file.Open(System.IO.FileMode.Open)));
                 try
                 {
-                    string fdPath = string.Format(@"{0}\SAP Business One\FormatDefinition2\ResultData\{1}",
-                            System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
-                            this.Name);
+                    string fdPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
+                            "SAP Business One", "FormatDefinition2", "ResultData", this.Name);
                     System.IO.Directory.CreateDirectory(fdPath);
 
                     string fileName = System.IO.Path.GetFileNameWithoutExtension(file.FullName);
@@ -988,7 +987,7 @@ namespace BELLERIA.Runtime
                             xslTransform.Load(xslReader);
 
                             MemoryStream outputStream = new MemoryStream();
-                            xslTransform.Transform(doc, null, outputStream);
+                            xslTransform.Transform(doc, ExtensionArgs(), outputStream);
                             // The transformed result becomes the content, and the previous stream
                             // is closed by the setter. The status is computed again from the new
                             // stream.
@@ -1002,6 +1001,16 @@ namespace BELLERIA.Runtime
             {
                 ApplyInterimStep1Ex();
             }
+        }
+
+        /// <summary>
+        /// Hands the formula functions to a stylesheet under the extension namespace.
+        /// </summary>
+        private static XsltArgumentList ExtensionArgs()
+        {
+            XsltArgumentList args = new XsltArgumentList();
+            args.AddExtensionObject(Constants.the_extension_namespace, new BELLERIA.Runtime.Formula.ExtFunctions());
+            return args;
         }
 
         /// <summary>
@@ -1052,7 +1061,10 @@ namespace BELLERIA.Runtime
                                     string interimFile = System.IO.Path.Combine(
                                         System.IO.Path.GetDirectoryName(csvFile),
                                         string.Format(@"{0}_Interim_{1}.xml", strPlaceHolderId, count));
-                                    xslTransform.Transform(csvFile, interimFile);
+                                    using (FileStream interimStream = File.Create(interimFile))
+                                    {
+                                        xslTransform.Transform(new XPathDocument(csvFile), ExtensionArgs(), interimStream);
+                                    }
 
                                     interimFiles.Add(interimFile);
                                 }
@@ -1170,16 +1182,9 @@ namespace BELLERIA.Runtime
                     Stream ret;
                     if (useTempFile)
                     {
-                        // Falls back to the application-data folder when TEMP is unset or blank.
                         // The .tmp file is opened plainly, so it stays on disk after the stream is
                         // closed.
-                        string fileTemp = Environment.GetEnvironmentVariable("TEMP");
-                        if ((fileTemp == null) || (fileTemp.Trim() == ""))
-                        {
-                            fileTemp = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                        }
-                        if (!fileTemp.EndsWith(@"\")) { fileTemp += @"\"; } //Add '\' if doesn't exist
-                        fileTemp += Guid.NewGuid().ToString() + ".tmp";
+                        string fileTemp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".tmp");
 
                         //Flush current XML to temporary file
                         convertedXml.Save(fileTemp);
@@ -1317,13 +1322,12 @@ namespace BELLERIA.Runtime
         /// </summary>
         private void CombineFinalOutput(XMLTreeInstance output, bool useTempFile)
         {
-            string fdPath = string.Format(@"{0}\SAP Business One\FormatDefinition2\ResultData\{1}",
-                    System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
-                    Name);
+            string fdPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
+                    "SAP Business One", "FormatDefinition2", "ResultData", Name);
             System.IO.Directory.CreateDirectory(fdPath);
-            string fileName = string.Format(@"{0}\{1}_final_output_{2}.{3}", fdPath,
+            string fileName = System.IO.Path.Combine(fdPath, string.Format(@"{0}_final_output_{1}.{2}",
                 PackageHelper.GetValidFileName(Name),
-                Guid.NewGuid(), (Type == TreeType.XML) ? "xml" : "txt");
+                Guid.NewGuid(), (Type == TreeType.XML) ? "xml" : "txt"));
 
             // Counts how many times each placeholder id has appeared so far, starting at 0 for the
             // first occurrence. For example, the third Placeholder with id "P1" has a count of 2
@@ -1438,7 +1442,10 @@ namespace BELLERIA.Runtime
                                     string postFile = System.IO.Path.Combine(
                                         System.IO.Path.GetDirectoryName(interimFile),
                                         string.Format(@"{0}_Post_{1}.xml", strPlaceHolderId, count));
-                                    xslTransform.Transform(interimFile, postFile);
+                                    using (FileStream postStream = File.Create(postFile))
+                                    {
+                                        xslTransform.Transform(new XPathDocument(interimFile), ExtensionArgs(), postStream);
+                                    }
 
                                     postFiles.Add(postFile);
                                 }

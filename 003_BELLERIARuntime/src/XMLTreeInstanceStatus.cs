@@ -1,4 +1,3 @@
-using B1Zipper88CLR;
 
 namespace BELLERIA.Runtime
 {

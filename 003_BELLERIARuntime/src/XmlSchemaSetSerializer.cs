@@ -44,7 +44,7 @@ namespace BELLERIA.Runtime
                 {
                     xr.Read();
                     // Skips leading nodes until the XmlSchemaSet element is reached.
-                    while (xr.NodeType != XmlNodeType.Element && xr.LocalName.Equals("XmlSchemaSet"))
+                    while (!(xr.NodeType == XmlNodeType.Element && xr.LocalName.Equals("XmlSchemaSet")))
                     {
                         xr.Read();
                     }

@@ -6,7 +6,6 @@ using System.Xml.Xsl;
 using System.Xml.XPath;
 using System.Reflection;
 
-using B1.Zipper;
 
 namespace BELLERIA.Runtime.LegacyBFP
 {

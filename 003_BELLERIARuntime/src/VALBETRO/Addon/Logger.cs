@@ -224,13 +224,13 @@ namespace VALBETRO.Addon
                 return;
             }
 
-            mLogFileFullName = Environment.GetEnvironmentVariable("userprofile");
+            mLogFileFullName = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             if (string.IsNullOrEmpty(mLogFileFullName))
             {
                 return;
             }
 
-            mLogFileFullName = mLogFileFullName + "\\Local Settings\\Application Data\\SAP\\SAP Business One\\Log\\Addon\\";
+            mLogFileFullName = Path.Combine(mLogFileFullName, "Local Settings", "Application Data", "SAP", "SAP Business One", "Log", "Addon") + Path.DirectorySeparatorChar;
             if (!Directory.Exists(mLogFileFullName))
             {
                 try
@@ -252,7 +252,7 @@ namespace VALBETRO.Addon
                 FileInfo fi = new FileInfo(mLogFileFullName);
                 // The digit count is ceil(log10(count) + 1): count 2 gives "01", and count 10
                 // gives "01" to "10".
-                mLogFileFullName = fi.DirectoryName + "\\Addon_" + mExtID + "_" + i.ToString().PadLeft((int)Math.Ceiling(Math.Log10(mFileCount) + 1), '0') + ".txt";
+                mLogFileFullName = Path.Combine(fi.DirectoryName, "Addon_" + mExtID + "_" + i.ToString().PadLeft((int)Math.Ceiling(Math.Log10(mFileCount) + 1), '0') + ".txt");
                 if (!File.Exists(mLogFileFullName))
                 {
                     try
@@ -288,7 +288,7 @@ namespace VALBETRO.Addon
                     else
                     {
                         fi = new FileInfo(mLogFileFullName);
-                        FileInfo fiHead = new FileInfo(fi.DirectoryName + "\\Addon_" + mExtID + "_" + j.ToString().PadLeft((int)Math.Ceiling(Math.Log10(mFileCount) + 1), '0') + ".txt");
+                        FileInfo fiHead = new FileInfo(Path.Combine(fi.DirectoryName, "Addon_" + mExtID + "_" + j.ToString().PadLeft((int)Math.Ceiling(Math.Log10(mFileCount) + 1), '0') + ".txt"));
                         if (fiHead != null)
                         {
                             if (fiHead.Exists && fiHead.Length >= mFileSize)
