@@ -2,11 +2,6 @@ using System.Collections.Generic;
 
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
-using CrystalDecisions.Windows.Forms;
-using CrystalDecisions.ReportAppServer.DataDefModel;
-using CrystalDecisions.ReportAppServer.ReportDefModel;
-using CrystalDecisions.ReportAppServer.ClientDoc;
-using CrystalDecisions.ReportAppServer.Controllers;
 
 namespace B1CRBridge
 {

@@ -1,5 +1,4 @@
 using System;
-using CrystalDecisions;
 using CrystalDecisions.ReportAppServer.DataDefModel;
 using System.Runtime.InteropServices;
 

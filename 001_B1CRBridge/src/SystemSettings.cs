@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CrystalDecisions.ReportAppServer.ClientDoc;
-using CrystalDecisions.ReportAppServer.DataDefModel;
-using CrystalDecisions.ReportAppServer.ReportDefModel;
 using CrystalDecisions.Shared;
 using CrystalDecisions.CrystalReports.Engine;
 using System.IO;

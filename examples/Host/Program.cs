@@ -9,6 +9,7 @@ namespace Host
         static readonly Dictionary<string, Func<string[], int>> Parts = new Dictionary<string, Func<string[], int>>
         {
             { "belleria", BelleriaHost.Run },
+            { "b1crbridge", B1CRBridgeHost.Run },
         };
 
         static int Main(string[] args)

@@ -3,9 +3,15 @@
 // a plain XML description of a report, not a real report file:
 //   <Report>
 //     <SavedData>tab-separated rows, exported as they stand</SavedData>
+//     <PrintOptions left="" top="" right="" bottom="" width="" height="" orientation="Portrait|Landscape" paper="PaperA4|..."/>
+//     <Table name="" location=""><Field name="" type="StringField|..."/></Table>
 //     <Area name="" kind="ReportHeader|PageHeader|GroupHeader|Detail|GroupFooter|PageFooter|ReportFooter" suppress="" hide="">
 //       <Section name="" suppress="" background="r,g,b">
-//         <Field name="" type="StringField|DateField|TimeField|DateTimeField|..." year="" month="" day=""
+//         Every object may carry left, top, width, height (twips), css, suppress, canGrow, align and
+//         the lines leftLine, rightLine, topLine, bottomLine (a LineStyle).
+//         <Field name="" type="StringField|DateField|TimeField|DateTimeField|..." kind="DatabaseField|FormulaField|..."
+//                formula="{Table.Field}" field="" font="name,size[,bold][,italic][,underline][,strikeout]"
+//                year="" month="" day=""
 //                hour="" minute="" second="" timeBase="" ampm="" am="" pm="" hourMinute="" minuteSecond="" dateTime=""/>
 //         <Text name="">text</Text>
 //         <Subreport name="" subreport=""><Report>...</Report></Subreport>
@@ -31,7 +37,16 @@ namespace CrystalDecisions.CrystalReports.Engine
         {
             ReportOptions = new ReportOptions();
             ReportDefinition = new ReportDefinition();
+            PrintOptions = new PrintOptions();
+            Database = new Database();
+            Subreports = new Subreports();
         }
+
+        public PrintOptions PrintOptions { get; private set; }
+        public Database Database { get; private set; }
+        public Subreports Subreports { get; private set; }
+        public bool IsSubreport { get; private set; }
+        public string Name { get; private set; }
 
         public ReportOptions ReportOptions { get; private set; }
         public ReportDefinition ReportDefinition { get; private set; }
@@ -50,6 +65,22 @@ namespace CrystalDecisions.CrystalReports.Engine
         {
             m_root = root;
             ReportDefinition.Areas.Clear();
+            XmlElement po = root["PrintOptions"];
+            if (po != null)
+            {
+                PrintOptions.PageMargins = new PageMargins(Int(po, "left"), Int(po, "top"), Int(po, "right"), Int(po, "bottom"));
+                PrintOptions.PageContentWidth = Int(po, "width");
+                PrintOptions.PageContentHeight = Int(po, "height");
+                PrintOptions.PaperOrientation = Enum(po, "orientation", PaperOrientation.Portrait);
+                PrintOptions.PaperSize = Enum(po, "paper", PaperSize.PaperA4);
+            }
+            foreach (XmlElement t in root.SelectNodes("Table"))
+            {
+                Table table = new Table { Name = t.GetAttribute("name"), Location = t.GetAttribute("location") };
+                foreach (XmlElement f in t.SelectNodes("Field"))
+                    table.Fields.Add(new FieldDefinition { Name = f.GetAttribute("name"), ValueType = Enum(f, "type", FieldValueType.StringField) });
+                Database.Tables.Add(table);
+            }
             foreach (XmlElement a in root.SelectNodes("Area"))
             {
                 Area area = new Area(a.GetAttribute("name"), Kind(a), Bool(a, "suppress"), Bool(a, "hide"));
@@ -62,6 +93,8 @@ namespace CrystalDecisions.CrystalReports.Engine
                         if (ro != null) section.ReportObjects.Add(ro);
                     }
                     area.Sections.Add(section);
+                    ReportDefinition.Sections.Add(section);
+                    ReportDefinition.ReportObjects.AddRange(section.ReportObjects);
                 }
                 ReportDefinition.Areas.Add(area);
             }
@@ -69,13 +102,39 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         private ReportObject ReadObject(XmlElement o)
         {
+            ReportObject ro = ReadKind(o);
+            if (ro == null) return null;
+            ro.Left = Int(o, "left"); ro.Top = Int(o, "top"); ro.Width = Int(o, "width"); ro.Height = Int(o, "height");
+            ro.ObjectFormat.CssClass = o.GetAttribute("css");
+            ro.ObjectFormat.EnableSuppress = Bool(o, "suppress");
+            ro.ObjectFormat.EnableCanGrow = Bool(o, "canGrow");
+            ro.ObjectFormat.HorizontalAlignment = Enum(o, "align", Alignment.DefaultAlign);
+            ro.Border.LeftLineStyle = Enum(o, "leftLine", LineStyle.NoLine);
+            ro.Border.RightLineStyle = Enum(o, "rightLine", LineStyle.NoLine);
+            ro.Border.TopLineStyle = Enum(o, "topLine", LineStyle.NoLine);
+            ro.Border.BottomLineStyle = Enum(o, "bottomLine", LineStyle.NoLine);
+            return ro;
+        }
+
+        private ReportObject ReadKind(XmlElement o)
+        {
             switch (o.LocalName)
             {
                 case "Text":
                     return new TextObject { Name = o.GetAttribute("name"), Text = o.InnerText };
                 case "Field":
                     FieldObject f = new FieldObject { Name = o.GetAttribute("name") };
-                    f.DataSource = new FieldDefinition { Name = f.Name, ValueType = Enum<FieldValueType>(o, "type", FieldValueType.StringField) };
+                    f.DataSource = new FieldDefinition
+                    {
+                        Name = Attr(o, "field", f.Name),
+                        FormulaName = o.GetAttribute("formula"),
+                        Kind = Enum(o, "kind", FieldKind.FormulaField),
+                        ValueType = Enum<FieldValueType>(o, "type", FieldValueType.StringField)
+                    };
+                    string[] font = Attr(o, "font", "Arial,10").Split(',');
+                    FontStyle style = FontStyle.Regular;
+                    for (int i = 2; i < font.Length; i++) style |= (FontStyle)System.Enum.Parse(typeof(FontStyle), font[i], true);
+                    f.Font = new Font(font[0], float.Parse(font[1], System.Globalization.CultureInfo.InvariantCulture), style);
                     f.FieldFormat.DateFormat = DateFormat(o);
                     f.FieldFormat.TimeFormat = TimeFormat(o);
                     f.FieldFormat.DateTimeFormat = new DateTimeFieldFormat { DateFormat = DateFormat(o), TimeFormat = TimeFormat(o), DateTimeSeparator = Attr(o, "dateTime", " ") };
@@ -83,6 +142,7 @@ namespace CrystalDecisions.CrystalReports.Engine
                 case "Subreport":
                     string name = Attr(o, "subreport", o.GetAttribute("name"));
                     m_subreports[name] = o["Report"];
+                    Subreports.Add(OpenSubreport(name));
                     return new SubreportObject(this) { Name = o.GetAttribute("name"), SubreportName = name };
             }
             return null;
@@ -93,7 +153,7 @@ namespace CrystalDecisions.CrystalReports.Engine
             XmlElement root;
             if (!m_subreports.TryGetValue(subreportName, out root) || root == null)
                 throw new LoadSaveReportException("Subreport " + subreportName + " is not in the report.");
-            ReportDocument sub = new ReportDocument();
+            ReportDocument sub = new ReportDocument { IsSubreport = true, Name = subreportName };
             sub.Read(root);
             return sub;
         }
@@ -115,7 +175,7 @@ namespace CrystalDecisions.CrystalReports.Engine
                     throw new ParameterFieldCurrentValueException("The report has no data.");
                 text = HasSavedData ? m_root["SavedData"].InnerText : "";
             }
-            else if (formatType == ExportFormatType.Xml)
+            else if (formatType == ExportFormatType.Xml || formatType == ExportFormatType.Text)
                 text = m_root.OuterXml;
             else
                 throw new NotSupportedException("The stand-in exports text and XML only.");
@@ -128,6 +188,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         {
             return e.HasAttribute(name) ? e.GetAttribute(name) : fallback;
         }
+        private static int Int(XmlElement e, string name) { return int.Parse(Attr(e, name, "0")); }
         private static bool Bool(XmlElement e, string name) { return Attr(e, name, "false") == "true"; }
         private static T Enum<T>(XmlElement e, string name, T fallback) where T : struct
         {
@@ -181,13 +242,76 @@ namespace CrystalDecisions.CrystalReports.Engine
 
     public class ReportDefinition
     {
-        public ReportDefinition() { Areas = new Areas(); }
+        public ReportDefinition() { Areas = new Areas(); Sections = new Sections(); ReportObjects = new ReportObjects(); }
         public Areas Areas { get; private set; }
+        public Sections Sections { get; private set; }
+        public ReportObjects ReportObjects { get; private set; }
     }
 
     public class Areas : List<Area> { }
     public class Sections : List<Section> { }
-    public class ReportObjects : List<ReportObject> { }
+    /// <summary>Base of the engine's object collections.</summary>
+    public class SCRCollection : List<ReportObject> { }
+    public class ReportObjects : SCRCollection { }
+    public class Subreports : List<ReportDocument> { }
+    public class Tables : List<Table> { }
+    public class DatabaseFieldDefinitions : List<FieldDefinition> { }
+
+    public class PrintOptions
+    {
+        public PrintOptions() { PageMargins = new PageMargins(0, 0, 0, 0); }
+        public PageMargins PageMargins { get; set; }
+        public int PageContentWidth { get; set; }
+        public int PageContentHeight { get; set; }
+        public PaperOrientation PaperOrientation { get; set; }
+        public PaperSize PaperSize { get; set; }
+    }
+
+    public class Database
+    {
+        public Database() { Tables = new Tables(); }
+        public Tables Tables { get; private set; }
+    }
+
+    public class Table
+    {
+        public Table() { Fields = new DatabaseFieldDefinitions(); }
+        public string Name { get; set; }
+        public string Location { get; set; }
+        public DatabaseFieldDefinitions Fields { get; private set; }
+    }
+
+    public class ObjectFormat
+    {
+        public string CssClass { get; set; }
+        public bool EnableSuppress { get; set; }
+        public bool EnableCanGrow { get; set; }
+        public Alignment HorizontalAlignment { get; set; }
+    }
+
+    public class Border
+    {
+        public LineStyle LeftLineStyle { get; set; }
+        public LineStyle RightLineStyle { get; set; }
+        public LineStyle TopLineStyle { get; set; }
+        public LineStyle BottomLineStyle { get; set; }
+    }
+
+    public class ParameterFieldDefinition
+    {
+        public ParameterFieldDefinition() { DefaultValues = new ParameterValues(); }
+        public string Name { get; set; }
+        public string PromptText { get; set; }
+        public FieldValueType ValueType { get; set; }
+        public ParameterValues DefaultValues { get; private set; }
+        public bool EnableAllowMultipleValue { get; set; }
+        public DiscreteOrRangeKind DiscreteOrRangeKind { get; set; }
+        public bool EnableAllowEditingDefaultValue { get; set; }
+        public string EditMask { get; set; }
+        public bool IsOptionalPrompt { get; set; }
+        public object MaximumValue { get; set; }
+        public object MinimumValue { get; set; }
+    }
 
     public class Area
     {
@@ -233,7 +357,14 @@ namespace CrystalDecisions.CrystalReports.Engine
 
     public abstract class ReportObject
     {
+        protected ReportObject() { ObjectFormat = new ObjectFormat(); Border = new Border(); }
         public string Name { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public ObjectFormat ObjectFormat { get; private set; }
+        public Border Border { get; private set; }
         public abstract ReportObjectKind Kind { get; }
     }
 
@@ -248,6 +379,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         public FieldObject() { FieldFormat = new FieldFormat(); }
         public FieldDefinition DataSource { get; set; }
         public FieldFormat FieldFormat { get; private set; }
+        public Font Font { get; set; }
         public override ReportObjectKind Kind { get { return ReportObjectKind.FieldObject; } }
     }
 
@@ -263,6 +395,8 @@ namespace CrystalDecisions.CrystalReports.Engine
     public class FieldDefinition
     {
         public string Name { get; set; }
+        public string FormulaName { get; set; }
+        public FieldKind Kind { get; set; }
         public FieldValueType ValueType { get; set; }
     }
 
@@ -315,3 +449,4 @@ namespace CrystalDecisions.CrystalReports.Engine
         public ParameterFieldCurrentValueException(string message) : base(message) { }
     }
 }
+

@@ -19,3 +19,42 @@ namespace CrystalDecisions.Shared
     public enum TimeBase { TwelveHour, TwentyFourHour }
     public enum AMPMFormat { AmPmBefore, AmPmAfter }
 }
+
+namespace CrystalDecisions.Shared
+{
+    public enum LineStyle { NoLine, SingleLine, DoubleLine, DashLine, DotLine }
+    public enum Alignment { DefaultAlign, LeftAlign, HorizontalCenterAlign, RightAlign, Justified }
+    public enum PaperOrientation { DefaultPaperOrientation, Portrait, Landscape }
+    public enum PaperSize { DefaultPaperSize, PaperLetter, PaperA3, PaperA4, PaperExecutive, PaperLegal }
+    public enum FieldKind { DatabaseField, FormulaField, SummaryField, ParameterField, SpecialVarField, GroupNameField, RunningTotalField, SQLExpressionField }
+    public enum DiscreteOrRangeKind { DiscreteValue, RangeValue, DiscreteAndRangeValue }
+
+    public class PageMargins
+    {
+        public PageMargins(int leftMargin, int topMargin, int rightMargin, int bottomMargin)
+        {
+            this.leftMargin = leftMargin;
+            this.topMargin = topMargin;
+            this.rightMargin = rightMargin;
+            this.bottomMargin = bottomMargin;
+        }
+        public int leftMargin;
+        public int topMargin;
+        public int rightMargin;
+        public int bottomMargin;
+    }
+
+    public abstract class ParameterValue
+    {
+        public abstract bool IsRange { get; }
+    }
+
+    public class ParameterDiscreteValue : ParameterValue
+    {
+        public object Value { get; set; }
+        public string Description { get; set; }
+        public override bool IsRange { get { return false; } }
+    }
+
+    public class ParameterValues : System.Collections.Generic.List<ParameterValue> { }
+}

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
-using CrystalDecisions;
 using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.CrystalReports;
 using CrystalDecisions.Shared;
 
 using System.Reflection;
@@ -102,7 +100,7 @@ namespace B1CRBridge.PLD.Transform
         /// Ids below 1000 are padded to three digits, for example 7 gives "F_007" and 42 gives
         /// "F_042". Ids from 1000 up are used as is, for example "F_1234".
         /// </summary>
-        private string GetFieldId(int applId)
+        internal static string GetFieldId(int applId)
         {
             if (applId < 1000)
             {

@@ -64,6 +64,11 @@ namespace B1CRBridge.PLD.VirtualPrinter
             { Logger.LogException(LogLevel.Warning, null, e); }
 
             try
+            { row[field + "d"] = this.DateTime; }
+            catch (System.ArgumentException e)
+            { Logger.LogException(LogLevel.Warning, null, e); }
+
+            try
             { row[field + "_Format"] = this.TranslateFormat(this.Format); }
             catch (System.ArgumentException e)
             { Logger.LogException(LogLevel.Warning, null, e); }

@@ -64,9 +64,9 @@ namespace B1CRBridge.PLD.VirtualPrinter
             {
                 foreach (Table t in tempReportDocument.Database.Tables)
                 {
-                    // Only tables located at PLD__ITEMS pass this test; every other table is
-                    // skipped.
-                    if (t.Location != "PLD__ITEMS" || t.Location != "PLD__ITEMS")
+                    // Only the items table, by location or by alias, passes this test; every other
+                    // table is skipped.
+                    if (t.Location != "PLD__ITEMS" && t.Name != "PLD__ITEMS")
                         continue;
 
                     string tableName = t.Location;
@@ -198,9 +198,8 @@ namespace B1CRBridge.PLD.VirtualPrinter
                 printData.DateTime = new DateTime(2000, 1, 1, 0, 0, 0);
                 Logger.LogException(LogLevel.Warning, null, ex);
             }
-            // Columns are keyed by application id, so data for one id always goes to column
-            // F_<applId>.
-            string columnName = "F_" + applId.ToString();
+            // Columns are keyed by application id, named as ToPld names the field, e.g. F_007.
+            string columnName = ToPld.GetFieldId(applId);
 
             printData.SetItemTableData(this.itemTable, columnName);
         }
