@@ -98,6 +98,9 @@ namespace cscB1CRAddIn
 
             AskConnectionInfoIfNeeded();
 
+            // always switch, even it's Save As; the system-layout check reads this context
+            swithContext();
+
             // check permission:
             if (isSystemLayout() && !forceSaveAs)
             {
@@ -105,9 +108,6 @@ namespace cscB1CRAddIn
             }
 
             bool b = IsCurrentUserSuperUser();
-
-            // always switch, even it's Save As
-            swithContext();
 
             if (!b)
             {
@@ -694,7 +694,7 @@ namespace cscB1CRAddIn
                 catch (Exception exc)
                 {
                     // When error code 2028 occurs, sCode doesn't exist in database, new layout will be created
-                    if (exc.Message.IndexOf("2028") <= 0)
+                    if (exc.Message.IndexOf("2028") < 0)
                     {
                         throw new Exception(exc.Message);
                     }
@@ -737,7 +737,7 @@ namespace cscB1CRAddIn
                 catch (Exception exc)
                 {
                     // error code 2028 also means no layout code find, need to do insert instead
-                    if (exc.Message.IndexOf("2028") > 0)
+                    if (exc.Message.IndexOf("2028") >= 0)
                         createNewLayout = true;
                     else
                         throw new Exception(exc.Message);

@@ -10,6 +10,7 @@ namespace Host
         {
             { "belleria", BelleriaHost.Run },
             { "b1crbridge", B1CRBridgeHost.Run },
+            { "craddin", CRAddInHost.Run },
         };
 
         static int Main(string[] args)

@@ -1,10 +1,10 @@
 // Stand-in for the report engine (CrystalDecisions.CrystalReports.Engine), a renderer that can't be
 // had here and is not rebuilt. It holds only the object model that this program reads. Load reads
 // a plain XML description of a report, not a real report file:
-//   <Report>
+//   <Report title="" comments="">
 //     <SavedData>tab-separated rows, exported as they stand</SavedData>
 //     <PrintOptions left="" top="" right="" bottom="" width="" height="" orientation="Portrait|Landscape" paper="PaperA4|..."/>
-//     <Table name="" location=""><Field name="" type="StringField|..."/></Table>
+//     <Table name="" location="" connection="DRIVER={...};..."><Field name="" type="StringField|..."/></Table>
 //     <Area name="" kind="ReportHeader|PageHeader|GroupHeader|Detail|GroupFooter|PageFooter|ReportFooter" suppress="" hide="">
 //       <Section name="" suppress="" background="r,g,b">
 //         Every object may carry left, top, width, height (twips), css, suppress, canGrow, align and
@@ -43,6 +43,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         }
 
         public PrintOptions PrintOptions { get; private set; }
+        public SummaryInfo SummaryInfo { get; private set; }
         public Database Database { get; private set; }
         public Subreports Subreports { get; private set; }
         public bool IsSubreport { get; private set; }
@@ -64,6 +65,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         private void Read(XmlElement root)
         {
             m_root = root;
+            SummaryInfo = new SummaryInfo { ReportTitle = root.GetAttribute("title"), ReportComments = root.GetAttribute("comments") };
             ReportDefinition.Areas.Clear();
             XmlElement po = root["PrintOptions"];
             if (po != null)
@@ -77,6 +79,12 @@ namespace CrystalDecisions.CrystalReports.Engine
             foreach (XmlElement t in root.SelectNodes("Table"))
             {
                 Table table = new Table { Name = t.GetAttribute("name"), Location = t.GetAttribute("location") };
+                if (t.HasAttribute("connection"))
+                {
+                    DbConnectionAttributes qe = new DbConnectionAttributes();
+                    qe.Collection.Add(new NameValuePair2("Connection String", t.GetAttribute("connection")));
+                    table.LogOnInfo.ConnectionInfo.Attributes.Collection.Add(new NameValuePair2("QE_LogonProperties", qe));
+                }
                 foreach (XmlElement f in t.SelectNodes("Field"))
                     table.Fields.Add(new FieldDefinition { Name = f.GetAttribute("name"), ValueType = Enum(f, "type", FieldValueType.StringField) });
                 Database.Tables.Add(table);
@@ -182,6 +190,15 @@ namespace CrystalDecisions.CrystalReports.Engine
             return new MemoryStream(Encoding.UTF8.GetBytes(text));
         }
 
+        /// <summary>Writes the description back, with the summary info.</summary>
+        public void SaveAs(string filename, bool saveData)
+        {
+            m_root.SetAttribute("title", SummaryInfo.ReportTitle ?? "");
+            m_root.SetAttribute("comments", SummaryInfo.ReportComments ?? "");
+            if (!saveData && m_root["SavedData"] != null) m_root.RemoveChild(m_root["SavedData"]);
+            m_root.OwnerDocument.Save(filename);
+        }
+
         public void Close() { }
 
         private static string Attr(XmlElement e, string name, string fallback)
@@ -273,9 +290,16 @@ namespace CrystalDecisions.CrystalReports.Engine
         public Tables Tables { get; private set; }
     }
 
+    public class SummaryInfo
+    {
+        public string ReportTitle { get; set; }
+        public string ReportComments { get; set; }
+    }
+
     public class Table
     {
-        public Table() { Fields = new DatabaseFieldDefinitions(); }
+        public Table() { Fields = new DatabaseFieldDefinitions(); LogOnInfo = new TableLogOnInfo(); }
+        public TableLogOnInfo LogOnInfo { get; private set; }
         public string Name { get; set; }
         public string Location { get; set; }
         public DatabaseFieldDefinitions Fields { get; private set; }

@@ -58,3 +58,39 @@ namespace CrystalDecisions.Shared
 
     public class ParameterValues : System.Collections.Generic.List<ParameterValue> { }
 }
+
+namespace CrystalDecisions.Shared
+{
+    public class NameValuePair2
+    {
+        public NameValuePair2(object name, object value) { Name = name; Value = value; }
+        public object Name { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class NameValuePairs2 : System.Collections.Generic.List<NameValuePair2>
+    {
+        public NameValuePair2 LookupNameValuePair(object name) { return Find(p => Equals(p.Name, name)); }
+        public bool ContainsKey(object name) { return LookupNameValuePair(name) != null; }
+        public object Lookup(object name) { NameValuePair2 p = LookupNameValuePair(name); return p == null ? null : p.Value; }
+    }
+
+    public class DbConnectionAttributes
+    {
+        public DbConnectionAttributes() { Collection = new NameValuePairs2(); }
+        public NameValuePairs2 Collection { get; private set; }
+    }
+
+    public class ConnectionInfo
+    {
+        public ConnectionInfo() { Attributes = new DbConnectionAttributes(); }
+        public DbConnectionAttributes Attributes { get; set; }
+    }
+
+    public class TableLogOnInfo : System.ICloneable
+    {
+        public TableLogOnInfo() { ConnectionInfo = new ConnectionInfo(); }
+        public ConnectionInfo ConnectionInfo { get; set; }
+        public object Clone() { return MemberwiseClone(); }
+    }
+}
