@@ -224,7 +224,7 @@ namespace garlaVik.EVRALIX.FenreTec
                new CodeAttributeArgument[] { new CodeAttributeArgument( new CodePrimitiveExpression( true ) ) } );
 
             cadc[ 2 ] = new CodeAttributeDeclaration( "ClassInterface",
-               new CodeAttributeArgument[] { new CodeAttributeArgument( new CodePrimitiveExpression( "ClassInterfaceType.AutoDual" ) ) } );
+               new CodeAttributeArgument[] { new CodeAttributeArgument( new CodeFieldReferenceExpression( new CodeTypeReferenceExpression( "ClassInterfaceType" ), "AutoDual" ) ) } );
 
          return new CodeAttributeDeclarationCollection( cadc );
       }
@@ -235,6 +235,8 @@ namespace garlaVik.EVRALIX.FenreTec
             ctd.IsEnum = true;
             ctd.Attributes = MemberAttributes.Public;
             ctd.CustomAttributes = GenerateVisibleGUID( iet.GUID );
+            // ClassInterface applies to classes only.
+            ctd.CustomAttributes.RemoveAt( 2 );
 
          // Each key becomes a member with its stored integer value, in the store's order.
          CodeTypeMember[] ctma = new CodeTypeMember[ iet.Count ];

@@ -211,7 +211,7 @@ namespace garlaVik.EVRALIX.FenreTec
       {
          // Process the SXRDB
          string q = "SELECT {0} FROM ¤SXRDB ORDER BY \"Name\"";
-         OleDbCommand cmd = m_conn.GetCommand( q, "Name", "ConnectStr", "Constrain", "DatabaseId" );
+         OleDbCommand cmd = m_conn.GetCommand( q, "Name", "ConnectStr", "constraint", "DatabaseId" );
          OleDbDataReader dr = cmd.ExecuteReader();
          
          m_dbases.Clear();

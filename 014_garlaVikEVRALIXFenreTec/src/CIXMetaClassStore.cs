@@ -445,7 +445,7 @@ namespace garlaVik.EVRALIX.FenreTec
 		{
 			get 
 			{
-				return "http://www.garlavik.com/fenretec";
+				return garlaVik.Meta.MetaStore.NamespaceURI;
 			}
 		}
 		public String Prefix 

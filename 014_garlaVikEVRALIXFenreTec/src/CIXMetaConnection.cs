@@ -112,10 +112,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			if (version != null && version.Length > 0) 
 			{
 				this.m_mediatype = provider == DBProvider.dbpSybase ? 
-					garlaVik.Meta.MediaType.MEDIA_TYPE_SYBASE_XML_20 :
+					garlaVik.Meta.MediaType.mediaSybrep :
 					provider == DBProvider.dbpORACLE8 || provider == DBProvider.dbpORACLE9 ?
-					garlaVik.Meta.MediaType.MEDIA_TYPE_ORACLE_XML_20 :
-					garlaVik.Meta.MediaType.MEDIA_TYPE_MSSQLSERVER_2000_XML_20;
+					garlaVik.Meta.MediaType.mediaOrarep :
+					garlaVik.Meta.MediaType.mediaSsrep;
 				MetaConverter conv = new MetaConverter();
 				this.m_notes = new CIXNotesDefaultProvider();
 				this.m_databases = new CIXDbasesDbProvider(this);
@@ -130,10 +130,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			else 
 			{
 				m_mediatype = provider == DBProvider.dbpSybase ? 
-					garlaVik.Meta.MediaType.MEDIA_TYPE_SYBASE_CONTROL :
+					garlaVik.Meta.MediaType.mediaSybdb :
 					provider == DBProvider.dbpORACLE8 || provider == DBProvider.dbpORACLE9 ?
-					garlaVik.Meta.MediaType.MEDIA_TYPE_ORACLE_CONTROL :
-					garlaVik.Meta.MediaType.MEDIA_TYPE_MSSQLSERVER_CONTROL;
+					garlaVik.Meta.MediaType.mediaOradb :
+					garlaVik.Meta.MediaType.mediaSsdb;
 				return this.Open(trusted,server,database,user,password,tableOwner);
 			}
 		}
@@ -365,7 +365,7 @@ namespace garlaVik.EVRALIX.FenreTec
 		/// sql must contain {0}. For columns a and b this gives [a],[b] on Sybase and "a","b"
 		/// otherwise.
 		/// </summary>
-		internal System.Data.OleDb.OleDbCommand GetCommand(string sql,string[] columns)
+		internal System.Data.OleDb.OleDbCommand GetCommand(string sql,params string[] columns)
 		{
 			string s = sql;
 			if (this.Connection.Provider.ToLower().IndexOf("sybase") >= 0)

@@ -805,7 +805,13 @@ namespace garlaVik.EVRALIX.FenreTec
 		{
 			OleDbConnection cn
 				=  m_conn.Connection ;
-			if ( cn == null) return;
+			if ( cn == null)
+			{
+				// Without a database (XML mode) the store gives the id and the creation time.
+				m_objid = ((CIXMetaObjectStore)m_objectstore).NextObjectId();
+				m_created = DateTime.Now;
+				return;
+			}
 
 			// @objid and @Created are outputs. The database assigns the ID and the creation time.
 			OleDbCommand cmd = new OleDbCommand( "InsertMetaObject", cn );

@@ -306,6 +306,19 @@ namespace garlaVik.EVRALIX.FenreTec
 		}
 
 
+		/// <summary>
+		/// The id the next object gets when no database assigns it: one past the largest in the store.
+		/// </summary>
+		internal int NextObjectId()
+		{
+			int max = 0;
+			foreach (int id in m_objects.Keys)
+			{
+				if (id > max) max = id;
+			}
+			return max + 1;
+		}
+
 		public void RemoveMetaObject(int id)
 		{
 			try

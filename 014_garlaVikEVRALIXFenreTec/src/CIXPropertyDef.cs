@@ -1,5 +1,4 @@
 using System;
-using MetaStore;
 
 namespace garlaVik.EVRALIX.FenreTec
 {

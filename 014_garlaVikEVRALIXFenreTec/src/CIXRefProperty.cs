@@ -168,7 +168,13 @@ namespace garlaVik.EVRALIX.FenreTec
 		internal void ADOInsertRelation(int objidfrom, int propdefid, ref int seqno, int objidto)
 		{
 			OleDbConnection myConnection = m_object.Connection.Connection;
-			if (myConnection == null) return;//fail silently
+			if (myConnection == null)
+			{
+				// Without a database (XML mode) a new reference goes at the end, as the procedure
+				// would place it.
+				if (seqno < 1) seqno = m_refobjects.Count + 1;
+				return;
+			}
 
 			OleDbParameter myParams;
 			OleDbCommand myCommand = new OleDbCommand("InsertMetaRelation", myConnection);

@@ -9,9 +9,107 @@ namespace garlaVik.EVRALIX.FenreTec
 		{
 		}
 
+		/// <summary>
+		/// The way back: notes, enum types, classes, property defs, the object tree with its
+		/// values, then associates, each step finding in the store what an earlier one added.
+		/// </summary>
 		public bool MetaNetToMetaStore(CIXMetaConnection metaconn,garlaVik.Meta.MetaStore store)
 		{
+			m_metaconn = metaconn;
+			store.Clear();
+			for (int i = 0; i < metaconn.NoteCount; i++)
+			{
+				string key = metaconn.GetNoteId(i);
+				store.Notes[key] = new garlaVik.Meta.Note(key, metaconn.GetNoteByIndex(i), metaconn.GetNoteAccess(i), metaconn.GetNoteModified(i));
+			}
+			garlaVik.Meta.MetaClasses mcs = store.MetaClasses;
+			foreach (IIXEnumType iet in metaconn.MetaClassStore.GetEnumTypes())
+			{
+				garlaVik.Meta.MetaEnumType met = new garlaVik.Meta.MetaEnumType();
+				met.ID = iet.ID;
+				met.Name = iet.Name;
+				met.Type = (garlaVik.Meta.EnumType)iet.Type;
+				for (int i = 0; i < iet.Count; i++)
+				{
+					met.Add(iet.GetKey(i), iet.GetValue(i));
+				}
+				mcs.AddEnumType(met);
+			}
+			IIXMetaClass[] classes = metaconn.MetaClassStore.GetMetaClasses();
+			foreach (IIXMetaClass imc in classes)
+			{
+				garlaVik.Meta.MetaClass mc = new garlaVik.Meta.MetaClass();
+				mc.ID = imc.ID;
+				mc.Name = imc.Name;
+				mc.Description = imc.Description;
+				mcs.AddMetaClass(mc);
+			}
+			foreach (IIXMetaClass imc in classes)
+			{
+				garlaVik.Meta.MetaClass mc = mcs.FindById(imc.ID);
+				foreach (IIXPropertyDef ipd in imc.GetPropertyDefs(PropType.PropTypeLower, PropType.PropTypeUpper))
+				{
+					garlaVik.Meta.MetaPropertyDef mpd = new garlaVik.Meta.MetaPropertyDef(mc, mcs);
+					mpd.ID = ipd.ID;
+					mpd.SeqNo = ipd.SeqNo;
+					mpd.Name = ipd.Name;
+					mpd.Description = ipd.Description;
+					mpd.PropertyType = (garlaVik.Meta.PropType)ipd.PropertyType;
+					if (ipd.RelatedEnumType != null)
+					{
+						mpd.RelatedEnumType = mcs.GetEnumType(ipd.RelatedEnumType.ID);
+					}
+					if (ipd.RelatedMetaClass != null)
+					{
+						mpd.RelatedMetaClassId = ipd.RelatedMetaClass.ID;
+					}
+					mc.AddPropertyDef(mpd);
+				}
+			}
+			foreach (IIXMetaObject imo in metaconn.MetaObjectStore.GetRootObjects())
+			{
+				ObjectToMetaStore(store, imo, null, null);
+			}
+			foreach (IIXMetaObject imo in metaconn.MetaObjectStore.GetObjects())
+			{
+				garlaVik.Meta.MetaObject mo = store.MetaObjects.FindById(imo.ID);
+				foreach (IIXMetaProperty imp in imo.GetProperties())
+				{
+					if (imp.PropertyDef.PropertyType != PropType.PropTypeAssociate) continue;
+					garlaVik.Meta.MetaPropertyDef mpd = mo.MetaClass.FindById(imp.PropertyDef.ID);
+					foreach (IIXMetaObject target in imp.GetRefObjects())
+					{
+						mo.AddRef(mpd, store.MetaObjects.FindById(target.ID));
+					}
+				}
+			}
 			return true;
+		}
+
+		private void ObjectToMetaStore(garlaVik.Meta.MetaStore store, IIXMetaObject imo, garlaVik.Meta.MetaObject parent, garlaVik.Meta.MetaPropertyDef parentProp)
+		{
+			garlaVik.Meta.MetaClass mc = store.MetaClasses.FindById(imo.MetaClass.ID);
+			garlaVik.Meta.MetaObject mo = store.MetaObjects.CreateMetaObject(imo.ID, mc, parent, parentProp);
+			mo.Name = imo.Name;
+			mo.Description = imo.Description;
+			mo.SearchString = imo.SearchString;
+			mo.Access = imo.Access;
+			mo.Created = imo.Created;
+			foreach (IIXMetaProperty imp in imo.GetProperties())
+			{
+				garlaVik.Meta.MetaPropertyDef mpd = mc.FindById(imp.PropertyDef.ID);
+				if (imp.PropertyDef.PropertyType == PropType.PropTypeAggregate)
+				{
+					foreach (IIXMetaObject child in imp.GetRefObjects())
+					{
+						ObjectToMetaStore(store, child, mo, mpd);
+					}
+				}
+				else if (imp.PropertyDef.PropertyType != PropType.PropTypeAssociate)
+				{
+					mo.SetValue(mpd, imp.Value);
+				}
+			}
 		}
 		/// <summary>
 		/// Order matters: notes, enum types, classes, property defs, objects, values, then
@@ -39,7 +137,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			IIXEnumType iet = m_metaconn.MetaClassStore.CreateEnumType();
 			iet.ID = met.ID;
 			iet.Name = met.Name;
-			iet.Type = met.Type;
+			iet.Type = (EnumType)met.Type;
 			m_metaconn.MetaClassStore.AddEnumType(iet);
 			met.ProcessEnumValues(new garlaVik.Meta.MetaClasses.EnumValueFunc(EnumValueToMetaNet));
 		}
@@ -70,7 +168,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			ipd.SeqNo = mpd.SeqNo;
 			ipd.Name = mpd.Name;
 			ipd.Description = mpd.Description;
-			ipd.PropertyType = mpd.PropertyType;
+			ipd.PropertyType = (PropType)mpd.PropertyType;
 			if(mpd.RelatedEnumType != null)
 			{
 				ipd.RelatedEnumType = m_metaconn.MetaClassStore.GetEnumType(mpd.RelatedEnumType.ID);

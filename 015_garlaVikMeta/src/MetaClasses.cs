@@ -58,7 +58,7 @@ namespace garlaVik.Meta {
 		public string 
 		MetaNamespace {
 			get {
-				return "http://www.vendor.example/meta";
+				return MetaStore.NamespaceURI;
 			}
 		}
 		public string 

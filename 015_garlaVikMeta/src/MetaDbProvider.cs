@@ -328,11 +328,11 @@ namespace garlaVik.Meta
         meta.ClearMetaClasses();
         while (rdr.Read())
         {
-          MetaClass mc=new MetaClass();
-          mc.ID=GetInt32(rdr,0);
-          mc.Name=rdr.IsDBNull(1)?"":rdr.GetString(1);
-          mc.Description=rdr.IsDBNull(2)?"":rdr.GetString(2);
-          meta.AddMetaClass(mc);
+          MetaClass newClass=new MetaClass();
+          newClass.ID=GetInt32(rdr,0);
+          newClass.Name=rdr.IsDBNull(1)?"":rdr.GetString(1);
+          newClass.Description=rdr.IsDBNull(2)?"":rdr.GetString(2);
+          meta.AddMetaClass(newClass);
         } // while classes
 	      rdr.Close();
         

@@ -17,6 +17,10 @@ namespace garlaVik.Meta {
 		/// Used by MetaObject.Accepts when an object has no access string of its own.
 		/// </summary>
 		public static string DefaultAccess = "garlaVik+";
+		/// <summary>
+		/// The namespace of the repository XML that this store and the object model read and write.
+		/// </summary>
+		public const string NamespaceURI = "http://www.garlavik.com/fenretec";
 
 		public delegate void MetaObjectFunc(MetaObject mo);
 		public delegate void MetaValueFunc (MetaObject mo, MetaValue mv);

@@ -21,7 +21,7 @@ namespace garlaVik.Meta
 		/// Repository attributes are namespace-qualified and looked up by this URI on load, so a
 		/// file written under another URI loads with every such attribute empty.
 		/// </summary>
-		static string namespaceURI = "http://schemas.example/fenretec";
+		static string namespaceURI = MetaStore.NamespaceURI;
 		static string prefix = "ixm";
 
 		XmlTextReader m_xmlreader;
@@ -315,8 +315,7 @@ namespace garlaVik.Meta
 				LoadPropertyDef(mcs, mclass);
 			}
 
-			// A class whose id already exists is not added, and the property definitions just
-			// parsed onto it are discarded with it.
+			// A class whose id already exists is refused.
 			MetaClass mc = mcs.FindById(mclass.ID);
 			if (mc == null)
 				mcs.AddMetaClass(mclass);
@@ -324,6 +323,7 @@ namespace garlaVik.Meta
 			{
 				MetaStoreException msex = new MetaStoreException("Duplicate metaclass '" + mclass.Name + "'");
 				msex.Source = "MetaXMLProvider";
+				throw msex;
 			}
 		}
 

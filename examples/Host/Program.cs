@@ -11,6 +11,7 @@ namespace Host
             { "belleria", BelleriaHost.Run },
             { "b1crbridge", B1CRBridgeHost.Run },
             { "craddin", CRAddInHost.Run },
+            { "meta", MetaHost.Run },
         };
 
         static int Main(string[] args)
