@@ -10,7 +10,6 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-	[Collection("SAPbobsCOM store")]
 	public class CRAddInTests
 	{
 		// Answers the add-in's dialogs as the user would: logs on as user/pw and names a new layout.

@@ -45,7 +45,7 @@ namespace BackEnd.Tests
 			var psi = new ProcessStartInfo(Path.Combine(Priv.Here, "DbUtilExec.exe"), "\"" + log + "\" /now \"a b\"") { UseShellExecute = false };
 			using (var p = Process.Start(psi))
 			{
-				if (!p.WaitForExit(60000)) { p.Kill(); Assert.True(false, "DbUtilExec did not end"); }
+				if (!p.WaitForExit(60000)) { p.Kill(); Assert.Fail("DbUtilExec did not end"); }
 				Assert.Equal(0, p.ExitCode);
 			}
 			Assert.Contains("DBUtil - Parameter Information:", File.ReadAllText(log));

@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 
+// Windows Forms under Mono (libgdiplus, fontconfig) and the stand-ins' static stores are not safe
+// for tests running side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BackEnd.Tests
 {
 	// Reaches the private members that the programs' own event handlers use.
