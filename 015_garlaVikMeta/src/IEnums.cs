@@ -101,7 +101,16 @@ namespace garlaVik.Meta
 		Remote = 6,
 		PeriodStart = 7,
 		PeriodEnd = 8,
-		Group = 9
+		Group = 9,
+		// The names the user-defined fields use.
+		OneToOneAttribute = Other,
+		OneToManyAttribute = Foreign
+	}
+
+	public enum EIXAggregateType
+	{
+		Derived = 0,
+		None = 1
 	}
 
 	/// <summary>
@@ -141,7 +150,9 @@ namespace garlaVik.Meta
 	public enum EIXBoolean
 	{
 		False = 0,
-		True = 1
+		True = 1,
+		NO = False,
+		YES = True
 	}
 
 	public enum EIXDataType
@@ -154,7 +165,16 @@ namespace garlaVik.Meta
 		Int = 5,
 		Float = 6,
 		Double = 7,
-		DateTime = 10
+		DateTime = 10,
+		// The loaders of the user-defined fields name the same types in their own ways; each name
+		// has the value of its type above.
+		UNKNOWN = Void, Unknown = Void, UnknownType = Void, DATATYPE_UNKNOWN = Void, that_EIXDataTypeDimension = Void,
+		ALPHA = VarChar, VARCHAR = VarChar, String = VarChar, BaseString = VarChar, DATATYPE_STRING = VarChar,
+		CHAR = Char, Text = Char, DATATYPE_TEXT = Char,
+		INT = Int, BIT = Int,
+		FLOAT = Float,
+		DOUBLE = Double, DATATYPE_NUMBER = Double,
+		DATE = DateTime, TIME = DateTime, DATETIME = DateTime, DATATYPE_DATE = DateTime
 	}
 
 	/// <summary>
@@ -245,6 +265,28 @@ namespace garlaVik.Meta
 		mediaOrarep = 6,
 		mediaSybdb = 7,
 		mediaSybrep = 8,
-		mediaSybB1 = 9
+		mediaSybB1 = 9,
+		// The connection kinds the user-defined fields name: native access to a database is that
+		// database's kind above, a B1 meta database on SQL Server or Sybase its B1 kind, and
+		// Axapta on SQL Server shares the B1 values.
+		UNKNOWN = mediaUnknown,
+		MSSQLNative = mediaSsdb,
+		MSSQLODBC = 10,
+		MSSQLJava = 11,
+		SybaseNative = mediaSybdb,
+		SybaseOdbc = 12,
+		SybaseJdbc = 13,
+		OraNative = mediaOradb,
+		OraJdbc = 14,
+		VALBETRO_SQL2000 = mediaSsB1,
+		VALBETRO_SQL7 = 15,
+		VALBETRO_ORACLE8 = 16,
+		VALBETRO_SYBASE_SQL = mediaSybB1,
+		VALBETRO_SYBASE_ASE_12_0 = 17,
+		VALBETRO_SYBASE_ASE_12_5 = 18,
+		AXAPTA_SQL2000 = VALBETRO_SQL2000,
+		AXAPTA_SQL7 = VALBETRO_SQL7,
+		AXAPTA_ORACLE8 = 19,
+		AXAPTA_ORACLE9 = 20
 	}
 }

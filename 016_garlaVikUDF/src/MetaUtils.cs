@@ -94,15 +94,23 @@ namespace garlaVik.UDF
 			case MediaType.MSSQLNative:
 			case MediaType.MSSQLODBC:
 			case MediaType.MSSQLJava:
+			case MediaType.VALBETRO_SQL2000:
+			case MediaType.VALBETRO_SQL7:
 				utils = new MetaUtilsSQLServer();
 				break;
 			case MediaType.SybaseNative:
 			case MediaType.SybaseOdbc:
 			case MediaType.SybaseJdbc:
+			case MediaType.VALBETRO_SYBASE_SQL:
+			case MediaType.VALBETRO_SYBASE_ASE_12_0:
+			case MediaType.VALBETRO_SYBASE_ASE_12_5:
 				utils = new MetaUtilsSybase();
 				break;
 			case MediaType.OraNative:
 			case MediaType.OraJdbc:
+			case MediaType.VALBETRO_ORACLE8:
+			case MediaType.AXAPTA_ORACLE8:
+			case MediaType.AXAPTA_ORACLE9:
 				utils = new MetaUtilsOracle();
                 break;
             default:

@@ -206,6 +206,7 @@ namespace garlaVik.UDF
 				case(_DOCUMENT_STATUS):
 				case(_DOCUMENT_TAX_DATA):
 				case(_SALES_TAX_CODES):
+				case(_SALES_TAXAUTH):
 				// Only names that appear as case labels are classified. A constant declared above
 				// but absent here falls to the default branch and yields NOT_IMPLEMENTED.
 				case(_SALES_TAXAUTH_TYPES):

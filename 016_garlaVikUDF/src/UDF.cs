@@ -180,7 +180,8 @@ namespace garlaVik.UDF
                 {
                     createUserDefinedFieldsComponent();
                 }
-                UserDefinedFields udfs = new UserDefinedFields(m_udfs);
+                // A copy of the provider's own kind, whose database methods work.
+                UserDefinedFields udfs = (UserDefinedFields)Activator.CreateInstance(m_udfs.GetType(), m_udfs);
                 return udfs;
             }
         }
@@ -470,15 +471,15 @@ namespace garlaVik.UDF
                                     strAttributeType = xmlReader.ReadElementString();
                                     sAttributeType = short.Parse(strAttributeType);
                                 }
-                                else if ((xmlReader.Name == "Description") && (xmlReader.NodeType == XmlNodeType.Element))
+                                else if ((xmlReader.Name == "Description" || xmlReader.Name == "TooltipText") && (xmlReader.NodeType == XmlNodeType.Element))
                                 {
                                     strUDFDescription = xmlReader.ReadElementString();
                                 }
-                                else if ((xmlReader.Name == "ColumnId") && (xmlReader.NodeType == XmlNodeType.Element))
+                                else if ((xmlReader.Name == "ColumnId" || xmlReader.Name == "FieldName") && (xmlReader.NodeType == XmlNodeType.Element))
                                 {
                                     strColumnId = xmlReader.ReadElementString();
                                 }
-                                else if ((xmlReader.Name == "Module") && (xmlReader.NodeType == XmlNodeType.Element))
+                                else if ((xmlReader.Name == "Module" || xmlReader.Name == "ModuleName") && (xmlReader.NodeType == XmlNodeType.Element))
                                 {
                                     strModule = xmlReader.ReadElementString();
                                 }

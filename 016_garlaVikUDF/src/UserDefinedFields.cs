@@ -335,7 +335,6 @@ namespace garlaVik.UDF {
 				LoadUdfs();
 				processUDFTable();
 				SavingMetaData();
-				SavingMetaData();
 				m_mutils.ExportMeta();
 			}
 			else {

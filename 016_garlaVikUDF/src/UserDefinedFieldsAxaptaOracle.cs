@@ -17,7 +17,7 @@ namespace garlaVik.UDF
 		{
 		}
 
-		public UserDefinedFieldsAxaptaOracle(UserDefinedFieldsAxaptaSQLServer copy) : base(copy)
+		public UserDefinedFieldsAxaptaOracle(UserDefinedFieldsAxaptaOracle copy) : base(copy)
 		{
 		}
 
@@ -506,10 +506,10 @@ namespace garlaVik.UDF
 			statementToReturn = "SELECT DISTINCT d.UDFID AS UDFRowID,"+
 				"a.SQLNAME AS FieldName,"+
 				"a.NAME AS FieldDescription,"+
-				"d.ATTRIBUTETYPE AS AttributeType,"+
+				"d.ATTRIBUTET AS AttributeType,"+
 				"a.FIELDTYPE AS TypeID,"+
 				"a.STRSIZE AS SizeID,"+
-				"d.DESCRIPTION AS TooltipText,"+
+				"d.DESCRIPTIO AS TooltipText,"+
 				"b.SQLNAME AS TableName,"+
 				"c.NAME AS ViewName,"+
 				"d.METANAME AS MetaName "+

@@ -383,8 +383,8 @@ namespace garlaVik.UDF {
 			// FIELDID between 30000 and 60000 selects the customer-defined columns, FIELDID 0
 			// gives the row naming the owning table, and FIELDTYPE 7 is left out. The left join
 			// keeps dictionary fields that have no XRUDF entry yet, with null UDF columns.
-			sqlString = ("SELECT DISTINCT e.UDFID AS UDFRowID,a.SQLNAME AS FieldName,a.NAME AS FieldDescription,e.AttributeTyp" +
-					"e AS AttributeType,a.FIELDTYPE AS TypeID,a.STRSIZE AS SizeID,e.Description AS TooltipText,b.SQLN" +
+			sqlString = ("SELECT DISTINCT e.UDFID AS UDFRowID,a.SQLNAME AS FieldName,a.NAME AS FieldDescription,e.AttributeT" +
+					" AS AttributeType,a.FIELDTYPE AS TypeID,a.STRSIZE AS SizeID,e.Descriptio AS TooltipText,b.SQLN" +
 					"AME AS TableName,c.VIEW_NAME AS ViewName,e.MetaName AS MetaName FROM" +
 					" SQLDICTIONARY a JOIN SQLDICTIONARY b ON (a.TABLEID = b.TABLEID AND b.FIELDID = 0) JOIN INFORMATIO" +
 					"N_SCHEMA.VIEW_TABLE_USAGE c ON c.TABLE_NAME = b.SQLNAME JOIN INFORMATION_SCHEMA.TABLES d ON b.SQ" +
@@ -481,7 +481,7 @@ namespace garlaVik.UDF {
 				if ((myValue != null)) {
 					// AttributeType must arrive as a 16-bit value; any other type fails the cast
 					// and the property is left unset.
-					retVal.MetaAttributeType = ((garlaVik.Meta.MetaAttributeTypes)(((short)(myValue))));
+					retVal.MetaAttributeType = ((MetaAttributeTypes)(((short)(myValue))));
 				}
 			}
 			catch {

@@ -280,7 +280,7 @@ namespace garlaVik.UDF
 			// moduleViewNames is inserted as is and must already be a quoted, comma-separated
 			// list; moduleName has its single quotes doubled because it sits inside a string
 			// literal.
-			sqlCommandString = "SELECT DISTINCT a.AliasID AS FieldName,a.Descr AS FieldDescription,e.AttributeType AS AttributeType,a.TypeID AS TypeID,a.SizeID AS SizeID,e.Description AS TooltipText,a.TableID AS TableName,d.name AS ViewName FROM CUFD a JOIN sysobjects b ON b.name = a.TableID JOIN sysdepends c ON c.depid = b.id JOIN sysobjects d ON d.id = c.id LEFT OUTER JOIN XRUDF e ON (a.AliasID = e.ColumnId AND e.Module ='"
+			sqlCommandString = "SELECT DISTINCT e.UDFID AS UDFRowID,a.AliasID AS FieldName,a.Descr AS FieldDescription,e.AttributeT AS AttributeType,a.TypeID AS TypeID,a.SizeID AS SizeID,e.Descriptio AS TooltipText,a.TableID AS TableName,d.name AS ViewName,e.MetaName AS MetaName FROM CUFD a JOIN sysobjects b ON b.name = a.TableID JOIN sysdepends c ON c.depid = b.id JOIN sysobjects d ON d.id = c.id LEFT OUTER JOIN XRUDF e ON (a.AliasID = e.ColumnId AND e.Module ='"
 				+ (moduleName ?? string.Empty).Replace("'", "''") + "') WHERE d.name IN (" + moduleViewNames + ") AND b.type = 'U' ORDER BY a.AliasID";
 			return sqlCommandString;
 		}

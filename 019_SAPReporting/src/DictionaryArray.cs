@@ -10,8 +10,7 @@ namespace SAP.Reporting
 	public class DictionaryArray : IList, IDictionary
 	{
 		/// <summary>
-		/// Indexed access reads and writes only this list; the Hashtable is created but never read
-		/// or written by any member here.
+		/// The values in order; m_table finds a value by its key.
 		/// </summary>
 		private ArrayList m_list;
 		private Hashtable m_table;
@@ -52,33 +51,42 @@ namespace SAP.Reporting
 
 		public void RemoveAt(int index)
 		{
+			Remove(m_list[index]);
 		}
 
 		public void Insert(int index, object value)
 		{
+			m_list.Insert(index, value);
 		}
 
 		public void Remove(object value)
 		{
+			m_list.Remove(value);
+			foreach (object key in new ArrayList(m_table.Keys))
+			{
+				if (Equals(m_table[key], value)) m_table.Remove(key);
+			}
 		}
 
 		public bool Contains(object value)
 		{
-			return false;
+			return m_list.Contains(value);
 		}
 
 		public void Clear()
 		{
+			m_list.Clear();
+			m_table.Clear();
 		}
 
 		public int IndexOf(object value)
 		{
-			return 0;
+			return m_list.IndexOf(value);
 		}
 
 		public int Add(object value)
 		{
-			return 0;
+			return m_list.Add(value);
 		}
 		#endregion
 
@@ -100,55 +108,62 @@ namespace SAP.Reporting
 			}
 		}
 
-		/// <summary>
-		/// Always zero, even after values are set through the int indexer.
-		/// </summary>
 		public int Count
 		{
 			get
 			{
-				return 0;
+				return m_list.Count;
 			}
 		}
 
 		public void CopyTo(Array array, int index)
 		{
+			m_list.CopyTo(array, index);
 		}
 
 		public object SyncRoot
 		{
 			get
 			{
-				return null;
+				return m_list.SyncRoot;
 			}
 		}
 		#endregion
 
 		#region IEnumerable Members
 
-		/// <summary>
-		/// Returns null, so a foreach over this object throws a NullReferenceException.
-		/// </summary>
 		public IEnumerator GetEnumerator()
 		{
-			return null;
+			return m_list.GetEnumerator();
 		}
 		IDictionaryEnumerator IDictionary.GetEnumerator()
 		{
-			return null;
+			return m_table.GetEnumerator();
 		}
 		#endregion
 
 		#region IDictionary Members
 
+		/// <summary>
+		/// Setting a new key appends its value; setting a known key replaces its value in place.
+		/// </summary>
 		public object this[object key]
 		{
 			get
 			{
-				return null;
+				return m_table[key];
 			}
 			set
 			{
+				if (m_table.ContainsKey(key))
+				{
+					m_list[m_list.IndexOf(m_table[key])] = value;
+				}
+				else
+				{
+					m_list.Add(value);
+				}
+				m_table[key] = value;
 			}
 		}
 
@@ -156,19 +171,21 @@ namespace SAP.Reporting
 		{
 			get
 			{
-				return null;
+				return m_list;
 			}
 		}
 
 		void IDictionary.Add(object key, object value)
 		{
+			m_table.Add(key, value);
+			m_list.Add(value);
 		}
 
 		public ICollection Keys
 		{
 			get
 			{
-				return null;
+				return m_table.Keys;
 			}
 		}
 		#endregion

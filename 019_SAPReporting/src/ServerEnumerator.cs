@@ -27,8 +27,8 @@ namespace SAP.Reporting {
 
 		#region IEnumerable Methods
 		public IEnumerator GetEnumerator() {
-			// The enumerator is this object, so every foreach shares one position and nothing
-			// rewinds it but Reset.
+			// The enumerator is this object, so each foreach starts it over from the first entry.
+			Reset();
 			return (IEnumerator)this;
 		}
 		#endregion

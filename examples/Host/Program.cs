@@ -12,6 +12,7 @@ namespace Host
             { "b1crbridge", B1CRBridgeHost.Run },
             { "craddin", CRAddInHost.Run },
             { "meta", MetaHost.Run },
+            { "reporting", ReportingHost.Run },
         };
 
         static int Main(string[] args)
