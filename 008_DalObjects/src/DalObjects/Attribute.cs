@@ -185,18 +185,18 @@ namespace DalObjects
 			get
 			{
 				// Provider strings are matched exactly and case-sensitively; ORACLE and ORACLE8
-				// share one value, and anything unknown maps to None.
+				// share one value, and anything unknown maps to SQL Server 2000.
 				switch (this.DatabaseRef.Provider)
 				{
 					case "MSSQL7":
-						return garlaVik.EVRALIX.FenreTec.DBProvider.MSSQL;
+						return garlaVik.EVRALIX.FenreTec.DBProvider.dbpMSSQL7;
 					case "ORACLE":
 					case "ORACLE8":
-						return garlaVik.EVRALIX.FenreTec.DBProvider.Oracle;
+						return garlaVik.EVRALIX.FenreTec.DBProvider.dbpORACLE8;
 					case "ORACLE9":
-						return garlaVik.EVRALIX.FenreTec.DBProvider.Orcl9;
+						return garlaVik.EVRALIX.FenreTec.DBProvider.dbpORACLE9;
 				}
-                return garlaVik.EVRALIX.FenreTec.DBProvider.None;
+                return garlaVik.EVRALIX.FenreTec.DBProvider.dbpMSSQL2000;
 			}
 		}
 

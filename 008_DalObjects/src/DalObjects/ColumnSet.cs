@@ -18,7 +18,8 @@ namespace DalObjects
         ctFloat = 2,
         ctString = 3,
         ctBinary = 4,
-        ctDate = 5
+        ctDate = 5,
+        ctChar = ctString
     }
 
     /// <summary>
@@ -33,6 +34,7 @@ namespace DalObjects
         /// contract.
         /// </summary>
         csIdOnly = 0,
+        csId = csIdOnly,
         csIdCode = 1,
         csIdCodeDescr = 2,
         csAllMandatory = 3,

@@ -101,18 +101,18 @@ namespace DalObjects {
         }
         /// <summary>
         /// Plain "ORACLE" maps to the Oracle 8 setting. Unknown names, including "MSSQL7" callers
-        /// that later test IsSQL2000, need care: IsSQL2000 is true only for DB_none, so DB_MSSQL7
+        /// that later test IsSQL2000, need care: IsSQL2000 is true only for dbpMSSQL2000, so dbpMSSQL7
         /// is neither Oracle, Sybase nor SQL2000.
         /// </summary>
         public static DBProvider String2DBProvider(string provider) {
             switch (provider.ToUpper()) {
-                case "ORACLE":	return DBProvider.DB_Oracle8;
-                case "ORACLE8":	return DBProvider.DB_Oracle8;
-                case "ORACLE9":	return DBProvider.DB_Oracle9;
-                case "MSSQL7":	return DBProvider.DB_MSSQL7;
-				case "SYBASE":	return DBProvider.DB_Sybase;
+                case "ORACLE":	return DBProvider.dbpORACLE8;
+                case "ORACLE8":	return DBProvider.dbpORACLE8;
+                case "ORACLE9":	return DBProvider.dbpORACLE9;
+                case "MSSQL7":	return DBProvider.dbpMSSQL7;
+				case "SYBASE":	return DBProvider.dbpSybase;
 			}
-            return DBProvider.DB_none;
+            return DBProvider.dbpMSSQL2000;
         }
 
         public string ConnectString(string server, string database, string user, string password) {
@@ -239,13 +239,13 @@ namespace DalObjects {
 		}
 
         public bool IsOracle() {
-			return m_provider == DBProvider.DB_Oracle8 || m_provider == DBProvider.DB_Oracle9;
+			return m_provider == DBProvider.dbpORACLE8 || m_provider == DBProvider.dbpORACLE9;
         }
         public bool IsSybase() {
-			return m_provider == DBProvider.DB_Sybase;
+			return m_provider == DBProvider.dbpSybase;
         }
         public bool IsSQL2000() {
-			return m_provider == DBProvider.DB_none;
+			return m_provider == DBProvider.dbpMSSQL2000;
         }
         /// <summary>
         /// Parameter markers differ per provider: Oracle uses :p0, :p1, with date parameters

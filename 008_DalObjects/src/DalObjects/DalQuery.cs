@@ -3,9 +3,7 @@ namespace DalObjects
 	using System;
 	using System.Collections;
 	using System.Collections.Specialized;
-	using garlaVik.EVRALIX.IXDB.Filter;
 	using garlaVik.EVRALIX.FenreTec;
-	using garlaVik.EVRALIX.IXTypes;
 
 	/// <summary>
 	/// DBAware cube query
@@ -316,7 +314,7 @@ namespace DalObjects
 			if(m_tables.Count > 0)
 			{
 				SQLTable t = (SQLTable)m_tables[0];
-				return t.Provider == DBProvider.Oracle  ||  t.Provider == DBProvider.OracleTransparent;
+				return t.Provider == DBProvider.dbpORACLE8  ||  t.Provider == DBProvider.dbpORACLE9;
 			}
 			return false;
 		}
@@ -819,7 +817,7 @@ namespace DalObjects
 
 		public bool IsOracle()
 		{
-			return Provider == DBProvider.Oracle  ||  Provider == DBProvider.OracleTransparent;
+			return Provider == DBProvider.dbpORACLE8  ||  Provider == DBProvider.dbpORACLE9;
 		}
 
 		public string SubSelect(string owner, string column)

@@ -164,7 +164,7 @@ namespace DalObjects
 		public IDataReader ExecuteXML(string SQLstmt)
 		{
 			m_custom.ProviderString = m_cixdb.Provider;
-			if (m_custom.Provider == garlaVik.EVRALIX.FenreTec.DBProvider.Sql)
+			if (m_custom.Provider == garlaVik.EVRALIX.FenreTec.DBProvider.dbpMSSQL2000)
 				return Execute(SQLstmt + " FOR XML RAW");
 			else
 				return new XmlWrap(Execute(SQLstmt));
@@ -173,7 +173,7 @@ namespace DalObjects
 		public IDataReader ExecuteXML(string SQLstmt, object[] Params)
 		{
 			m_custom.ProviderString = m_cixdb.Provider;
-			if (m_custom.Provider == garlaVik.EVRALIX.FenreTec.DBProvider.Sql)
+			if (m_custom.Provider == garlaVik.EVRALIX.FenreTec.DBProvider.dbpMSSQL2000)
 				return Execute(SQLstmt + " FOR XML RAW", Params);
 			else
 				return new XmlWrap(Execute(SQLstmt, Params));

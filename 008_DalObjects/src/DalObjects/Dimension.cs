@@ -377,6 +377,30 @@ namespace DalObjects
 			get{return m_imo.ParentProperty.Name.Equals("Facts");}
 		}
 
+		/// <summary>
+		/// The dimension's own constraint and the global one, with each &amp;Attr&amp; token made the
+		/// column of that attribute in the table joined as alias. For an outer join a row without a
+		/// match (a NULL id) passes too. "" when there is no constraint.
+		/// </summary>
+		public string GetConstraint(string alias, string global, bool nulls)
+		{
+			ArrayList parts = new ArrayList();
+			foreach (string c in new string[] { Constraint, global })
+			{
+				if (c == null || c.Trim().Length == 0) continue;
+				string resolved = System.Text.RegularExpressions.Regex.Replace(c, "&([^&]+)&", m =>
+				{
+					Attribute attr = FindAttribute(m.Groups[1].Value);
+					return attr == null ? m.Value : alias + "." + attr.ColumnName;
+				});
+				// A global token this dimension lacks stays unresolved, so that part is left out.
+				if (resolved.IndexOf('&') < 0) parts.Add(resolved);
+			}
+			if (parts.Count == 0) return "";
+			string cond = "(" + string.Join(" AND ", (string[])parts.ToArray(typeof(string))) + ")";
+			return nulls ? "(" + cond + " OR " + alias + "." + IdAttribute.ColumnName + " IS NULL)" : cond;
+		}
+
 		public DBProvider Provider
 		{
 			get

@@ -108,7 +108,7 @@ namespace DalObjects
 		/// <param name="SQLstmt"> SQL string </param>
 		/// <param name="Params"> parameters </param>
 		/// <returns> data reader that can be used for retrieving contents </returns>
-		public IDataReader Execute(string SQLstmt, object[] Params)
+		public IDataReader Execute(string SQLstmt, params object[] Params)
 		{
 			return Command(SQLstmt, Params).ExecuteReader();
 		}
@@ -152,6 +152,9 @@ namespace DalObjects
 		public IDataReader Execute(CommandPart[] SQLstmts)
 		{
 			m_outFile.WriteHeader(GetConnectString(true));
+			// Set before connecting, so that a failed connection's error names the statement.
+			m_strLastCommand = SQLstmts[SQLstmts.Length-1].Statement;
+			m_outFile.WriteLog(m_strLastCommand);
 			if (m_Connection == null)
 				Open();
 			IDbCommand cmd= null;
@@ -170,8 +173,6 @@ namespace DalObjects
 					else throw e;
 				}
 			}
-			m_strLastCommand = SQLstmts[SQLstmts.Length-1].Statement;
-			m_outFile.WriteLog(m_strLastCommand);
 			cmd = m_custom.Command(SQLstmts[SQLstmts.Length-1].Statement, m_Connection, m_Trans);
 			cmd.CommandTimeout = m_timeout;
 			return cmd.ExecuteReader();
@@ -216,12 +217,13 @@ namespace DalObjects
 		{
 			m_outFile.WriteHeader(GetConnectString(true));
 			m_outFile.WriteLog(SQLstmt);
+			// Set before connecting, so that a failed connection's error names the statement.
+			m_strLastCommand = SQLstmt;
 
 			if (m_Connection == null)
 				Open();
 
 			IDbCommand cmd= null;
-			m_strLastCommand = SQLstmt;
 			if (Params == null || Params.Length==0)
 				cmd = m_custom.Command(SQLstmt, m_Connection, m_Trans);
 			else
@@ -754,7 +756,7 @@ namespace DalObjects
 		/// <param name="stmt"> SQL string to be executed</param>
 		/// <param name="Params"> parameters </param>
 		/// <returns> text formatted result (depends on language) containing number of records updated</returns>
-		public string ExecuteToString(string stmt, object[] Params)
+		public string ExecuteToString(string stmt, params object[] Params)
 		{
 			string rs;
 			try

@@ -9,6 +9,7 @@ namespace DalObjects
 		/// None means the row is neither a budget nor a customer invoice.
 		/// </summary>
 		None,
+		No = None,
 		Budget,
 		CusInvoice
 	}

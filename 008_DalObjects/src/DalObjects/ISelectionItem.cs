@@ -58,6 +58,10 @@ namespace DalObjects
 		saPartNumeric,
 		saPartDate,
 		saPartString,
-		saExpr
+		saExpr,
+		// The names a defined attribute's type goes by.
+		saNumeric = saPartNumeric,
+		saDate = saPartDate,
+		saString = saPartString
 	}
 }

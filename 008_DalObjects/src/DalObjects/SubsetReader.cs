@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.Runtime.InteropServices;
 
 using garlaVik.EVRALIX.FenreTec;
-using garlaVik.EVRALIX.IXData;
 using IXTypesNET;
 
 namespace DalObjects
@@ -593,7 +592,7 @@ namespace DalObjects
 				}
 
 				string[] groupAlias = m_query.GroupAlias;
-				bool avoidSubSelect = dbCustom.Provider == DBProvider.DBProvider_SQLServer;
+				bool avoidSubSelect = dbCustom.Provider == DBProvider.dbpMSSQL2000;
 				bool avoidTempTables = new RegistryValue("AvoidTempTables").ReadBoolean(true);
 
 				if (dbCustom.IsOracle())

@@ -10,6 +10,8 @@ namespace DalObjects
 		/// </summary>
 		jtBaseTable,
 		jtStandardJoin,
-		jtLeftOuterJoin
+		jtLeftOuterJoin,
+		jtInnerJoin = jtStandardJoin,
+		jtLeftJoin = jtLeftOuterJoin
 	}
 }

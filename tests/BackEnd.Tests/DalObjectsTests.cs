@@ -1,0 +1,58 @@
+using System.IO;
+using DalObjects;
+using IXTypesNET;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+	public class DalObjectsTests
+	{
+		// An XML metadata set whose database is of the given provider, and a MetaInfo.xml pointing at it.
+		static string MetaInfo(string provider)
+		{
+			string dir = Priv.TempDir();
+			string meta = Path.Combine(dir, "meta.xml");
+			File.WriteAllText(meta, File.ReadAllText(BelleriaDataAdapterTests.Data("dal/meta.xml")).Replace("Provider=\"MSSQL\"", "Provider=\"" + provider + "\""));
+			string info = Path.Combine(dir, "MetaInfo.xml");
+			File.WriteAllText(info, File.ReadAllText(BelleriaDataAdapterTests.Data("dal/MetaInfo.xml")).Replace("garlaVik=\"meta.xml\"", "garlaVik=\"" + meta + "\""));
+			return info;
+		}
+
+		static string InvoiceQuery(string provider)
+		{
+			var dal = new IXDal();
+			Assert.True(dal.Initialize(MetaInfo(provider), "garlaVikXLReporting", ""));
+			Assert.NotEqual(0, dal.DefineDimension("Invoices", 1));
+			dal.AddColumn(dal.DefineAttribute("Code"), (int)DALAggrType.dalaggrGroupBy);
+			dal.AddColumn(dal.DefineAttribute("Customer"), (int)DALAggrType.dalaggrGroupBy);
+			dal.AddColumn(dal.DefineAttribute("Total"), (int)DALAggrType.dalaggrSum);
+			dal.AddConstraint(dal.Op2(DALOP.optEQ, dal.DefineAttribute("Customer"), dal.DefineConstant("C1")));
+			SubsetReader reader = Priv.Get<SubsetReader>(dal, "m_read");
+			return ((SQLQuery)typeof(SubsetReader).GetField("m_query", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(reader)).SelectString(0, false);
+		}
+
+		[Fact]
+		public void QueryWithAttributesConstraintAndSumForSqlServer()
+		{
+			Assert.Equal("SELECT\r\n  MAX(convert(int,OINV.DocNum)) [Code],\r\n  MAX(Customer.CardCode) [Customer_Code],\r\n  SUM(OINV.DocTotal) [Total]"
+				+ "\r\nFROM OINV\r\nJOIN OCRD AS Customer ON (OINV.CardCode=Customer.CardCode)\r\nWHERE (Customer.CardCode = N'C1')"
+				+ "\r\nGROUP BY OINV.DocNum, Customer.CardCode", InvoiceQuery("MSSQL"));
+		}
+
+		[Fact]
+		public void QueryWithAttributesConstraintAndSumForOracle()
+		{
+			Assert.Equal("SELECT\r\n  MAX(TO_NUMBER(OINV.DocNum)) \"Code\",\r\n  MAX(Customer.CardCode) \"Customer_Code\",\r\n  SUM(OINV.DocTotal) \"Total\""
+				+ "\r\nFROM OINV\r\n,OCRD Customer\r\nWHERE (Customer.CardCode = 'C1')\r\n  AND OINV.CardCode=Customer.CardCode"
+				+ "\r\nGROUP BY OINV.DocNum, Customer.CardCode", InvoiceQuery("ORACLE9"));
+		}
+
+		[Fact]
+		public void SelectionGivesOrJoinedConstraints()
+		{
+			var s = new SelectionParse("31:32,40", true);
+			Assert.Equal(new[] { "&Code& BETWEEN 31 AND 32", "&Code&=40" }, s.GetConstraints("Code"));
+			Assert.Equal(new[] { "T.Code BETWEEN '31' AND '32'", "T.Code='40'", "T.Code LIKE 'A*'" }, new SelectionParse("31:32, 40, A*", false).GetConstraints("T.Code", false));
+		}
+	}
+}
