@@ -313,8 +313,8 @@ namespace SAP.Reporting.SMTP
 			result += "\r\n";
 			result += "This is a multi-part MIME message!!\r\n";
 			result += "\r\n";
-			// Each part is introduced by the boundary line; no closing boundary ending in "--" is
-			// written after the last part.
+			// Each part is introduced by the boundary line, and the closing boundary ending in "--"
+			// follows the last part.
 			result += "--__===boundary===__\r\n";
 			result += this.body.ToRFC2045Format();
 			result += "\r\n";
@@ -324,6 +324,7 @@ namespace SAP.Reporting.SMTP
 				result += attachment.ToRFC2045Format();
 				result += "\r\n";
 			}
+			result += "--__===boundary===__--\r\n";
 
 			return result;
 		}

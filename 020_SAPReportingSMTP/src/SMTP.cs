@@ -405,6 +405,8 @@ namespace SAP.Reporting.SMTP
 
 					//Add each segment of the mail
 					mailMessage.AddFrom(senderEmailAddress);
+					// MAIL FROM is the message's sender.
+					mailMessage.SetSender(senderEmailAddress);
 					
 					foreach (string r in receivers) 
 					{
@@ -415,7 +417,9 @@ namespace SAP.Reporting.SMTP
 					
 					foreach (string a in attachedfiles)
 					{
-						mailMessage.AddAttachment(a);
+						// An empty list splits into one empty name: no attachment.
+						if (a.Trim().Length > 0)
+							mailMessage.AddAttachment(a);
 					}
 					
 

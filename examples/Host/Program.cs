@@ -13,6 +13,7 @@ namespace Host
             { "craddin", CRAddInHost.Run },
             { "meta", MetaHost.Run },
             { "reporting", ReportingHost.Run },
+            { "smtp", SmtpHost.Run },
         };
 
         static int Main(string[] args)
