@@ -166,7 +166,7 @@ namespace B1Script.ODataWrapper
 
         public unsafe ODataObj() {
             // No ctor runs here. Only objectid is cleared, so the object starts with no id.
-            OObject* m_pObject = (OObject*)NativeHeap.New(4u);
+            OObject* m_pObject = (OObject*)NativeHeap.New((uint)sizeof(OObject));
             try
             {
                 if (m_pObject != null)
@@ -184,9 +184,9 @@ namespace B1Script.ODataWrapper
             }
         }
         public unsafe ODataObj(OObject* obj) {
-            // Runs ctor on a fresh 4-byte block with obj as its argument. The wrapper owns the new
+            // Runs ctor on a fresh block with obj as its argument. The wrapper owns the new
             // block, not obj.
-            OObject* m_pObject = (OObject*)NativeHeap.New(4u);
+            OObject* m_pObject = (OObject*)NativeHeap.New((uint)sizeof(OObject));
             try
             {
                 if (m_pObject != null)
@@ -247,7 +247,7 @@ namespace B1Script.ODataWrapper
 
         public unsafe ODataMethod()
         {
-            OMethod* m_pObject = (OMethod*)NativeHeap.New(4u);
+            OMethod* m_pObject = (OMethod*)NativeHeap.New((uint)sizeof(OMethod));
             try
             {
                 if (m_pObject != null)
@@ -299,6 +299,15 @@ namespace B1Script.ODataWrapper
     {
         unsafe SSOlogin* m_SSOlogin;
         unsafe ObjectContext* m_context;
+
+        /// <summary>
+        /// Makes the context to sign on from and the login object over it; both are freed on Dispose.
+        /// </summary>
+        public unsafe SSOloginwrapper()
+        {
+            m_context = ((ObjectContext*)NativeHeap.New((uint)sizeof(ObjectContext)))->ctor();
+            m_SSOlogin = ((SSOlogin*)NativeHeap.New((uint)sizeof(SSOlogin)))->ctor(m_context);
+        }
 
         unsafe private void FinalRelease()
         {

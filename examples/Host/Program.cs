@@ -14,6 +14,7 @@ namespace Host
             { "meta", MetaHost.Run },
             { "reporting", ReportingHost.Run },
             { "smtp", SmtpHost.Run },
+            { "odata", ODataHost.Run },
         };
 
         static int Main(string[] args)
