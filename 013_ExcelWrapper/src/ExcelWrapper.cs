@@ -236,6 +236,13 @@ namespace ExcelWrapper
 
         public void ConnectToMDXServer(string strName, string strDesc, String strConn, String strCmdText, Excel.XlCmdType lCmdType)
         {
+            // A failed Initialize keeps its own error rather than being reported as missing ODBO
+            // components.
+            if (null == s_exApp || null == s_exBook)
+            {
+                s_errCode = ErrorType.cannotCreateExcelInst;
+                return;
+            }
             ResetErrorType();
 
             try
@@ -267,8 +274,7 @@ namespace ExcelWrapper
                 // Initialize switched the thread culture to en-US; it is restored here because
                 // UnInitialize may not follow a failed connect.
                 Thread.CurrentThread.CurrentCulture = originCI;
-                // Every failure in this block is reported as missing ODBO components, including a
-                // null application or workbook when Initialize was not called or failed.
+                // Every failure in this block is reported as missing ODBO components.
                 s_errCode = ErrorType.noSAPHANAODBOComponents;
             }
         }
@@ -324,18 +330,24 @@ namespace ExcelWrapper
                             }
                         }
                     }
-                }
-
-                // Close the HANA connection object, free all resources ...
-                if (null != s_csODBCConnection && ConnectionState.Open == s_csODBCConnection.State)
-                {
-                    s_csODBCConnection.Close();
-                    s_csODBCConnection = null;
+                    if (!bCubeFound)
+                    {
+                        s_errCode = ErrorType.cannotFindDeisiredCube;
+                    }
                 }
             }
             catch (System.Exception)
             {
                 s_errCode = ErrorType.wrongServerUserPassword;
+            }
+            finally
+            {
+                // Close the HANA connection object, free all resources, also when the query failed.
+                if (null != s_csODBCConnection && ConnectionState.Open == s_csODBCConnection.State)
+                {
+                    s_csODBCConnection.Close();
+                }
+                s_csODBCConnection = null;
             }
             return bCubeFound;
         }

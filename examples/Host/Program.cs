@@ -15,6 +15,7 @@ namespace Host
             { "reporting", ReportingHost.Run },
             { "smtp", SmtpHost.Run },
             { "odata", ODataHost.Run },
+            { "excel", ExcelHost.Run },
         };
 
         static int Main(string[] args)
