@@ -48,6 +48,23 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void UpdateGramIsReadByTheDataWriter()
+		{
+			var gram = new UpdateGram("manager", "garlaVikXLReporting/Invoices");
+			gram.Update("17", "Total", "12.5", "10");
+			string added = gram.Insert();
+			gram.SetValue(added, "Code", "1001");
+
+			var meta = new garlaVik.EVRALIX.FenreTec.CIXMetaConnection();
+			meta.OpenXML(BelleriaDataAdapterTests.Data("dal/meta.xml"), "");
+			var writer = new DataWriter(meta.MetaObjectStore, gram.XmlReader);
+			Assert.Equal("manager", writer.User);
+			Assert.Equal("garlaVikXLReporting/Invoices", writer.Dimension);
+			Assert.Equal("", writer.GetErrors());
+			Assert.Equal("Databases/Company", writer.Database);
+		}
+
+		[Fact]
 		public void SelectionGivesOrJoinedConstraints()
 		{
 			var s = new SelectionParse("31:32,40", true);
