@@ -364,7 +364,7 @@ namespace B1WebBridge
             try
             {
                 string serverUrl = ServerConnectionManager.GetInstance().ServerHost;
-                string url = serverUrl + "?bpm.pltype=xml&bpm.encoding=utf-8";
+                string url = serverUrl + "?bpm.pltype=xml&bpm.encoding=utf-8&action=SocialGetAccessToken";
                 HttpWebRequest request = CreateWebRequest(url);
                 request.Method = ServerInvoke.POST_METHOD;
                 XmlDocument xmlDoc = new XmlDocument();

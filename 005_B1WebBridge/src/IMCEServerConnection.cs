@@ -41,9 +41,19 @@ namespace B1WebBridge
 
 			// Get response
 			HttpWebResponse response = null;
-			int rtnValue = -1;
+			int rtnValue = 0;
 			try
 			{
+				// POST the login form, whether or not the server is trusted
+				System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
+				String gateParams = "login.language=" + language + "&login.uname=" + database + "\\" + username + "&login.upassword=" + password + "&command=Login";
+				byte[] byteParams = encoding.GetBytes(gateParams);
+				request.ContentType = "application/x-www-form-urlencoded";
+				request.ContentLength = byteParams.Length; ;
+				System.IO.Stream newStream = request.GetRequestStream();
+				newStream.Write(byteParams, 0, byteParams.Length);
+				newStream.Close();
+
 				if (!trustServer)
 				{
 					response = (HttpWebResponse)request.GetResponse();
@@ -55,15 +65,6 @@ namespace B1WebBridge
 						System.Net.Security.RemoteCertificateValidationCallback(MyRemoteCertificateValidationCallback);
 					try
 					{
-						// POST the HTTP request
-						System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-						String gateParams = "login.language=" + language + "&login.uname=" + database + "\\" + username + "&login.upassword=" + password + "&command=Login";
-						byte[] byteParams = encoding.GetBytes(gateParams);
-						request.ContentType = "application/x-www-form-urlencoded";
-						request.ContentLength = byteParams.Length; ;
-						System.IO.Stream newStream = request.GetRequestStream();
-						newStream.Write(byteParams, 0, byteParams.Length);
-						newStream.Close();
 						response = (HttpWebResponse)request.GetResponse();
 					}
 					finally
@@ -254,7 +255,7 @@ namespace B1WebBridge
 
 			string baseurl = url.Substring(0, url.IndexOf(@"/B1iXcellerator"));
 
-			string requestUrl = String.Format("{0}/ModelMgr/DeployModels?op={1}&entry={2}", baseurl, "redeploy", modelAbsEntry);
+			string requestUrl = String.Format("{0}/ModelMgr/DeployModels?op={1}&entry={2}", baseurl, "upgrade", modelAbsEntry);
 
 			HttpWebRequest request;
 

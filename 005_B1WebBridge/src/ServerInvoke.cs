@@ -372,7 +372,7 @@ namespace B1WebBridge {
 
         strContent += "-------------------------------7dbc816f06f0\r\n";
         strContent += "Content-Disposition: form-data; name=\"file\"; filename=\"sample.pdf\"\r\n";
-        strContent += "Content-Type: application/pdf\r\n\r\n";
+        strContent += "Content-Type: application/pdf\r\n";
         strContent += "Content-Transfer-Encoding: binary\r\n\r\n";
 
         //Writing the file into the request
@@ -399,6 +399,7 @@ namespace B1WebBridge {
         using (StreamReader sr = new StreamReader(response.GetResponseStream())) {
           sr.ReadToEnd();
         }
+        result = true;
       } catch (Exception) {
         result = false;
       }
@@ -434,6 +435,7 @@ namespace B1WebBridge {
           templateResult = doc.ChildNodes[3].OuterXml;
           CURRENT_TEMPLATE = templateResult;
         }
+        result = true;
       } catch (Exception) {
         result = false;
         return result;

@@ -16,6 +16,7 @@ namespace Host
             { "smtp", SmtpHost.Run },
             { "odata", ODataHost.Run },
             { "excel", ExcelHost.Run },
+            { "webbridge", WebBridgeHost.Run },
         };
 
         static int Main(string[] args)
