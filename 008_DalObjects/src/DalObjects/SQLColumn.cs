@@ -71,11 +71,12 @@ namespace DalObjects
 			for (int i = 0; i < m_columns.Count; i++)
 			{
 				SQLColumn c = (SQLColumn)m_columns[i];
+				SQLTable joined = subSelect ? JoinedTable(c.DimId) : null;
 				string expr;
 				if (c.AttrType == EIXAttrType.Measure && measures != null && !measures.Contains(c.ColumnShort.ToLower()))
 					expr = "NULL";
-				else if (subSelect && JoinedTable(c.DimId) != null)
-					expr = JoinedTable(c.DimId).SubSelect(Prefix, c.ColumnShort);
+				else if (joined != null)
+					expr = joined.SubSelect(Prefix, c.ColumnShort);
 				else if (c.Type == ColType.ctInteger)
 					expr = MakeInt(c, false);
 				else if (trim && c.Type == ColType.ctString && !c.IsAggregated)

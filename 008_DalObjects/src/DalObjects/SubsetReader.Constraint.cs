@@ -15,19 +15,18 @@ namespace DalObjects
 			return m_query.AddCondition(m_cixdim.IX_ID, resolved) ? resolved : "";
 		}
 
+		/// <summary>
+		/// The column DefineAttribute selects for the attribute; a joined column the looked-up
+		/// dimension lacks falls back to the lookup attribute.
+		/// </summary>
 		private string TokenColumn(string name, string joinedCol)
 		{
 			Attribute attr = m_cixdim.FindAttribute(name);
 			if (attr == null)
 				throw new System.ArgumentException("Unknown attribute &" + name + "& in constraint");
-			if (attr.LookupRef == null)
-				return attr.FullName;
-			Attribute actual = joinedCol == null || attr.LookupRef.FindAttribute(joinedCol) == null
-				? attr.LookupAttr : attr.LookupRef.FindAttribute(joinedCol);
-			if (actual.BaseAttributeName.Length > 0)
-				return attr.FullName;
-			JoinTable(attr, attr.IX_Name);
-			return attr.IX_Name + "." + actual.ColumnName;
+			if (joinedCol != null && (attr.LookupRef == null || attr.LookupRef.FindAttribute(joinedCol) == null))
+				joinedCol = null;
+			return DefineAttribute(attr, joinedCol, null).Value;
 		}
 	}
 }
