@@ -17,6 +17,7 @@ namespace Host
             { "odata", ODataHost.Run },
             { "excel", ExcelHost.Run },
             { "webbridge", WebBridgeHost.Run },
+            { "udo", UDOFormHost.Run },
         };
 
         static int Main(string[] args)

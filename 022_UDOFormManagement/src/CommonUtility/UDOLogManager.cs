@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using SAPbouiCOM;
+using Application = SAPbouiCOM.Application;
 
 namespace UDOFormManagement.CommonUtility
 {
@@ -88,8 +89,8 @@ namespace UDOFormManagement.CommonUtility
     {
         private string m_filePath;
         /// <summary>
-        /// A non-string param becomes a null path, so the file name is appended to nothing and
-        /// resolves against the working directory.
+        /// A non-string param becomes a null path, so the file resolves against the working
+        /// directory.
         /// </summary>
         internal UDOFileLogger(Object param)
         {
@@ -105,7 +106,7 @@ namespace UDOFormManagement.CommonUtility
                 m_filePath = Environment.GetEnvironmentVariable("USERPROFILE");
             }
 
-            m_filePath += @"\B1-UDO-trace-log.txt";
+            m_filePath = Path.Combine(m_filePath ?? "", "B1-UDO-trace-log.txt");
         }
 
         public void TraceError(string text, string detailInfo)

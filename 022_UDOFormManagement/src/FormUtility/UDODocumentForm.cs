@@ -27,6 +27,16 @@ namespace UDOFormManagement.FormUtility
         #endregion
 
         #region
+        internal override void OnInitItem()
+        {
+            base.OnInitItem();
+            // The system numbers documents, so the number can be typed only to find one.
+            if (ContainsItem(UDOResourceManager.DocFindKeyUID))
+            {
+                m_itemAccessMonitor.Add(UDOResourceManager.DocFindKeyUID);
+            }
+        }
+
         /// <summary>
         /// Set the focus to Doc number
         /// </summary>

@@ -127,7 +127,7 @@ namespace UDOFormManagement.FormUtility
                 try
                 {
                     UserDefinedFormBase form = UDOFormInstanceActivator.Instance.CreateUDOForm(this, udoObjectType);
-                    form.Initialize(m_app, null);
+                    form.Initialize(m_app, m_Package);
                     // Numbering starts at 1, because the counter is incremented before it is
                     // assigned.
                     form.FormIndex = ++m_FormCount;

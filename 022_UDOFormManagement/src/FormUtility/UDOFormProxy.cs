@@ -20,12 +20,13 @@ namespace UDOFormManagement.FormUtility
         #region
         protected override void OnRegisterCommands()
         {
-            // The base commands are registered first. The last argument is false on all three.
+            // The base commands are registered first. The last argument is false on all four.
             base.OnRegisterCommands();
             RegisterCommand(BoFormItemTypes.it_MATRIX, BoEventTypes.et_ITEM_PRESSED, new ActiveCellCommand(), false);
             RegisterCommand(BoFormItemTypes.it_FOLDER, BoEventTypes.et_ITEM_PRESSED, new ChangeFormSettingCommand(), false);
             // Item "1" is the OK button, so its press triggers the reset after a successful add.
             RegisterCommand("1", BoEventTypes.et_ITEM_PRESSED, new HandleOKClickCommand(), false);
+            RegisterCommand(BoFormItemTypes.it_MATRIX, BoEventTypes.et_KEY_DOWN, new ChangeLineCommand(), false);
         }
         #endregion
     }

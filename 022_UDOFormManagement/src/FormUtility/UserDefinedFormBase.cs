@@ -324,18 +324,20 @@ namespace UDOFormManagement.FormUtility
                     // Throws if a datasource node has no tablename attribute.
                     tableName = sourceNode.Attributes["tablename"].Value;
 
-                    // sourceNode only advances when construction succeeds, so a proxy constructor
-                    // that always throws keeps this loop retrying the same node forever.
+                    // A source that fails is logged and its slot left empty.
                     try
                     {
                         UIApiDataSourceProxy dataSource = new UIApiDataSourceProxy(tableName);
                         m_DataSources[index] = dataSource;
-                        sourceNode = sourceNode.NextSibling;
-                        index++;
                     }
                     catch (System.Exception error)
                     {
                         UsedLogger.TraceError(UDOResourceManager.FailToInitDataSource, error.ToString());
+                    }
+                    finally
+                    {
+                        sourceNode = sourceNode.NextSibling;
+                        index++;
                     }
                     
                 }
