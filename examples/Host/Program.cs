@@ -18,6 +18,7 @@ namespace Host
             { "excel", ExcelHost.Run },
             { "webbridge", WebBridgeHost.Run },
             { "udo", UDOFormHost.Run },
+            { "ras", RASHost.Run },
         };
 
         static int Main(string[] args)

@@ -8,6 +8,8 @@ using BusinessObjects.Enterprise.Lib.Holder;
 
 namespace BusinessObjects.Enterprise.OcaFramework
 {
+	using Exception = System.Exception;
+
     /// <summary>
     /// Represents connection between OCA and CMS/AUS instance or more precisly
     /// between a token and security endpoints in serverGroup. Serves as a service locator

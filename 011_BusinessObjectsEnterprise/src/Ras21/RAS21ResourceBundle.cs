@@ -151,5 +151,25 @@ namespace BusinessObjects.Enterprise.Ras21
 		/// Constant for above string IDs
 		/// </summary>
         internal readonly static string ERR_COMM_FAILURE = "ERR_COMM_FAILURE";
+
+		/// <summary>
+		/// IDs of the messages for the errors a server result reports.
+		/// </summary>
+		internal readonly static string ERR_EXT_PROC_FAILURE = "ERR_EXT_PROC_FAILURE";
+		internal readonly static string ERR_INVALID_FORMAT = "ERR_INVALID_FORMAT";
+		internal readonly static string ERR_FILEOPEN = "ERR_FILEOPEN";
+		internal readonly static string ERR_FILECREATE = "ERR_FILECREATE";
+		internal readonly static string ERR_VERIFY_PWD_FAILED = "ERR_VERIFY_PWD_FAILED";
+		internal readonly static string ERR_DB_VERIFY_FAILED = "ERR_DB_VERIFY_FAILED";
+		internal readonly static string ERR_DB_LOGON_FAILED = "ERR_DB_LOGON_FAILED";
+		internal readonly static string ERR_WAREHOUSE_USER_ACCESS_ERROR = "ERR_WAREHOUSE_USER_ACCESS_ERROR";
+		internal readonly static string ERR_PROCESS_FAILED = "ERR_PROCESS_FAILED";
+		internal readonly static string ERR_BC_BUILD_ERROR = "ERR_BC_BUILD_ERROR";
+		internal readonly static string ERR_BC_ROW_GET_ERROR = "ERR_BC_ROW_GET_ERROR";
+		internal readonly static string ERR_BC_FILE_OPEN_ERROR = "ERR_BC_FILE_OPEN_ERROR";
+		internal readonly static string ERR_BC_FILE_CREATE_ERROR = "ERR_BC_FILE_CREATE_ERROR";
+		internal readonly static string ERR_OM_ROW_FETCH_ERROR = "ERR_OM_ROW_FETCH_ERROR";
+		internal readonly static string ERR_OM_FIELD_FETCH_ERROR = "ERR_OM_FIELD_FETCH_ERROR";
+		internal readonly static string ERR_OM_FILTER_SET_ERROR = "ERR_OM_FILTER_SET_ERROR";
 	}
 }

@@ -1120,7 +1120,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			String token = ( null == session ) ? "" : session.LogonToken;
 
 			// Construct server spec (singletons are cached internally)
-			ServerSpec serverSpec = new ServerSpec( "", m_sServerKind, session.APSName );
+			ServerSpec serverSpec = new ServerSpec( "", m_sServerKind, ( null == session ) ? "" : session.APSName );
 			initServerSpec( serverSpec );
 			try
 			{

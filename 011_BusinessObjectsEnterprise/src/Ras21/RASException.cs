@@ -15,6 +15,25 @@ namespace BusinessObjects.Enterprise.Ras21
 		public const int ErrorFailure		= 3;
 
 		/// <summary>
+		/// Codes of the document errors the server reports, by their root cause number.
+		/// </summary>
+		public const int COM_FORMAPP_ERROR = 100;
+		public const int COM_FILEOPEN_ERROR = 101;
+		public const int COM_FILECREATE_ERROR = 102;
+		public const int COM_VERIFYPWD_FAILED = 105;
+		public const int COM_DBVERIFY_FAILED = 106;
+		public const int COM_DBLOGON_FAILED = 107;
+		public const int COM_WAREHOUSEUSERACCESS_ERROR = 109;
+		public const int COM_PROCESS_FAILED = 121;
+		public const int COM_BUSVIEW_CMD_BUILD_ERROR = 125;
+		public const int COM_BUSVIEW_ROW_GET_ERROR = 126;
+		public const int COM_BUSVIEW_FILE_OPEN_ERROR = 128;
+		public const int COM_OBJMODEL_ROW_FETCH_ERROR = 141;
+		public const int COM_OBJMODEL_FIELD_FETCH_ERROR = 142;
+		public const int COM_OBJMODEL_FILTER_SET_ERROR = 147;
+		public const int COM_BUSVIEW_FILE_CREATE_ERROR = 175;
+
+		/// <summary>
 		/// Gets the ErrorCode for this exception.
 		/// </summary>
 		public virtual int ErrorCode
@@ -52,6 +71,13 @@ namespace BusinessObjects.Enterprise.Ras21
 			m_errorCode = nErrorCode;
 			m_rootCause = rootCause;
 			m_debugMessage = debugMessage;
+		}
+
+		/// <summary>
+		/// A server's error code and message, with no root cause or debug text.
+		/// </summary>
+		public RASException(int nErrorCode, string message) : this(nErrorCode, message, null, null)
+		{
 		}
 
 		/// <summary>

@@ -8,6 +8,8 @@ using BusinessObjects.Enterprise.OcaFramework.Oca.OCAras21;
 using Object = BusinessObjects.ThirdParty.OMG.CORBA.Object;
 namespace BusinessObjects.Enterprise.Ras21
 {
+	using Exception = System.Exception;
+
 	/// <summary>
 	/// Forwards every call through the handler as a MethodInfo plus argument array, together with
 	/// the current context.

@@ -6,6 +6,8 @@ using oca = BusinessObjects.Enterprise.OcaFramework.Oca.OCAras21;
 using CORBA = BusinessObjects.ThirdParty.OMG.CORBA;
 namespace BusinessObjects.Enterprise.Ras21
 {
+	using Exception = System.Exception;
+
 
 
 using System;

@@ -7,8 +7,7 @@ namespace BusinessObjects.Enterprise.Search
 {
 /// <summary>
 /// Search request sent to the search service. argsToXml writes the request and parseXmlArgs reads
-/// one back, but the two do not share a layout: the reader expects a format element and a begin
-/// attribute that the writer never emits.
+/// one back.
 /// </summary>
 public class ExecuteSearchCommand : Command
 {
@@ -204,6 +203,10 @@ public class ExecuteSearchCommand : Command
 		serializer.WriteStartElement("queryString", "");
 		serializer.WriteAttributeString("value", "", queryString);
 		serializer.WriteEndElement();
+
+		serializer.WriteStartElement("format", "");
+		serializer.WriteAttributeString("value", "", format);
+		serializer.WriteEndElement();
 		
 		// store searchAgents
 		serializer.WriteStartElement("searchAgents", "");
@@ -269,6 +272,7 @@ public class ExecuteSearchCommand : Command
 		serializer.WriteStartElement("range", "");
 		// A negative value means "unset", so -1 is sent as the server default. For example, page
 		// -1 becomes "0" and pageSize -1 becomes "10". Zero passes through unchanged.
+		serializer.WriteAttributeString("begin", "", Convert.ToString(begin));
 		serializer.WriteAttributeString("page", "", page > -1 ? Convert.ToString(page) : "0");
 		serializer.WriteAttributeString("pagesize", "", pageSize > -1 ? Convert.ToString(pageSize) : "10");
 		serializer.WriteAttributeString("maxCategories", "", Convert.ToString(maxCategories));
@@ -305,8 +309,17 @@ public class ExecuteSearchCommand : Command
 
 		//store Qualifiers
 		serializer.WriteStartElement("qualifiers", "");
-		// Only the qualifier count is written here. No qualifier child elements are emitted.
 		serializer.WriteAttributeString("size", "", qualifiers != null ? Convert.ToString(qualifiers.Count) :"0");
+		if (qualifiers != null)
+		{
+			foreach (SearchOptions.Qualifier qualifier in qualifiers)
+			{
+				serializer.WriteStartElement("qualifier", "");
+				serializer.WriteAttributeString("property", "", qualifier.Property);
+				serializer.WriteAttributeString("value", "", qualifier.Value);
+				serializer.WriteEndElement();
+			}
+		}
 		serializer.WriteEndElement();
 	}
 

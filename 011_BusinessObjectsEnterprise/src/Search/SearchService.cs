@@ -6,7 +6,6 @@ using BusinessObjects.Enterprise.Framework;
 using BusinessObjects.Enterprise.Framework.Internal;
 using BusinessObjects.Enterprise.Plugin;
 using BusinessObjects.Enterprise.Infostore.Internal;
-using BusinessObjects.Enterprise.SDK.Utils;
 using BusinessObjects.Enterprise.OcaFramework;
 using BusinessObjects.Enterprise.OcaFramework.Oca;
 using BusinessObjects.Enterprise.OcaFramework.Oca.OCAsearch;
@@ -41,12 +40,9 @@ public class SearchService : ISearchService
 			/// <summary>
 			/// Marks the helper as stateful for the managed-service framework.
 			/// </summary>
-			public virtual bool Stateful
+			public override bool isStateful()
 			{
-				get
-				{
-					return true;
-				}
+				return true;
 			}
 
 			public override bool isRecoverable(System.Exception t)
@@ -333,8 +329,8 @@ public class SearchService : ISearchService
 			m_handler = ServiceMgrFactory.ServiceMgr.getManagedService("NO_ID", "PlatformSearchServiceOCA", new ServerSpec(svr, "pjs", session.APSName, session.ClusterName), session.UserUri, session.LogonToken, s_helperFactory);
 			m_stub =new _ISearchProxy((IProxyHandler) m_handler);
 
-			// Commands created by this factory carry the session id.
-			factory = new ClientCommandFactory(session.SessionID);
+			// Commands created by this factory carry the session's logon token.
+			factory = new ClientCommandFactory(session.LogonToken);
 			m_pluginMgr = (IPluginMgr) OCCAMgrFactory.OCCAMgr.getOCCAFactory("PluginDistribution").MakeOcca(svr, session);
 		}
 		catch (OCAFrameworkException e)

@@ -252,6 +252,7 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
       public const string TYPE_OBJID = "4";
       public const string TYPE_NEWDOC = "5";
 
+      private const string CLASS_ID = "DI";
       private const string URI_ID = "I";
       private const string URI_TYPE = "T";
 
@@ -283,23 +284,18 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
 			/// </summary>
 			public virtual void serialize(IServerSerializer i_serializer)
 			{
+				i_serializer.ObjectName = CLASS_ID;
 				i_serializer.setString(URI_ID, m_sId);
 				i_serializer.setString(URI_TYPE, m_sIdType);
 			}
 
 			public virtual void deserialize(IServerDeserializer i_deserializer, CultureInfo i_locale) 
 			{
-				// Reads "I" into the type and "T" into the ID, the reverse of serialize, so a
-				// round trip swaps the two values.
-				m_sIdType = i_deserializer.getString(URI_ID, i_locale);
-				m_sId = i_deserializer.getString(URI_TYPE, i_locale);
+				m_sIdType = i_deserializer.getString(URI_TYPE, i_locale);
+				m_sId = i_deserializer.getString(URI_ID, i_locale);
 			}		
 	
-			/// <summary>
-			/// Without override this hides Object.ToString, so it runs only when called through a
-			/// DocumentId reference.
-			/// </summary>
-			public string ToString()
+			public override string ToString()
 			{
 				return m_sIdType + ":" + m_sId;
 			}

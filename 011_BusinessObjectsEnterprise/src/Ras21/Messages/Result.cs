@@ -41,6 +41,27 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
       return m_saveAsDocumentId;
     }
 
+    /// <summary>
+    /// One of the ERROR_CODE_* values; ERROR_CODE_NO_ERROR when the request succeeded.
+    /// </summary>
+    public int getErrorCode()
+    {
+      return m_errorCode;
+    }
+
+    public string getErrorMessage()
+    {
+      return m_errorMessage;
+    }
+
+    /// <summary>
+    /// The documents the request worked on, the one it was sent for first.
+    /// </summary>
+    public DocumentDescriptor getDocumentDescriptorAtIndex(int i)
+    {
+      return m_documents[i];
+    }
+
     public virtual void serialize(IServerSerializer iSerializer) 
     {
     }
@@ -57,6 +78,15 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
 
       m_isSaveRequest = iDeserializer.getBoolean(ISSAVEREQUEST, locale);
 
+      m_errorCode = iDeserializer.getInteger(ERRORCODE, locale);
+      m_errorMessage = iDeserializer.getString(ERRORMESSAGE, locale);
+      string[] documentNames = iDeserializer.getStringArray(DOCUMENTNAMES, locale);
+      m_documents = new DocumentDescriptor[documentNames.Length];
+      for (int i = 0; i < documentNames.Length; i++)
+      {
+        m_documents[i] = new DocumentDescriptor(documentNames[i]);
+      }
+
       // handle saveAs
       m_isSaveAsRequest = iDeserializer.getBoolean(ISSAVEASREQUEST, locale);
       // The save-as document ID is present only when the flag is set; otherwise it stays null.
@@ -70,6 +100,9 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
     private bool m_isSaveAsRequest = false;
     private GetConnection.DocumentId m_saveAsDocumentId = null; 
     private Result.ErrorDescription m_errorDescription;
+    private int m_errorCode = ERROR_CODE_NO_ERROR;
+    private string m_errorMessage;
+    private DocumentDescriptor[] m_documents = new DocumentDescriptor[0];
 
     public Result()
     {   }
@@ -83,6 +116,49 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
     
     private const string ISSAVEASREQUEST    = "A"; 
     private const string SAVEASDOCUMENTID   = "D";
+    private const string ERRORCODE          = "EC";
+    private const string ERRORMESSAGE       = "EM";
+    // The input names of the documents, as a string array.
+    private const string DOCUMENTNAMES      = "DN";
+
+    // The error codes a server result carries: the request succeeded, the server or the link to
+    // it failed, or the document could not be handled.
+    public const int ERROR_CODE_NO_ERROR = 0;
+    public const int ERROR_CODE_SERVER_ERROR = 1;
+    public const int ERROR_CODE_COMMUNICATION_ERROR = 2;
+    public const int ERROR_CODE_FOMAT_ERROR = 3;
+    public const int ERROR_CODE_FILEOPEN_ERROR = 4;
+    public const int ERROR_CODE_FILECREATE_ERROR = 5;
+    public const int ERROR_CODE_VERIFYPWD_FAILED = 6;
+    public const int ERROR_CODE_DBVERIFY_FAILED = 7;
+    public const int ERROR_CODE_DBLOGON_FAILED = 8;
+    public const int ERROR_CODE_WAREHOUSE_USER_ACCESS_ERROR = 9;
+    public const int ERROR_CODE_PROCESSING_FAILED = 10;
+    public const int ERROR_CODE_BUSINESSVIEW_COMMAND_BUILD_ERROR = 11;
+    public const int ERROR_CODE_BUSINESSVIEW_ROW_GET_ERROR = 12;
+    public const int ERROR_CODE_BUSINESSVIEW_FILE_OPEN_ERROR = 13;
+    public const int ERROR_CODE_BUSINESSVIEW_FILE_CREATE_ERROR = 14;
+    public const int ERROR_CODE_OBJECTMODEL_ROW_FETCH_ERROR = 15;
+    public const int ERROR_CODE_OBJECTMODEL_FIELD_FETCH_ERROR = 16;
+    public const int ERROR_CODE_OBJECTMODEL_FILTER_SET_ERROR = 17;
+
+    /// <summary>
+    /// A document a result names.
+    /// </summary>
+    public class DocumentDescriptor
+    {
+      private string m_inputName;
+
+      public DocumentDescriptor(string i_inputName)
+      {
+        m_inputName = i_inputName;
+      }
+
+      public string getInputName()
+      {
+        return m_inputName;
+      }
+    }
 
     /// <summary>
     /// Error code plus a stack of message, root cause and debug entries; the top of the stack is
@@ -154,7 +230,7 @@ namespace BusinessObjects.Enterprise.Ras21.Messages
         return m_errorCode;
       }
       
-      public string ToString()
+      public override string ToString()
       {
         string buffer = errorCodeAsString() + "\n";
         IEnumerator eStack = m_stack.GetEnumerator();

@@ -4,16 +4,23 @@ using System.Text;
 namespace BusinessObjects.Enterprise.Ras21.Serialization.Oburl{
 
 	/// <summary>
-	/// Decodes '+' as a space, "%XX" as a two-digit hex char and "%uXXXX" as a four-digit hex char.
+	/// Decodes '+' as a space, a run of "%XX" as the UTF-8 bytes the encoder wrote, and "%uXXXX"
+	/// as a four-digit hex char.
 	/// </summary>
 	public class URLDecoder 
 	{
 		public static string decode(string s)
 		{
 			StringBuilder buffer = new StringBuilder();
+			System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
 			for(int i = 0; i < s.Length; i++)
 			{
 				char ch = s[i];
+				if (ch != '%' || s[i+1] == 'u')
+				{
+					buffer.Append(Encoding.UTF8.GetString(bytes.ToArray()));
+					bytes.Clear();
+				}
 				switch(ch)
 				{
 					case '+':
@@ -34,7 +41,7 @@ namespace BusinessObjects.Enterprise.Ras21.Serialization.Oburl{
 							}
 							else
 							{
-								buffer.Append((char)System.Convert.ToInt32(s.Substring(i+1,i+3-(i+1)),16));
+								bytes.Add((byte)System.Convert.ToInt32(s.Substring(i+1,i+3-(i+1)),16));
 								i = i + 2;
 							}
 						}
@@ -51,6 +58,7 @@ namespace BusinessObjects.Enterprise.Ras21.Serialization.Oburl{
 						break;
 				}
 			}
+			buffer.Append(Encoding.UTF8.GetString(bytes.ToArray()));
 			string temp =  buffer.ToString();
 			return temp;
 		}

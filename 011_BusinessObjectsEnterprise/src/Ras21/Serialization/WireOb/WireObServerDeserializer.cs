@@ -8,6 +8,8 @@ using BusinessObjects.Enterprise.OcaFramework;
 
 namespace BusinessObjects.Enterprise.Ras21.Serialization.WireOb
 {
+	using Exception = System.Exception;
+
 	/// <summary>
 	/// Summary description for WireObServerDeserializer.
 	/// </summary>

@@ -1,0 +1,13 @@
+namespace BusinessObjects.Enterprise.Search
+{
+	/// <summary>
+	/// The search server's client that GetService hands out.
+	/// </summary>
+	public interface ISearchService
+	{
+		string index();
+		string search(string query, string format);
+		string search(string query, string[] categories, string format, int begin, int nb);
+		CreateDocumentRequest NewCreateDocumentRequest();
+	}
+}
