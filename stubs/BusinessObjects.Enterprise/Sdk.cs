@@ -61,25 +61,11 @@ namespace BusinessObjects.Enterprise.Security.Internal
     }
 }
 
-namespace BusinessObjects.Enterprise.Security
-{
-    /// <summary>How a user is authenticated; the stand-in knows the CMS's own users only.</summary>
-    public enum AuthenticationType { Enterprise }
-}
-
 namespace BusinessObjects.Enterprise.Framework
 {
     public interface IEnterpriseSession
     {
         string CmsName { get; }
-    }
-
-    /// <summary>A logged-on user's session with the CMS.</summary>
-    public class EnterpriseSession : IEnterpriseSession, Internal.IEnterpriseSessionSecurity
-    {
-        public EnterpriseSession(ISecuritySession session) { SecuritySession = session; }
-        public string CmsName { get { return SecuritySession.APSName; } }
-        public ISecuritySession SecuritySession { get; private set; }
     }
 }
 

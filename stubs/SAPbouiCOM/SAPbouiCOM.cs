@@ -938,13 +938,13 @@ namespace SAPbouiCOM
         et_FORMAT_SEARCH_COMPLETED = 59,
     }
 
-    public enum BoFormMode { fm_FIND_MODE, fm_OK_MODE, fm_UPDATE_MODE, fm_ADD_MODE, fm_VIEW_MODE }
+    public enum BoFormMode { fm_FIND_MODE, fm_OK_MODE, fm_UPDATE_MODE, fm_ADD_MODE }
 
     public enum BoFormItemTypes { it_BUTTON = 4, it_EDIT = 16, it_FOLDER = 99, it_MATRIX = 127 }
 
     public enum BoMessageTime { bmt_Short, bmt_Long }
 
-    public enum BoCellClickType { ct_Regular, ct_Double }
+    public enum BoCellClickType { ct_Regular }
 
     public enum BoLanguages { ln_English = 1, ln_German, ln_French, ln_Chinese }
 }

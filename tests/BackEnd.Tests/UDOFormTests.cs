@@ -220,8 +220,16 @@ namespace BackEnd.Tests
             Environment.SetEnvironmentVariable("USERPROFILE", profile);
             try
             {
-                WithClient(client => UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "", 7));
-                Assert.Contains("Failed to open the UDO form: System.ArgumentException", File.ReadAllText(Path.Combine(profile, "B1-UDO-trace-log.txt")));
+                WithClient(client =>
+                {
+                    UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "", 7);
+                    // A form's own errors go to the status bar and the same file.
+                    UDOFormManager.Instance.OpenForm("MYITEM", Srf("master.srf"), "C9", 3);
+                    Assert.Contains("Error in document :Document Number Was Missing", client.StatusBarMessages);
+                });
+                string log = File.ReadAllText(Path.Combine(profile, "B1-UDO-trace-log.txt"));
+                Assert.Contains("Failed to open the UDO form: System.ArgumentException", log);
+                Assert.Contains("Issue: Error in document :Document Number Was Missing", log);
             }
             finally { Environment.SetEnvironmentVariable("USERPROFILE", old); }
         }

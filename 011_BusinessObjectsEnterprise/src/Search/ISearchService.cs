@@ -7,7 +7,6 @@ namespace BusinessObjects.Enterprise.Search
 	{
 		string index();
 		string search(string query, string format);
-		string search(string query, string[] categories, string format, int begin, int nb);
 		CreateDocumentRequest NewCreateDocumentRequest();
 	}
 }
