@@ -101,6 +101,13 @@ namespace BusinessObjects.Enterprise.OcaFramework
             return session;
         }
 
+        /// <summary>What a server does with a call: a token Logon did not give out is refused.</summary>
+        internal static void CheckToken(string token)
+        {
+            try { LogonWithToken("", token); }
+            catch (SDKException e) { throw new oca_abuse(1, e.Message); }
+        }
+
         internal static IEnumerable<PropertyBag> Query(string query)
         {
             Match where = Regex.Match(query, @"WHERE\s+(SI_\w+)\s*=\s*(?:'((?:[^']|'')*)'|(\d+))", RegexOptions.IgnoreCase);
@@ -131,8 +138,7 @@ namespace BusinessObjects.Enterprise.OcaFramework
         /// <summary>A service of this server for the user of the token.</summary>
         internal CORBA.Object GetService(string svc, string token)
         {
-            try { EnterpriseServers.LogonWithToken(Name, token); }
-            catch (SDKException e) { throw new oca_abuse(1, e.Message); }
+            EnterpriseServers.CheckToken(token);
             if (Kind == "cacheserver" && svc == "BlockingDocumentConnectionRepository") return new DocumentRepository();
             if (Kind == "pjs" && svc == "PlatformSearchServiceOCA") return new SearchEngine();
             throw new oca_abuse(1, Name + " has no service " + svc);
@@ -148,8 +154,7 @@ namespace BusinessObjects.Enterprise.OcaFramework
             CheckExists();
             PropertyBag request = EnterpriseServers.Unpack(serGetConnection);
             if (request.GetString("CLSID") != "G12") throw new oca_abuse(1, "Not a connection request: " + request.GetString("CLSID"));
-            try { EnterpriseServers.LogonWithToken("", request.GetString("UriSec")); }
-            catch (SDKException e) { throw new oca_abuse(1, e.Message); }
+            EnterpriseServers.CheckToken(request.GetString("UriSec"));
             PropertyBag id = EnterpriseServers.Unpack(request.GetString("UriRpt"));
             string type = id.GetString("T"), key = id.GetString("I");
             string name = key, file = null;

@@ -115,56 +115,33 @@ namespace SAPbouiCOM
             return filter != null && (form == null || filter.Passes(form.TypeEx));
         }
 
-        internal bool RaiseItemEvent(Form form, ItemEvent e)
+        /// <summary>Calls each handler (when the filter passes the event); false when one stops the event.</summary>
+        private bool Raise(Delegate handlers, BoEventTypes type, Form form, Func<Delegate, bool> call)
         {
             bool result = true;
-            if (ItemEvent == null || !Passes(e.EventType, form)) return true;
-            foreach (ItemEventHandler handler in ItemEvent.GetInvocationList())
-            {
-                bool bubble;
-                handler(form.UniqueID, ref e, out bubble);
-                result &= bubble;
-            }
+            if (handlers == null || !Passes(type, form)) return true;
+            foreach (Delegate handler in handlers.GetInvocationList()) result &= call(handler);
             return result;
+        }
+
+        internal bool RaiseItemEvent(Form form, ItemEvent e)
+        {
+            return Raise(ItemEvent, e.EventType, form, h => { bool bubble; ((ItemEventHandler)h)(form.UniqueID, ref e, out bubble); return bubble; });
         }
 
         internal bool RaiseRightClick(Form form, ContextMenuInfo e)
         {
-            bool result = true;
-            if (RightClickEvent == null || !Passes(BoEventTypes.et_RIGHT_CLICK, form)) return true;
-            foreach (RightClickEventHandler handler in RightClickEvent.GetInvocationList())
-            {
-                bool bubble;
-                handler(ref e, out bubble);
-                result &= bubble;
-            }
-            return result;
+            return Raise(RightClickEvent, BoEventTypes.et_RIGHT_CLICK, form, h => { bool bubble; ((RightClickEventHandler)h)(ref e, out bubble); return bubble; });
         }
 
         internal bool RaiseMenuEvent(MenuEvent e)
         {
-            bool result = true;
-            if (MenuEvent == null || !Passes(BoEventTypes.et_MENU_CLICK, null)) return true;
-            foreach (MenuEventHandler handler in MenuEvent.GetInvocationList())
-            {
-                bool bubble;
-                handler(ref e, out bubble);
-                result &= bubble;
-            }
-            return result;
+            return Raise(MenuEvent, BoEventTypes.et_MENU_CLICK, null, h => { bool bubble; ((MenuEventHandler)h)(ref e, out bubble); return bubble; });
         }
 
         internal bool RaiseFormDataEvent(Form form, BusinessObjectInfo e)
         {
-            bool result = true;
-            if (FormDataEvent == null || !Passes(e.EventType, form)) return true;
-            foreach (FormDataEventHandler handler in FormDataEvent.GetInvocationList())
-            {
-                bool bubble;
-                handler(ref e, out bubble);
-                result &= bubble;
-            }
-            return result;
+            return Raise(FormDataEvent, e.EventType, form, h => { bool bubble; ((FormDataEventHandler)h)(ref e, out bubble); return bubble; });
         }
     }
 
@@ -470,19 +447,25 @@ namespace SAPbouiCOM
             return true;
         }
 
+        private static bool OfEntry(Dictionary<string, string> row, string entry)
+        {
+            string value;
+            return row.TryGetValue("DocEntry", out value) && value == entry;
+        }
+
         /// <summary>Writes the header and its lines under the entry, replacing what it had.</summary>
         private void Store(string entry, bool insert)
         {
             List<Dictionary<string, string>> table = m_app.Table(Header.TableName);
             Dictionary<string, string> record = Header.Record(0);
             record["DocEntry"] = entry;
-            if (!insert) table.RemoveAll(r => r.ContainsKey("DocEntry") && r["DocEntry"] == entry);
+            if (!insert) table.RemoveAll(r => OfEntry(r, entry));
             table.Add(record);
             for (int i = 1; i < DataSources.DBDataSources.Count; i++)
             {
                 DBDataSource lines = DataSources.DBDataSources.Item(i);
                 List<Dictionary<string, string>> rows = m_app.Table(lines.TableName);
-                rows.RemoveAll(r => r.ContainsKey("DocEntry") && r["DocEntry"] == entry);
+                rows.RemoveAll(r => OfEntry(r, entry));
                 for (int j = 0; j < lines.Size; j++)
                 {
                     Dictionary<string, string> line = lines.Record(j);
@@ -500,7 +483,7 @@ namespace SAPbouiCOM
             for (int i = 1; i < DataSources.DBDataSources.Count; i++)
             {
                 DBDataSource lines = DataSources.DBDataSources.Item(i);
-                lines.SetRecords(m_app.Table(lines.TableName).Where(r => r.ContainsKey("DocEntry") && r["DocEntry"] == entry));
+                lines.SetRecords(m_app.Table(lines.TableName).Where(r => OfEntry(r, entry)));
             }
             foreach (Matrix matrix in Matrices) matrix.LoadFromDataSourceEx(false);
         }
@@ -511,7 +494,7 @@ namespace SAPbouiCOM
             if (Header == null || m_mode == BoFormMode.fm_ADD_MODE || m_mode == BoFormMode.fm_FIND_MODE) return;
             string entry = Header.GetValue("DocEntry", 0);
             foreach (DBDataSource source in DataSources.DBDataSources.All)
-                m_app.Table(source.TableName).RemoveAll(r => r.ContainsKey("DocEntry") && r["DocEntry"] == entry);
+                m_app.Table(source.TableName).RemoveAll(r => OfEntry(r, entry));
             Mode = BoFormMode.fm_ADD_MODE;
         }
     }
