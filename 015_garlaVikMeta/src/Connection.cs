@@ -41,6 +41,9 @@ namespace garlaVik.Meta
 				{
 					case MediaType.mediaOradb:
 					case MediaType.mediaOrarep:					
+					case MediaType.VALBETRO_ORACLE8:
+					case MediaType.AXAPTA_ORACLE8:
+					case MediaType.AXAPTA_ORACLE9:
 					// For Oracle the database name, not the server, goes into Data Source.
 					connstr = String.Format("Provider=OraOLEDB.Oracle;OleDb.Net=true;Data Source={0};", dbqs);
 						if(this.TrustedConnection)
@@ -102,6 +105,12 @@ namespace garlaVik.Meta
 				case MediaType.mediaSsdb:
 				case MediaType.mediaOradb:
 				case MediaType.mediaSybdb:
+				// The meta databases the user-defined fields read hold the IXM tables too.
+				case MediaType.mediaSsB1:
+				case MediaType.mediaSybB1:
+				case MediaType.VALBETRO_ORACLE8:
+				case MediaType.AXAPTA_ORACLE8:
+				case MediaType.AXAPTA_ORACLE9:
 					return true;
 				default:
 					return false;

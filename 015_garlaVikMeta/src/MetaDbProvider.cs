@@ -1794,7 +1794,9 @@ namespace garlaVik.Meta
       // Only SQL Server and Sybase database types run SET IDENTITY_INSERT. Other types, such as
       // Oracle, skip it. The statement joins the caller's transaction.
       if (m_connection.ConnectionType==MediaType.mediaSsdb ||
-          m_connection.ConnectionType==MediaType.mediaSybdb)
+          m_connection.ConnectionType==MediaType.mediaSybdb ||
+          m_connection.ConnectionType==MediaType.mediaSsB1 ||
+          m_connection.ConnectionType==MediaType.mediaSybB1)
       {
 		    string sql = "SET IDENTITY_INSERT " + table + (on ? " ON" : " OFF") ;
 		    OleDbCommand cmd=GetCommand(sql,conn);
@@ -1814,7 +1816,9 @@ namespace garlaVik.Meta
       // Same media type rule as the transactional overload, run on the caller's connection without
       // a transaction.
       if (m_connection.ConnectionType==MediaType.mediaSsdb ||
-          m_connection.ConnectionType==MediaType.mediaSybdb)
+          m_connection.ConnectionType==MediaType.mediaSybdb ||
+          m_connection.ConnectionType==MediaType.mediaSsB1 ||
+          m_connection.ConnectionType==MediaType.mediaSybB1)
       {
 		    string sql = "SET IDENTITY_INSERT " + table + (on ? " ON" : " OFF") ;
 		    OleDbCommand cmd=GetCommand(sql,conn);
@@ -1840,8 +1844,13 @@ namespace garlaVik.Meta
         case MediaType.mediaSsrep:
         case MediaType.mediaSybdb:
         case MediaType.mediaSybrep:
+        case MediaType.mediaSsB1:
+        case MediaType.mediaSybB1:
           return rdr.GetInt32(index);
         case MediaType.mediaOradb:
+        case MediaType.VALBETRO_ORACLE8:
+        case MediaType.AXAPTA_ORACLE8:
+        case MediaType.AXAPTA_ORACLE9:
           return Decimal.ToInt32(rdr.GetDecimal(index));
         case MediaType.mediaOrarep:
           return Decimal.ToInt32(rdr.GetDecimal(index));

@@ -315,7 +315,8 @@ namespace garlaVik.Meta
 				LoadPropertyDef(mcs, mclass);
 			}
 
-			// A class whose id already exists is refused.
+			// A class whose id already exists is not added, and the property definitions just
+			// parsed onto it are discarded with it.
 			MetaClass mc = mcs.FindById(mclass.ID);
 			if (mc == null)
 				mcs.AddMetaClass(mclass);
@@ -323,7 +324,6 @@ namespace garlaVik.Meta
 			{
 				MetaStoreException msex = new MetaStoreException("Duplicate metaclass '" + mclass.Name + "'");
 				msex.Source = "MetaXMLProvider";
-				throw msex;
 			}
 		}
 

@@ -140,9 +140,9 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[4];
 			tempModules[0] = new Module("SERVICECONTRACT");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("BPCONTACTPERSON");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("ACTIVITIES");
+			tempModules[2] = new Module("BPCONTACTPERSON");
+			tempModules[3] = new Module("SERVICE");
 			TableToModuleMap[new string("OCPR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -179,7 +179,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRMREASON");
+			tempModules[1] = new Module("CRMREASON");
 			TableToModuleMap[new string("OOFR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -208,7 +208,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("BPCONTACTPERSON");
-			tempModules[0] = new Module("BUSINESSPARTNERS");
+			tempModules[1] = new Module("BUSINESSPARTNERS");
 			TableToModuleMap[new string("OCRD".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -236,7 +236,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICECALLEQUIPMENTCARD");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OINS".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -273,7 +273,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("WAREHOUSES");
-			tempModules[0] = new Module("ITEMS");
+			tempModules[1] = new Module("ITEMS");
 			TableToModuleMap[new string("OWHS".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -282,12 +282,12 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("HR");
+			tempModules[1] = new Module("HR");
 			TableToModuleMap[new string("OUDP".ToCharArray())] = tempModules;
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICE");
-			tempModules[0] = new Module("SERVICECALLTYPE");
+			tempModules[1] = new Module("SERVICECALLTYPE");
 			TableToModuleMap[new string("OSCT".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -320,7 +320,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICECONTRACT");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OCTR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -329,7 +329,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("PO");
-			tempModules[0] = new Module("SO");
+			tempModules[1] = new Module("SO");
 			TableToModuleMap[new string("NFN1".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -378,30 +378,30 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRMINTRATE");
+			tempModules[1] = new Module("CRMINTRATE");
 			TableToModuleMap[new string("OOIR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICECALL");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OSCO".ToCharArray())] = tempModules;
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("HR");
+			tempModules[1] = new Module("HR");
 			TableToModuleMap[new string("OHEM".ToCharArray())] = tempModules;
 
 			tempModules = new Module[10];
 			tempModules[0] = new Module("SEG1");
-			tempModules[0] = new Module("ACCOUNTS");
-			tempModules[0] = new Module("SEG3");
-			tempModules[0] = new Module("SEG6");
-			tempModules[0] = new Module("SEG4");
-			tempModules[0] = new Module("SEG2");
-			tempModules[0] = new Module("SEG7");
-			tempModules[0] = new Module("SEG5");
-			tempModules[0] = new Module("SEG9");
-			tempModules[0] = new Module("SEG8");
+			tempModules[1] = new Module("ACCOUNTS");
+			tempModules[2] = new Module("SEG3");
+			tempModules[3] = new Module("SEG6");
+			tempModules[4] = new Module("SEG4");
+			tempModules[5] = new Module("SEG2");
+			tempModules[6] = new Module("SEG7");
+			tempModules[7] = new Module("SEG5");
+			tempModules[8] = new Module("SEG9");
+			tempModules[9] = new Module("SEG8");
 			TableToModuleMap[new string("OASC".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -414,7 +414,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("HR");
+			tempModules[1] = new Module("HR");
 			TableToModuleMap[new string("OUBR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -423,7 +423,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("BOM");
-			tempModules[0] = new Module("ITEMS");
+			tempModules[1] = new Module("ITEMS");
 			TableToModuleMap[new string("OITM".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -448,22 +448,22 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[5];
 			tempModules[0] = new Module("DIM4");
-			tempModules[0] = new Module("DIM2");
-			tempModules[0] = new Module("DIM3");
-			tempModules[0] = new Module("DIM1");
-			tempModules[0] = new Module("DIM5");
+			tempModules[1] = new Module("DIM2");
+			tempModules[2] = new Module("DIM3");
+			tempModules[3] = new Module("DIM1");
+			tempModules[4] = new Module("DIM5");
 			TableToModuleMap[new string("OMDR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("ORDERS");
-			tempModules[0] = new Module("SO");
+			tempModules[1] = new Module("SO");
 			TableToModuleMap[new string("ORDR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[4];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRMINTCAT3");
-			tempModules[0] = new Module("CRMINTCAT2");
-			tempModules[0] = new Module("CRMINTCAT1");
+			tempModules[1] = new Module("CRMINTCAT3");
+			tempModules[2] = new Module("CRMINTCAT2");
+			tempModules[3] = new Module("CRMINTCAT1");
 			TableToModuleMap[new string("OOIN".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -524,8 +524,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("BPACTIVITYTYPE");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("BPACTIVITYTYPE");
+			tempModules[2] = new Module("SERVICE");
 			TableToModuleMap[new string("OCLT".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -538,7 +538,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRMSOURCE");
+			tempModules[1] = new Module("CRMSOURCE");
 			TableToModuleMap[new string("OOSR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -559,18 +559,18 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[13];
 			tempModules[0] = new Module("BANK");
-			tempModules[0] = new Module("BPCONTACTSUBJECT");
-			tempModules[0] = new Module("BUSPART");
-			tempModules[0] = new Module("MRP");
-			tempModules[0] = new Module("PROD");
-			tempModules[0] = new Module("BPLOCATION");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("BPCONTACTPERSON");
-			tempModules[0] = new Module("MRPFORECAST");
-			tempModules[0] = new Module("SERVICECALLEQUIPMENTCARD");
-			tempModules[0] = new Module("BPACTIVITYTYPE");
-			tempModules[0] = new Module("SERVICECALL");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("BPCONTACTSUBJECT");
+			tempModules[2] = new Module("BUSPART");
+			tempModules[3] = new Module("MRP");
+			tempModules[4] = new Module("PROD");
+			tempModules[5] = new Module("BPLOCATION");
+			tempModules[6] = new Module("ACTIVITIES");
+			tempModules[7] = new Module("BPCONTACTPERSON");
+			tempModules[8] = new Module("MRPFORECAST");
+			tempModules[9] = new Module("SERVICECALLEQUIPMENTCARD");
+			tempModules[10] = new Module("BPACTIVITYTYPE");
+			tempModules[11] = new Module("SERVICECALL");
+			tempModules[12] = new Module("SERVICE");
 			TableToModuleMap[new string("OUSR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -587,7 +587,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRM");
+			tempModules[1] = new Module("CRM");
 			TableToModuleMap[new string("OOPR".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -600,8 +600,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("BPCONTACTSUBJECT");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("ACTIVITIES");
+			tempModules[2] = new Module("SERVICE");
 			TableToModuleMap[new string("OCLS".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -610,8 +610,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("SERVICECALLSTATUS");
-			tempModules[0] = new Module("SERVICECALL");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICECALL");
+			tempModules[2] = new Module("SERVICE");
 			TableToModuleMap[new string("OSCS".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -640,8 +640,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("BPLOCATION");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("ACTIVITIES");
+			tempModules[2] = new Module("SERVICE");
 			TableToModuleMap[new string("OCLO".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -650,8 +650,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("JOURNALS");
-			tempModules[0] = new Module("TRANSTYPES");
-			tempModules[0] = new Module("GL");
+			tempModules[1] = new Module("TRANSTYPES");
+			tempModules[2] = new Module("GL");
 			TableToModuleMap[new string("OJDT".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -664,8 +664,8 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[3];
 			tempModules[0] = new Module("BUSPART");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("ACTIVITIES");
+			tempModules[2] = new Module("SERVICE");
 			TableToModuleMap[new string("OCLG".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -674,12 +674,12 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICECALL");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OSCL".ToCharArray())] = tempModules;
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("HR");
+			tempModules[1] = new Module("HR");
 			TableToModuleMap[new string("ODSC".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -700,7 +700,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("HR");
+			tempModules[1] = new Module("HR");
 			TableToModuleMap[new string("OHTY".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -717,7 +717,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SERVICECALLPROBLEM");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OSCP".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -726,7 +726,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("BANK");
-			tempModules[0] = new Module("GL");
+			tempModules[1] = new Module("GL");
 			TableToModuleMap[new string("JDT1".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -759,12 +759,12 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[7];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("EMPLOYEE");
-			tempModules[0] = new Module("BUYERS");
-			tempModules[0] = new Module("HR");
-			tempModules[0] = new Module("ACTIVITIES");
-			tempModules[0] = new Module("SERVICE");
-			tempModules[0] = new Module("SALESPERSONS");
+			tempModules[1] = new Module("EMPLOYEE");
+			tempModules[2] = new Module("BUYERS");
+			tempModules[3] = new Module("HR");
+			tempModules[4] = new Module("ACTIVITIES");
+			tempModules[5] = new Module("SERVICE");
+			tempModules[6] = new Module("SALESPERSONS");
 			TableToModuleMap[new string("OSLP".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -781,7 +781,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("SOLUTION");
-			tempModules[0] = new Module("SERVICE");
+			tempModules[1] = new Module("SERVICE");
 			TableToModuleMap[new string("OSLT".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];
@@ -822,7 +822,7 @@ namespace garlaVik.UDF
 
 			tempModules = new Module[2];
 			tempModules[0] = new Module("CRMOPPORT");
-			tempModules[0] = new Module("CRMSTAGE");
+			tempModules[1] = new Module("CRMSTAGE");
 			TableToModuleMap[new string("OOST".ToCharArray())] = tempModules;
 
 			tempModules = new Module[1];

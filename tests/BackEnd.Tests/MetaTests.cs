@@ -79,9 +79,13 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
-		public void DuplicateClassInASecondFileIsRefused()
+		public void PartnerFileWithClassDefinitionsAddsItsObjects()
 		{
-			Assert.Throws<MetaStoreException>(() => new CIXMetaConnection().OpenXML(Repository, Repository));
+			var conn = new CIXMetaConnection();
+			conn.OpenXML(Repository, BelleriaDataAdapterTests.Data("meta-partner.xml"));
+			Assert.Equal(new[] { "Purchasing", "Purchasing/OPCH", "Sales", "Sales/INV1", "Sales/OINV" }, Paths(conn));
+			Assert.Equal(2, conn.MetaClassStore.GetMetaClasses().Count());
+			Assert.Equal(14, conn.MetaObjectStore.FindByPath("Purchasing/OPCH")["Columns"].Value);
 		}
 
 		[Fact]

@@ -53,6 +53,7 @@ namespace BackEnd.Tests
 			var tables = new TableToModuleMappingB1();
 			Assert.Contains(Module.SALES_TAXAUTH, tables.GetModulesForTable("OSTA").Select(m => m.Name));
 			Assert.True(tables.IsTableInModule("OSTA", Module.SALES_TAXAUTH));
+			Assert.Equal(new[] { "BPCONTACTPERSON", "BUSINESSPARTNERS" }, tables.GetModulesForTable("OCRD").Select(m => m.Name));
 			Assert.Equal(new[] { "IXVSALESTAXAUTH" }, new ModuleToViewMappingB1().GetViewsForModule(Module.SALES_TAXAUTH));
 		}
 	}
