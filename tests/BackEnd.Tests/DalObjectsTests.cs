@@ -27,9 +27,10 @@ namespace BackEnd.Tests
 			dal.AddColumn(dal.DefineAttribute("Customer"), (int)DALAggrType.dalaggrGroupBy);
 			dal.AddColumn(dal.DefineAttribute("Total"), (int)DALAggrType.dalaggrSum);
 			dal.AddConstraint(dal.Op2(DALOP.optEQ, dal.DefineAttribute("Customer"), dal.DefineConstant("C1")));
-			SubsetReader reader = Priv.Get<SubsetReader>(dal, "m_read");
-			return ((SQLQuery)typeof(SubsetReader).GetField("m_query", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(reader)).SelectString(0, false);
+			return Sql(dal);
 		}
+
+		static string Sql(IXDal dal) => Priv.Get<SQLQuery>(Priv.Get<SubsetReader>(dal, "m_read"), "m_query").SelectString(0, false);
 
 		[Fact]
 		public void QueryWithAttributesConstraintAndSumForSqlServer()
@@ -54,6 +55,7 @@ namespace BackEnd.Tests
 			gram.Update("17", "Total", "12.5", "10");
 			string added = gram.Insert();
 			gram.SetValue(added, "Code", "1001");
+			gram.Delete(gram.Insert());
 
 			var meta = new garlaVik.EVRALIX.FenreTec.CIXMetaConnection();
 			meta.OpenXML(BelleriaDataAdapterTests.Data("dal/meta.xml"), "");
@@ -62,6 +64,22 @@ namespace BackEnd.Tests
 			Assert.Equal("garlaVikXLReporting/Invoices", writer.Dimension);
 			Assert.Equal("", writer.GetErrors());
 			Assert.Equal("Databases/Company", writer.Database);
+			// The records Execute walks: the update with its old and new value, the insert with its value;
+			// the new record deleted before it was written is dropped.
+			var records = Priv.Get<System.Xml.XmlDocument>(writer, "m_xmlDoc").DocumentElement.ChildNodes;
+			Assert.Equal(2, records.Count);
+			Assert.Equal("<record Id=\"17\"><update name=\"Total\" old=\"10\" new=\"12.5\" /></record>", records[0].OuterXml);
+			Assert.Equal("<record Id=\"*1\"><insert Code=\"1001\" /></record>", records[1].OuterXml);
+		}
+
+		[Fact]
+		public void GlobalConstraintListLeavesOutTokensTheDimensionLacks()
+		{
+			var dal = new IXDal();
+			Assert.True(dal.Initialize(MetaInfo("MSSQL"), "garlaVikXLReporting", ""));
+			dal.GlobalConstraint = "&Code&>'C1';&ClientId&='01';&Name& LIKE 'B%'";
+			Assert.NotEqual(0, dal.DefineDimension("BusinessPartner", 0));
+			Assert.EndsWith("\r\nWHERE (OCRD.CardCode>'C1') AND (OCRD.CardName LIKE 'B%')", Sql(dal));
 		}
 
 		[Fact]

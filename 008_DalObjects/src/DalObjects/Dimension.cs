@@ -385,7 +385,11 @@ namespace DalObjects
 		public string GetConstraint(string alias, string global, bool nulls)
 		{
 			ArrayList parts = new ArrayList();
-			foreach (string c in new string[] { Constraint, global })
+			ArrayList conds = new ArrayList();
+			conds.Add(Constraint);
+			// The global constraint is a list split by ';', as DataWriter reads it.
+			if (global != null) conds.AddRange(global.Split(';'));
+			foreach (string c in conds)
 			{
 				if (c == null || c.Trim().Length == 0) continue;
 				string resolved = System.Text.RegularExpressions.Regex.Replace(c, "&([^&]+)&", m =>
@@ -397,7 +401,7 @@ namespace DalObjects
 				if (resolved.IndexOf('&') < 0) parts.Add(resolved);
 			}
 			if (parts.Count == 0) return "";
-			string cond = "(" + string.Join(" AND ", (string[])parts.ToArray(typeof(string))) + ")";
+			string cond = "(" + string.Join(") AND (", (string[])parts.ToArray(typeof(string))) + ")";
 			return nulls ? "(" + cond + " OR " + alias + "." + IdAttribute.ColumnName + " IS NULL)" : cond;
 		}
 

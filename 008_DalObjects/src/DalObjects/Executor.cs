@@ -154,7 +154,6 @@ namespace DalObjects
 			m_outFile.WriteHeader(GetConnectString(true));
 			// Set before connecting, so that a failed connection's error names the statement.
 			m_strLastCommand = SQLstmts[SQLstmts.Length-1].Statement;
-			m_outFile.WriteLog(m_strLastCommand);
 			if (m_Connection == null)
 				Open();
 			IDbCommand cmd= null;
@@ -173,6 +172,8 @@ namespace DalObjects
 					else throw e;
 				}
 			}
+			m_strLastCommand = SQLstmts[SQLstmts.Length-1].Statement;
+			m_outFile.WriteLog(m_strLastCommand);
 			cmd = m_custom.Command(SQLstmts[SQLstmts.Length-1].Statement, m_Connection, m_Trans);
 			cmd.CommandTimeout = m_timeout;
 			return cmd.ExecuteReader();
