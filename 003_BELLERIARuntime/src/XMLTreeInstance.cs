@@ -341,9 +341,7 @@ namespace BELLERIA.Runtime
                         strName = p.InnerText;
                     else if (p.name.Equals("validation.rule"))
                     {
-                        // The input rule text is encoded as ASCII, so any non-ASCII character
-                        // becomes '?'. The output constructor uses UTF-8.
-                        validationRuleXml = StreamHelper.ReadBytes(Encoding.ASCII.GetBytes(p.InnerText));
+                        validationRuleXml = StreamHelper.ReadBytes(Encoding.UTF8.GetBytes(p.InnerText));
                     }
                 }
             }

@@ -34,6 +34,23 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void SectionItemSpansThePrintableWidth()
+		{
+			string report = Path.Combine(Priv.TempDir(), "band.rpt.xml");
+			File.WriteAllText(report, File.ReadAllText(Report).Replace("<Text name=\"Caption\">",
+				"<Field name=\"F_4\" kind=\"FormulaField\" css='Section=\"RAD0\";Type=\"4\";' left=\"0\" top=\"0\" width=\"100\" height=\"240\"/><Text name=\"Caption\">"));
+			var doc = new ReportDocument();
+			doc.Load(report);
+			var converter = new ToPld();
+			converter.Convert(doc);
+			RITM band = converter.items.Find(i => i.ApplID == 4);
+
+			RDOC header = converter.ReportHeader;
+			Assert.Equal(header.Width - header.LMargin - header.RMargin, band.Width);
+			Assert.Equal(header.LMargin, band.ItemLeft);
+		}
+
+		[Fact]
 		public void PrintPortCapturesLinesUnderTheFieldNames()
 		{
 			var doc = new ReportDocument();

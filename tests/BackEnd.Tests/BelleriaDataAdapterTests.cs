@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml;
 using BELLERIA.Data.Adapter;
 using BELLERIA.Data.Adapter.CrystalReport2008;
+using BELLERIA.Runtime;
 using Xunit;
 
 namespace BackEnd.Tests
@@ -34,18 +35,20 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
-		public void ExportToXMLWritesTreeAndSampleValues()
+		public void RuntimeExportsTheReportTreeAndSampleValues()
 		{
 			string txt = Path.Combine(Priv.TempDir(), "orders.txt");
 			File.WriteAllText(txt, "\"Order\"\t\"Amount\"\n\"A-1\"\t12.50\n\n");
-			string xml = new RPTExportHelper().ExportToXML(Data("orders.rpt.xml"), txt);
+			FlowInstance flow = new FlowManager().GetInstance(BelleriaRuntimeTests.Package(), false);
+			string xml = flow.ExportCRToXML(Data("orders.rpt.xml"), txt);
 
 			Assert.Equal(Path.Combine(Path.GetTempPath(), "orders.rpt.xml"), xml);
 			var doc = new XmlDocument();
 			doc.Load(xml);
 			Assert.Equal(new[] { "Order", "Amount", "A-1", "12.50" }, doc.SelectNodes("/Report/SampleData/Value").Cast<XmlNode>().Select(v => v.InnerText));
 			Assert.Equal("Amount1", doc.SelectSingleNode("/Report/Group/Detail/Section/FieldObject/@name").Value);
-			Assert.Equal("", new RPTExportHelper().ExportToXML(Data("orders.rpt.xml"), txt + ".missing"));
+			Assert.Equal("", flow.ExportCRToXML(Data("orders.rpt.xml"), txt + ".missing"));
+			flow.Clean();
 		}
 	}
 }

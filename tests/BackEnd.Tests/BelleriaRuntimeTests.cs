@@ -56,11 +56,11 @@ namespace BackEnd.Tests
 		[Fact]
 		public void InputBreakingARuleOrTheSchemaGivesItsMessages()
 		{
-			MappingInstance mapping = new FlowManager().GetInstance(Package(), false).GetMappingInstances()[0];
+			MappingInstance mapping = new FlowManager().GetInstance(Package(f => f.Replace("Amount must be positive", "Betrag muss über null sein")), false).GetMappingInstances()[0];
 			ValidateMessage[] messages = mapping.GetTreeInstances()[0].SetContent(System.Text.Encoding.UTF8.GetBytes(
 				"<Orders><Order><Id>a1</Id><Amount>-3</Amount><Date>x</Date></Order><Order><Id>b2</Id><Amount>many</Amount><Date>x</Date></Order></Orders>"));
 
-			Assert.Contains(messages, m => m.GetText() == "Amount must be positive" && m.GetSeverity() == 1);
+			Assert.Contains(messages, m => m.GetText() == "Betrag muss über null sein" && m.GetSeverity() == 1);
 			Assert.Contains(messages, m => m.GetText() == "@5");
 		}
 

@@ -211,8 +211,9 @@ namespace B1CRBridge.PLD.Transform
             }
 
             // Width and height grow by 2 units per drawn side. For example Width 2000 with both
-            // side lines gives (2000+80)/20 = 104.
-            item.Width = (obj.Width + 40 * (item.LeftLine + item.RightLine)) / 20;
+            // side lines gives (2000+80)/20 = 104. A section item keeps its printable width.
+            if (!IsSectionItem(css) || Section == null)
+                item.Width = (obj.Width + 40 * (item.LeftLine + item.RightLine)) / 20;
             item.Height = (obj.Height + 40 * (item.TopLine + item.BottomLine)) / 20;
 
             // Containers 4 and 5 never take wrap or height adjustment, even when the report object

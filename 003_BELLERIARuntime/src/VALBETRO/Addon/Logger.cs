@@ -246,7 +246,7 @@ namespace VALBETRO.Addon
             int i = fileStartingFrom;
             while (true)
             {
-                // On the first pass mLogFileFullName holds the folder with a trailing backslash,
+                // On the first pass mLogFileFullName holds the folder with a trailing separator,
                 // so DirectoryName yields that folder; later passes take the folder from the
                 // previous file path.
                 FileInfo fi = new FileInfo(mLogFileFullName);
