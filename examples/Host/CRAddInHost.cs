@@ -16,6 +16,9 @@ namespace Host
         public static int Run(string[] args)
         {
             Store.AddUser(args[3], args[4], args[5] == "Y").Permissions["894"] = int.Parse(args[6]);
+            // The add-in saves the report it is given, so it works on a copy.
+            string report = Path.Combine(Path.GetTempPath(), Path.GetFileName(args[1]));
+            File.Copy(args[1], report, true);
             var timer = new Timer { Interval = 100 };
             timer.Tick += delegate
             {
@@ -33,7 +36,7 @@ namespace Host
             {
                 try
                 {
-                    Console.WriteLine("new layout: " + addIn.OnCommand("SaveAs", args[1]));
+                    Console.WriteLine("new layout: " + addIn.OnCommand("SaveAs", report));
                 }
                 catch (Exception ex)
                 {

@@ -55,6 +55,28 @@ namespace SAPbobsCOM
         {
             Users.Clear(); Layouts.Clear(); Blobs.Clear(); Tables.Clear();
         }
+
+        /// <summary>The layouts, blobs and rows as they were when a transaction started.</summary>
+        internal class Snapshot
+        {
+            private readonly Dictionary<string, ReportLayout> m_layouts = new Dictionary<string, ReportLayout>(Layouts);
+            private readonly Dictionary<string, string> m_blobs = new Dictionary<string, string>(Blobs);
+            private readonly Dictionary<string, List<Dictionary<string, object>>> m_tables = new Dictionary<string, List<Dictionary<string, object>>>();
+
+            internal Snapshot()
+            {
+                foreach (var table in Tables)
+                    m_tables[table.Key] = table.Value.ConvertAll(row => new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase));
+            }
+
+            internal void Restore()
+            {
+                Layouts.Clear(); Blobs.Clear(); Tables.Clear();
+                foreach (var layout in m_layouts) Layouts.Add(layout.Key, layout.Value);
+                foreach (var blob in m_blobs) Blobs.Add(blob.Key, blob.Value);
+                foreach (var table in m_tables) Tables.Add(table.Key, table.Value);
+            }
+        }
     }
 
     public interface Company
@@ -83,7 +105,7 @@ namespace SAPbobsCOM
     {
         private int m_errCode;
         private string m_errMsg = "";
-        private List<string> m_newLayouts;
+        private Store.Snapshot m_start;
 
         public string LicenseServer { get; set; }
         public BoDataServerTypes DbServerType { get; set; }
@@ -93,7 +115,7 @@ namespace SAPbobsCOM
         public string Password { get; set; }
         public BoSuppLangs language { get; set; } = BoSuppLangs.ln_English;
         public bool Connected { get; private set; }
-        public bool InTransaction { get { return m_newLayouts != null; } }
+        public bool InTransaction { get { return m_start != null; } }
 
         /// <summary>0 when the user and password match a user of the store; else -4008 with its message.</summary>
         public int Connect()
@@ -113,6 +135,7 @@ namespace SAPbobsCOM
 
         public object GetBusinessObject(BoObjectTypes type)
         {
+            RequireConnection();
             switch (type)
             {
                 case BoObjectTypes.BoRecordset: return new Recordset();
@@ -122,25 +145,28 @@ namespace SAPbobsCOM
             throw new NotSupportedException(type.ToString());
         }
 
-        public CompanyService GetCompanyService() { return new CompanyService(this); }
+        public CompanyService GetCompanyService()
+        {
+            RequireConnection();
+            return new CompanyService(this);
+        }
+
+        private void RequireConnection()
+        {
+            if (!Connected) throw new COMExceptionLike("(-1101) Not connected to a company");
+        }
 
         public void StartTransaction()
         {
             if (InTransaction) throw new InvalidOperationException("Company is already in a transaction");
-            m_newLayouts = new List<string>();
+            m_start = new Store.Snapshot();
         }
 
-        /// <summary>A rollback removes the layouts that were added in the transaction.</summary>
+        /// <summary>A rollback puts back the layouts, blobs and rows as they were at the start.</summary>
         public void EndTransaction(BoWfTransOpt option)
         {
-            if (option == BoWfTransOpt.wf_RollBack)
-                foreach (string code in m_newLayouts) Store.Layouts.Remove(code);
-            m_newLayouts = null;
-        }
-
-        internal void Added(string layoutCode)
-        {
-            if (m_newLayouts != null) m_newLayouts.Add(layoutCode);
+            if (option == BoWfTransOpt.wf_RollBack) m_start.Restore();
+            m_start = null;
         }
 
         public void GetLastError(out int errCode, out string errMsg)
@@ -218,7 +244,9 @@ namespace SAPbobsCOM
             foreach (var row in Store.Rows(m.Groups[1].Value))
             {
                 if (Convert.ToString(row[m.Groups[3].Value]) != key) continue;
-                foreach (Match set in Regex.Matches(m.Groups[2].Value, @"(\w+)\s*=\s*('(?:[^']|'')*'|[^,]+?(?:\([^)]*\))?)\s*(?:,|$)"))
+                // A value is a quoted string or text up to the next comma outside parentheses, so a
+                // function call such as CONVERT(varchar(12), GETDATE(), 112) is kept whole.
+                foreach (Match set in Regex.Matches(m.Groups[2].Value, @"(\w+)\s*=\s*('(?:[^']|'')*'|(?:[^,()']|\((?>[^()]|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))+?)\s*(?:,|$)"))
                     row[set.Groups[1].Value] = set.Groups[2].Value.Trim().Trim('\'');
             }
             SetRows(new List<object[]>());
@@ -355,7 +383,6 @@ namespace SAPbobsCOM
             layout.LayoutCode = code;
             Store.Layouts[code] = layout;
             Store.Rows("RDOC").Add(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "DocCode", code }, { "DocName", layout.Name }, { "Author", layout.Author } });
-            m_company.Added(code);
             return new ReportLayoutParams { LayoutCode = code };
         }
     }

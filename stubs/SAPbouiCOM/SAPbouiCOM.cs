@@ -221,10 +221,11 @@ namespace SAPbouiCOM
         private readonly List<Form> m_forms = new List<Form>();
         private readonly List<Form> m_known = new List<Form>();
 
+        /// <summary>A loaded form goes under the open ones; it comes to the top when it is shown.</summary>
         internal void Add(Form form)
         {
             if (!m_known.Contains(form)) m_known.Add(form);
-            if (!m_forms.Contains(form)) m_forms.Add(form);
+            if (!m_forms.Contains(form)) m_forms.Insert(0, form);
         }
         internal void Remove(Form form) { m_forms.Remove(form); }
         internal Form Find(string uid) { return m_known.FirstOrDefault(f => f.UniqueID == uid); }
@@ -319,6 +320,9 @@ namespace SAPbouiCOM
                 if (show) m_app.Forms.Activate(this);
             }
         }
+
+        /// <summary>The user brings the form to the top.</summary>
+        public void Select() { m_app.Forms.Activate(this); }
 
         public void Freeze(bool freeze) { FrozenCount += freeze ? 1 : -1; }
         public void Update() { }

@@ -162,6 +162,31 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void MenusActOnTheActiveOfTwoForms()
+        {
+            WithClient(client =>
+            {
+                UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "", 3);
+                Form first = client.Forms.ActiveForm;
+                UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "", 3);
+                Form second = client.Forms.ActiveForm;
+                Assert.NotSame(first, second);
+
+                second.RightClick("M1", 1, "Item");
+                client.Menus.Item("MYORDER_Add_Line").Activate();
+                Assert.Equal("1,2", Lines(second));
+                Assert.Equal("1", Lines(first));
+
+                first.Select();
+                client.MessageBoxAnswer = 1;
+                client.Menus.Item("1286").Activate();
+                Assert.Single(client.MessageBoxes);
+                Assert.Equal(1, client.Forms.Count);
+                Assert.Same(second, client.Forms.ActiveForm);
+            });
+        }
+
+        [Fact]
         public void ModeMenusEnableTheDocumentNumberOnlyToFind()
         {
             WithClient(client =>
