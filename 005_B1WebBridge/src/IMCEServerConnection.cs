@@ -255,7 +255,7 @@ namespace B1WebBridge
 
 			string baseurl = url.Substring(0, url.IndexOf(@"/B1iXcellerator"));
 
-			string requestUrl = String.Format("{0}/ModelMgr/DeployModels?op={1}&entry={2}", baseurl, "upgrade", modelAbsEntry);
+			string requestUrl = String.Format("{0}/ModelMgr/DeployModels?op={1}&entry={2}", baseurl, "redeploy", modelAbsEntry);
 
 			HttpWebRequest request;
 

@@ -291,8 +291,8 @@ namespace DbUtil
 			strConnection = "";
 			strOutput = "";
 			strCommand = "";
-			// Arguments are split on "/" from the raw command line, so element 0 is the program
-			// path and a lone element means no switches.
+			// Arguments are split on "/" from the raw command line, so element 0 is what stands
+			// before the first switch and a lone element means no switches.
 			// The program's own path is left out of the split: under Mono it holds '/' too.
 			string sCmdLine = Environment.CommandLine;
 			string sSelf = Environment.GetCommandLineArgs()[0];

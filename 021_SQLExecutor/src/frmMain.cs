@@ -528,7 +528,7 @@ namespace SQLExecutor
 			radioScript.Checked = true;
 		}
 		/// <summary>
-		/// Returns the executable's folder with a trailing backslash, e.g.
+		/// Returns the executable's folder with a trailing separator, e.g.
 		/// "C:\Tools\SQLExecutor.exe" gives "C:\Tools\".
 		/// </summary>
 		private string BuildAppPath()

@@ -72,6 +72,29 @@ namespace BackEnd.Tests
             Assert.Equal("RASLIB5001", Assert.Throws<RASConnectionException>(() => Send(connection, "next")).RootCause);
         }
 
+        // A session whose logon token the CMS never gave out.
+        class ForgedSession : ISecuritySession
+        {
+            readonly ISecuritySession m_real;
+            public ForgedSession(ISecuritySession real) { m_real = real; }
+            public string LogonToken => "forged";
+            public string APSName => m_real.APSName;
+            public string UserUri => m_real.UserUri;
+            public string ClusterName => m_real.ClusterName;
+            public string SessionID => m_real.SessionID;
+        }
+
+        [Fact]
+        public void ClientFileBytesReachTheServer()
+        {
+            ISecuritySession session = Start();
+            byte[] report = Encoding.UTF8.GetBytes("a report sent from the client");
+            IRASConnection connection = RASConnectionFactory.getFactory(Locale).getRASConnectionClientFile(Kind, Locale, session, "mine.rpt", new MemoryStream(report));
+            FullResult result = Send(connection, "getDocumentInfo");
+            Assert.Equal("mine.rpt: getDocumentInfo", result.getProcessingResult());
+            Assert.Equal(report, result.getData());
+        }
+
         [Fact]
         public void ErrorResultsAndMissingDocumentsMapToTheirExceptions()
         {
@@ -82,6 +105,12 @@ namespace BackEnd.Tests
             Assert.Equal(RASException.COM_FILEOPEN_ERROR, e.ErrorCode);
             Assert.Equal("The document /no/such.rpt could not be opened.", e.Message);
             Assert.Equal(CommonMessages.RASLIB101, e.RootCause);
+
+            // A server's refusal of a forged token reaches the caller as the connection error with its message.
+            IRASConnection forged = factory.getRASConnectionServerFile(Kind, Locale, new ForgedSession(session), "/no/such.rpt");
+            RASConnectionException refused = Assert.Throws<RASConnectionException>(() => Send(forged, "getDocumentInfo"));
+            Assert.Equal("The logon token is not valid.", refused.Message);
+            Assert.Equal("RASLIB5002", refused.RootCause);
 
             // An object id the CMS does not hold is refused before any server is asked.
             Assert.Equal("RASLIB5027", Assert.Throws<RASConnectionException>(() => factory.getRASConnectionObjectId(Kind, Locale, session, 99)).RootCause);

@@ -64,7 +64,7 @@ namespace BackEnd.Tests
 				conn.ChangeLanguage(9);
 				Assert.Equal("de-DE", server.Language);
 				conn.UpdateHanaModel(5);
-				Assert.Equal("upgrade 5", server.ModelCalls[server.ModelCalls.Count - 1]);
+				Assert.Equal("redeploy 5", server.ModelCalls[server.ModelCalls.Count - 1]);
 				Assert.Equal(-1, new WebServerConnection().Open(server.OtherUrl, "SBODEMO", "manager", "bad", 3, false));
 				conn.Close();
 

@@ -56,9 +56,8 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				// Every failure is rethrown as SystemException; an exception of another type turns
-				// into InvalidCastException here and loses the original.
-				throw (System.SystemException) _ex;
+				// Every failure reaches the caller as it is.
+				throw;
 			}
 			return (Request) _result;
 		}
@@ -73,7 +72,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Request) _result;
 		}
@@ -87,7 +86,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Object) _result;
 		}
@@ -101,7 +100,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return(DomainManager[]) _result;
 		}
@@ -115,7 +114,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Object) _result;
 		}
@@ -130,7 +129,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Policy) _result;
 		}
@@ -145,7 +144,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (int) _result;
 		}
@@ -160,7 +159,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (bool) _result;
 		}
@@ -175,7 +174,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (bool) _result;
 		}
@@ -189,7 +188,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (bool) _result;
 		}
@@ -203,7 +202,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 		}
 
@@ -217,7 +216,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Request) _result;
 		}
@@ -232,7 +231,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 			return (Object) _result;
 		}
@@ -246,7 +245,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 		}
 
@@ -264,7 +263,7 @@ namespace BusinessObjects.Enterprise.Ras21
 			}
 			catch(Exception _ex)
 			{
-				throw (System.SystemException) _ex;
+				throw;
 			}
 		}
 

@@ -249,8 +249,7 @@ public class SearchService : ISearchService
 			request.categories = categories;
 
 			request.begin = begin;
-			// nb is sent as the page number, and the page size is fixed at 50. begin only sets a
-			// field that argsToXml never writes.
+			// nb is sent as the page number, and the page size is fixed at 50.
 			request.page = nb;
 			request.pageSize = 50;
 			request.maxInstances = 5;
