@@ -148,7 +148,7 @@ namespace SAPbobsCOM
         public CompanyService GetCompanyService()
         {
             RequireConnection();
-            return new CompanyService(this);
+            return new CompanyService();
         }
 
         private void RequireConnection()
@@ -285,8 +285,7 @@ namespace SAPbobsCOM
 
     public class CompanyService
     {
-        private readonly CompanyClass m_company;
-        internal CompanyService(CompanyClass company) { m_company = company; }
+        internal CompanyService() { }
 
         public dynamic GetDataInterface(CompanyServiceDataInterfaces type)
         {
@@ -294,7 +293,7 @@ namespace SAPbobsCOM
             return new BlobParams();
         }
 
-        public object GetBusinessService(ServiceTypes type) { return new ReportLayoutsService(m_company); }
+        public object GetBusinessService(ServiceTypes type) { return new ReportLayoutsService(); }
 
         /// <summary>Stores the content under "table.field:name=value,...".</summary>
         public void SetBlob(BlobParams parameters, Blob blob)
@@ -358,8 +357,7 @@ namespace SAPbobsCOM
 
     public class ReportLayoutsService
     {
-        private readonly CompanyClass m_company;
-        internal ReportLayoutsService(CompanyClass company) { m_company = company; }
+        internal ReportLayoutsService() { }
 
         public object GetDataInterface(ReportLayoutsServiceDataInterfaces type)
         {

@@ -384,25 +384,41 @@ namespace DalObjects
 		/// </summary>
 		public string GetConstraint(string alias, string global, bool nulls)
 		{
-			ArrayList parts = new ArrayList();
 			ArrayList conds = new ArrayList();
 			conds.Add(Constraint);
 			// The global constraint is a list split by ';', as DataWriter reads it.
 			if (global != null) conds.AddRange(global.Split(';'));
-			foreach (string c in conds)
+			// A global token this dimension lacks stays unresolved, so that part is left out.
+			string[] parts = ResolveConditions(conds, name =>
+			{
+				Attribute attr = FindAttribute(name);
+				return attr == null ? null : alias + "." + attr.ColumnName;
+			});
+			if (parts.Length == 0) return "";
+			string cond = "(" + string.Join(") AND (", parts) + ")";
+			return nulls ? "(" + cond + " OR " + alias + "." + IdAttribute.ColumnName + " IS NULL)" : cond;
+		}
+
+		/// <summary>
+		/// The non-empty conditions with each &amp;Attr&amp; token made column(Attr); a condition with a
+		/// token that column gives null for is left out.
+		/// </summary>
+		internal static string[] ResolveConditions(IEnumerable conditions, Func<string, string> column)
+		{
+			ArrayList parts = new ArrayList();
+			foreach (string c in conditions)
 			{
 				if (c == null || c.Trim().Length == 0) continue;
+				bool known = true;
 				string resolved = System.Text.RegularExpressions.Regex.Replace(c, "&([^&]+)&", m =>
 				{
-					Attribute attr = FindAttribute(m.Groups[1].Value);
-					return attr == null ? m.Value : alias + "." + attr.ColumnName;
+					string col = column(m.Groups[1].Value);
+					known &= col != null;
+					return col ?? m.Value;
 				});
-				// A global token this dimension lacks stays unresolved, so that part is left out.
-				if (resolved.IndexOf('&') < 0) parts.Add(resolved);
+				if (known) parts.Add(resolved);
 			}
-			if (parts.Count == 0) return "";
-			string cond = "(" + string.Join(") AND (", (string[])parts.ToArray(typeof(string))) + ")";
-			return nulls ? "(" + cond + " OR " + alias + "." + IdAttribute.ColumnName + " IS NULL)" : cond;
+			return (string[])parts.ToArray(typeof(string));
 		}
 
 		public DBProvider Provider

@@ -1,6 +1,3 @@
-using System.Collections;
-using System.Text.RegularExpressions;
-
 namespace DalObjects
 {
 	public partial class SubsetReader
@@ -14,20 +11,9 @@ namespace DalObjects
 		/// </summary>
 		public string AddConstraintString(string condition, string joinedCol)
 		{
-			ArrayList parts = new ArrayList();
-			foreach (string part in condition.Split(';'))
-			{
-				bool known = part.Trim().Length > 0;
-				string resolved = Regex.Replace(part, "&([^&]+)&", m =>
-				{
-					string col = TokenColumn(m.Groups[1].Value, joinedCol);
-					known &= col != null;
-					return col ?? m.Value;
-				});
-				if (known) parts.Add(resolved);
-			}
-			if (parts.Count == 0) return "";
-			string cond = parts.Count == 1 ? (string)parts[0] : "(" + string.Join(") AND (", (string[])parts.ToArray(typeof(string))) + ")";
+			string[] parts = Dimension.ResolveConditions(condition.Split(';'), name => TokenColumn(name, joinedCol));
+			if (parts.Length == 0) return "";
+			string cond = parts.Length == 1 ? parts[0] : "(" + string.Join(") AND (", parts) + ")";
 			return m_query.AddCondition(m_cixdim.IX_ID, cond) ? cond : "";
 		}
 
