@@ -198,17 +198,7 @@ namespace garlaVik.UDF {
 		protected UserDefinedFields(MetaUtils mutils, string companyServer, string companyDatabase) {
 			Connection conn = null;
 
-			//Initialising events
-			FinishedLoadingUserDefinedFields += new UdfsLoadedEventHandler(UserDefinedFields_FinishedLoadingUserDefinedFields);
-			DatabaseUpdated += new DatabaseUpdatedEventHandler(UserDefinedFields_DatabaseUpdated);
-			UdfLoaded += new UdfsLoadedEventHandler(UserDefinedFields_UdfLoaded);
-			StartingToLoadUdfs += new StartingToLoadUdfsEventHandler(UserDefinedFields_StartingToLoadUdfs);
-			FinishedLoadingUdfsForModule += new FinishedLoadingUdfsForModuleEventHandler(UserDefinedFields_FinishedLoadingUdfsForModule);
-			StartingToSaveUdfs += new StartingToSaveUdfsEventHandler(UserDefinedFields_StartingToSaveUdfs);
-			UdfSaved += new UdfsSavedEventHandler(UserDefinedFields_UdfSaved);
-			FinishedSavingUserDefinedFields += new UdfsSavedEventHandler(UserDefinedFields_FinishedSavingUserDefinedFields);
-			ViewCleared += new UdfsSavedEventHandler(UserDefinedFields_ViewCleared);
-			SavingMetaData += new SavingMetaDataEventHandler(UserDefinedFields_SavingMetaData);
+			initialiseEvents();
 
 			m_udfArrayHasBeenAltered = false;
 			m_mutils = mutils;
@@ -223,6 +213,7 @@ namespace garlaVik.UDF {
 		///<summary>Initialises a new instance of the UserDefinedFields class, which is a replicate of the
 		///parameter copy</summary>
 		public UserDefinedFields(UserDefinedFields copy) {
+			initialiseEvents();
 			m_udfArrayHasBeenAltered = false;
 			m_mutils = copy.m_mutils;
 			m_connectionStringToCompanyDatabase = copy.m_connectionStringToCompanyDatabase;
@@ -234,6 +225,20 @@ namespace garlaVik.UDF {
 			foreach (UserDefinedField iField in copy) {
 				List.Add(new UserDefinedField(iField));
 			}
+		}
+
+		private void initialiseEvents() {
+			//Initialising events
+			FinishedLoadingUserDefinedFields += new UdfsLoadedEventHandler(UserDefinedFields_FinishedLoadingUserDefinedFields);
+			DatabaseUpdated += new DatabaseUpdatedEventHandler(UserDefinedFields_DatabaseUpdated);
+			UdfLoaded += new UdfsLoadedEventHandler(UserDefinedFields_UdfLoaded);
+			StartingToLoadUdfs += new StartingToLoadUdfsEventHandler(UserDefinedFields_StartingToLoadUdfs);
+			FinishedLoadingUdfsForModule += new FinishedLoadingUdfsForModuleEventHandler(UserDefinedFields_FinishedLoadingUdfsForModule);
+			StartingToSaveUdfs += new StartingToSaveUdfsEventHandler(UserDefinedFields_StartingToSaveUdfs);
+			UdfSaved += new UdfsSavedEventHandler(UserDefinedFields_UdfSaved);
+			FinishedSavingUserDefinedFields += new UdfsSavedEventHandler(UserDefinedFields_FinishedSavingUserDefinedFields);
+			ViewCleared += new UdfsSavedEventHandler(UserDefinedFields_ViewCleared);
+			SavingMetaData += new SavingMetaDataEventHandler(UserDefinedFields_SavingMetaData);
 		}
 
 		///<summary>Gets an array containing the metadatabases registered in the xrmeta.ini-file</summary>

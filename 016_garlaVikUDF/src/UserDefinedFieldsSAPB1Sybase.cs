@@ -270,7 +270,7 @@ namespace garlaVik.UDF
 			string sqlCommandString = string.Empty;
 			// Finds XRUDF rows whose ColumnId no longer has a matching AliasID in CUFD, that is
 			// records left behind after the field itself was removed.
-			sqlCommandString = "select DISTINCT a.UDFID AS UDFRowID,a.ColumnId AS FieldName,b.Descr AS FieldDescription,a.AttributeType AS AttributeType,a.TypeID AS TypeID,a.SizeID AS SizeID,a.Description AS TooltipText,a.TableNames AS ParticipatingTables,a.Module AS ModuleName,a.ModuleSystemId AS ModuleSystemID FROM XRUDF AS a LEFT OUTER JOIN CUFD AS b ON a.ColumnId = b.AliasID WHERE b.AliasID IS NULL ORDER BY UDFID";
+			sqlCommandString = "select DISTINCT a.UDFID AS UDFRowID,a.ColumnId AS FieldName,a.Module AS ModuleName,a.MetaName AS MetaName FROM XRUDF AS a LEFT OUTER JOIN CUFD AS b ON a.ColumnId = b.AliasID WHERE b.AliasID IS NULL ORDER BY UDFID";
 			return sqlCommandString;
 		}
 
@@ -312,8 +312,6 @@ namespace garlaVik.UDF
 						udfID = (int) tmpObject;
 					}
 					udfID++;
-					// Column names here are the short forms AttributeT and Descriptio, unlike
-					// AttributeType and Description used in the update and selects.
 					sqlCommand = new OleDbCommand("insert into XRUDF (UDFID, ColumnId, Module, AttributeT, Descriptio, MetaName) VALUES (?, ?, ?, ?, ?, ?)", udfConnection);
 					sqlCommand.Parameters.AddWithValue("?", udfID);
 					sqlCommand.Parameters.AddWithValue("?", (object) addField.FieldName ?? string.Empty);
@@ -349,9 +347,10 @@ namespace garlaVik.UDF
 				{
 					// Exactly one row must change; zero or several affected rows raise an
 					// exception and no event is raised.
-					sqlCommand = new OleDbCommand("update XRUDF set Description = ?, AttributeType = ? where UDFID = ?", udfConnection);
-					sqlCommand.Parameters.AddWithValue("?", (object) alterField.FieldDescription ?? string.Empty);
+					sqlCommand = new OleDbCommand("update XRUDF set Descriptio = ?, AttributeT = ?, MetaName = ? where UDFID = ?", udfConnection);
+					sqlCommand.Parameters.AddWithValue("?", (object) alterField.TooltipText ?? string.Empty);
 					sqlCommand.Parameters.AddWithValue("?", (int) alterField.MetaAttributeType);
+					sqlCommand.Parameters.AddWithValue("?", (object) alterField.MetaName ?? string.Empty);
 					sqlCommand.Parameters.AddWithValue("?", alterField.UdfRowID);
 					udfConnection.Open();
 
