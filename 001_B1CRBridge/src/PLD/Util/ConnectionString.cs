@@ -82,7 +82,7 @@ namespace B1CRBridge.PLD.Util
 
         /// <summary>
         /// Text before the opening quote is dropped. An unterminated quote consumes the rest of the
-        /// input. Escapes other than \", \r and \n, including \\, drop the escaped character.
+        /// input. Escapes other than \\, \", \r and \n drop the escaped character.
         /// </summary>
         private String ProcessValue()
         {
@@ -99,6 +99,9 @@ namespace B1CRBridge.PLD.Util
                         if (ch == '\"')
                         {
                             value.Append('\"');
+                        } else if (ch == '\\')
+                        {
+                            value.Append('\\');
                         } else if (ch == 'r')
                         {
                             value.Append('\r');
@@ -139,6 +142,7 @@ namespace B1CRBridge.PLD.Util
             try
             {
                 length = stringLine.Length;
+                index = 0;
                 StringBuilder token = new StringBuilder();
                 while (!IsEof())
                 {
