@@ -13,23 +13,23 @@ namespace CRUFL_SAP_B1
         #region Win32_API
 
         [DllImport("Advapi32.dll")]
-        static extern bool CryptAcquireContext(ref uint phProv, string pszContainer, string pszProvider, uint dwProvType, uint dwFlags);
+        static extern bool CryptAcquireContext(ref IntPtr phProv, string pszContainer, string pszProvider, uint dwProvType, uint dwFlags);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptReleaseContext(uint hProv, uint dwFlags);
+        static extern bool CryptReleaseContext(IntPtr hProv, uint dwFlags);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptCreateHash(uint hProv, uint AlgID, uint hKey, uint dwFlags, ref uint phHash);
+        static extern bool CryptCreateHash(IntPtr hProv, uint AlgID, IntPtr hKey, uint dwFlags, ref IntPtr phHash);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptDestroyHash(uint hHash);
+        static extern bool CryptDestroyHash(IntPtr hHash);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptHashData(uint hHash, byte[] pbData, uint dwDataLen, uint dwFlags);
+        static extern bool CryptHashData(IntPtr hHash, byte[] pbData, uint dwDataLen, uint dwFlags);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptGetHashParam(uint hHash, uint dwParam, byte[] pbData, ref uint pdwDataLen, uint dwFlags);
+        static extern bool CryptGetHashParam(IntPtr hHash, uint dwParam, byte[] pbData, ref uint pdwDataLen, uint dwFlags);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptDeriveKey(uint hProv, uint AlgID, uint hBaseData, uint dwFlags, ref uint phKey);
+        static extern bool CryptDeriveKey(IntPtr hProv, uint AlgID, IntPtr hBaseData, uint dwFlags, ref IntPtr phKey);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptSetKeyParam(uint hKey, uint dwParam, byte[] pbData, uint dwFlags);
+        static extern bool CryptSetKeyParam(IntPtr hKey, uint dwParam, byte[] pbData, uint dwFlags);
         [DllImport("Advapi32.dll")]
-        static extern bool CryptDecrypt(uint hKey, uint hHash, bool final, uint dwFlags, byte[] pbData, ref uint pdwDataLen);
+        static extern bool CryptDecrypt(IntPtr hKey, IntPtr hHash, bool final, uint dwFlags, byte[] pbData, ref uint pdwDataLen);
 
         [DllImport("Kernel32.dll")]
         static extern uint GetLastError();
@@ -45,7 +45,7 @@ namespace CRUFL_SAP_B1
         {
             byte[] Input = Convert.FromBase64String(b64Input);
 
-            uint hProv = 0;
+            IntPtr hProv = IntPtr.Zero;
             bool ret = CryptAcquireContext(ref hProv, null, null, 24 /* PROV_RSA_AES */, 0);
             if (!ret)
                 return GetError(1);
@@ -61,8 +61,8 @@ namespace CRUFL_SAP_B1
                     sKey = "<IV_SEED_3_PLACEHOLDER>"; break;
             }
 
-            uint hHash1 = 0;
-            ret = CryptCreateHash(hProv, 0x00008003 /* CALG_MD5 */, 0, 0, ref hHash1);
+            IntPtr hHash1 = IntPtr.Zero;
+            ret = CryptCreateHash(hProv, 0x00008003 /* CALG_MD5 */, IntPtr.Zero, 0, ref hHash1);
             if (!ret)
                 return GetError(2);
 
@@ -70,7 +70,7 @@ namespace CRUFL_SAP_B1
             if (!ret)
                 return GetError(3);
 
-            uint hKey = 0;
+            IntPtr hKey = IntPtr.Zero;
             ret = CryptDeriveKey(hProv, 0x00006810 /* CALG_AES_256 */, hHash1, 1 /* CRYPT_EXPORTABLE */, ref hKey);
             if (!ret)
                 return GetError(4);
@@ -83,8 +83,8 @@ namespace CRUFL_SAP_B1
                 ASCIIEncoding encoding = new ASCIIEncoding();
                 byte[] byteData = encoding.GetBytes(sKey);
 
-                uint hHash = 0;
-                ret = CryptCreateHash(hProv, 0x00008003 /* CALG_MD5 */, 0, 0, ref hHash);
+                IntPtr hHash = IntPtr.Zero;
+                ret = CryptCreateHash(hProv, 0x00008003 /* CALG_MD5 */, IntPtr.Zero, 0, ref hHash);
                 if (!ret)
                     return GetError(6);
 
@@ -106,7 +106,7 @@ namespace CRUFL_SAP_B1
             }
 
             uint inputLen = (uint)Input.Length;
-            ret = CryptDecrypt(hKey, 0, true, 0, Input, ref inputLen);
+            ret = CryptDecrypt(hKey, IntPtr.Zero, true, 0, Input, ref inputLen);
             if (!ret)
                 return GetError(10);
 
