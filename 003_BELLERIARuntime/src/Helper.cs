@@ -214,8 +214,9 @@ namespace BELLERIA.Runtime {
             char[] inChars = Path.GetInvalidFileNameChars();
             foreach (char c in inChars) {
                 int index = name.IndexOf(c);
-                if (index != -1) {
+                while (index != -1) {
                     name = name.Remove(index, 1);
+                    index = name.IndexOf(c);
                 }
             }
             return name;
