@@ -56,7 +56,7 @@ namespace BELLERIA.Runtime.LegacyBFP
         {
             // Placeholder {1} takes the tag name and {2} the alias, so the alias is shown as the
             // node and the tag as its ID.
-            this.status.Message = string.Format("Invalid regular expression syntax: {0} in node {2} (Node ID: {1})", strRegex, strTagName, strAlias);
+            this.status.Message = string.Format("Invalid regular expression syntax: {0} in node {2} (Node ID: {1})", strRegex, strTagName, strAlias).Replace("{", "{{").Replace("}", "}}");
             this.status.Message += "  in file format {0}";
         }
     }
