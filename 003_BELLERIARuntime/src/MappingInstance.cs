@@ -176,9 +176,9 @@ namespace BELLERIA.Runtime {
                             var input = GetInput(targetRule.parameters[index].refID);
                             if (input.MappingDic.Keys.Count == 0)
                             {
-                                // Stops at the first secondary input that has no placeholder
-                                // mappings, so inputs after it are not copied either.
-                                break;
+                                // Skips a secondary input that has no placeholder mappings;
+                                // inputs after it are still copied.
+                                continue;
                             }
 
                             foreach (var ph in targetRule.placeHolderContents ?? new ruleTypePlaceHolderContent[0])
