@@ -104,7 +104,7 @@ namespace VALBETRO.Addon
             // opening throws, the file after that is tried.
             for (int i = 0; i < mFileCount; i++)
             {
-                if (0 < Trace.Listeners.Count)
+                if (0 < Trace.Listeners.Count && !IsOverSizeLimit())
                 {
                     break;
                 }
