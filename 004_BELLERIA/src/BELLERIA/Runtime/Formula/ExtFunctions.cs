@@ -1185,7 +1185,7 @@ namespace BELLERIA.Runtime.Formula
                 {
                     throw new InvalidParameterException(new FunctionParameter("pattern", XPathResultType.String));
                 }
-                else if (startat < 1 || startat > input.Length)
+                else if (startat < 1 || startat > Math.Max(input.Length, 1))
                 {
                     throw new InvalidParameterException(new FunctionParameter("startat", XPathResultType.Number));
                 }
@@ -1261,7 +1261,7 @@ namespace BELLERIA.Runtime.Formula
                 else
                 {
                     //增加起始和结束符号，确保从头到尾是匹配的。
-                    Regex r = new Regex("^" + pattern + "$");
+                    Regex r = new Regex("\\G(?:" + pattern + ")$");
                     return r.IsMatch(input, startat - 1);
                 }
             }
@@ -1320,7 +1320,7 @@ namespace BELLERIA.Runtime.Formula
                 {
                     throw new InvalidParameterException(new FunctionParameter("replacement", XPathResultType.String));
                 }
-                else if (startat < 1 || startat > input.Length)
+                else if (startat < 1 || startat > Math.Max(input.Length, 1))
                 {
                     throw new InvalidParameterException(new FunctionParameter("startat", XPathResultType.Number));
                 }
