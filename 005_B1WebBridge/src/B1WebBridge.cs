@@ -311,6 +311,7 @@ namespace B1WebBridge
                     HtmlElement htmlBtn = htmlDoc.GetElementById("signin_submit_button");
                     htmlBtn.Click += new HtmlElementEventHandler(htmlBtn_Click);
 
+                    htmlPsw = htmlDoc.GetElementById("signin_user_password");
                     htmlPsw.KeyDown += new HtmlElementEventHandler(htmlPsw_KeyDown);
                 }
                 else if (((System.Windows.Forms.WebBrowser)sender).Url.AbsoluteUri.Contains("u1/feed"))
