@@ -82,11 +82,12 @@ namespace B1WebBridge {
       stream.Write(bytes, 0, bytes.Length);
 
       try {
-        WebResponse response = request.GetResponse();
-        byte[] byteBuffer = new byte[10000];
-        int bytesRead = response.GetResponseStream().Read(byteBuffer, 0, byteBuffer.Length - 1);
-        byteBuffer[bytesRead] = 0;
-        string content = Encoding.UTF8.GetString(byteBuffer);
+        using (WebResponse response = request.GetResponse()) {
+          byte[] byteBuffer = new byte[10000];
+          int bytesRead = response.GetResponseStream().Read(byteBuffer, 0, byteBuffer.Length - 1);
+          byteBuffer[bytesRead] = 0;
+          string content = Encoding.UTF8.GetString(byteBuffer);
+        }
       } catch (Exception) {
         return -3;
       }
@@ -166,7 +167,12 @@ namespace B1WebBridge {
       WebResponse response = request.GetResponse();
       XmlTextReader xtrDatasetXml = new XmlTextReader(response.GetResponseStream());
       XmlDocument myDataSetXmlDocument = new XmlDocument();
-      myDataSetXmlDocument.Load(xtrDatasetXml);
+      try {
+        myDataSetXmlDocument.Load(xtrDatasetXml);
+      } finally {
+        xtrDatasetXml.Close();
+        response.Close();
+      }
       XmlNodeList myXmlNodeList = myDataSetXmlDocument.SelectNodes("items/item/name");
       foreach (XmlNode xmlnode in myXmlNodeList) {
         if (xmlnode.InnerText == strDatasetName) {
