@@ -38,9 +38,10 @@ namespace BELLERIA.Data.Adapter
         public static string Export2TXTDefaultFormat(string strRptPath, bool generateDummyData)
         {
             string strXMLFile;
+            ReportDocument rd = null;
             try
             {
-                ReportDocument rd = GetReport(strRptPath);
+                rd = GetReport(strRptPath);
 
                 // Dummy data is only switched on when the file carries no saved data, so saved
                 // values always win over generated ones.
@@ -66,6 +67,13 @@ namespace BELLERIA.Data.Adapter
             {
                 throw new RPTNoDataException();
             }
+            finally
+            {
+                if (rd != null) {
+                    rd.Close();
+                    rd.Dispose();
+                }
+            }
             return strXMLFile;
         }
 
@@ -75,9 +83,10 @@ namespace BELLERIA.Data.Adapter
         /// </summary>
         public static Stream Export2XMLDefaultFormat(string strRptPath, bool generateDummyData)
         {
+            ReportDocument rd = null;
             try
             {
-                ReportDocument rd = GetReport(strRptPath);
+                rd = GetReport(strRptPath);
 
                 if (!rd.HasSavedData) {
                     if (generateDummyData) {
@@ -99,6 +108,13 @@ namespace BELLERIA.Data.Adapter
             {
                 throw new RPTNoDataException();
             }
+            finally
+            {
+                if (rd != null) {
+                    rd.Close();
+                    rd.Dispose();
+                }
+            }
         }
 
         /// <summary>
@@ -108,10 +124,18 @@ namespace BELLERIA.Data.Adapter
         public static BELLERIA.Data.Adapter.CrystalReport2008.Report GetRPTTree(string strRptPath)
         {
             ReportDocument rd = GetReport(strRptPath);
-            BELLERIA.Data.Adapter.CrystalReport2008.Report rn = new BELLERIA.Data.Adapter.CrystalReport2008.Report();
-            GetRPTTree(rd, rn);
-            rn.HasSampleData = rd.HasSavedData;
-            return rn;
+            try
+            {
+                BELLERIA.Data.Adapter.CrystalReport2008.Report rn = new BELLERIA.Data.Adapter.CrystalReport2008.Report();
+                GetRPTTree(rd, rn);
+                rn.HasSampleData = rd.HasSavedData;
+                return rn;
+            }
+            finally
+            {
+                rd.Close();
+                rd.Dispose();
+            }
         }
         
         /// <summary>

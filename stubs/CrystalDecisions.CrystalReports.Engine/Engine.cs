@@ -200,6 +200,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         }
 
         public void Close() { }
+        public void Dispose() { Close(); }
 
         private static string Attr(XmlElement e, string name, string fallback)
         {
