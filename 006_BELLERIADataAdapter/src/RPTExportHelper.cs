@@ -23,6 +23,7 @@ namespace BELLERIA.Data.Adapter
         /// indented UTF-8 XML to the temp folder and returns its path.
         /// </summary>
         public string ExportToXML(string rptFileName, string inputTextFile) {
+            _valueList.Clear();
             ParseTextFile(inputTextFile);
             if (_reader == null) {
                 return string.Empty;
