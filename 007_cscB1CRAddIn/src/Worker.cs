@@ -462,7 +462,7 @@ namespace cscB1CRAddIn
                     if (iLastBracket > iFirstBracket && iFirstBracket >= 0)
                     {
                         // extract data source driver type string from server info
-                        strDataSourceDriver = strServerInfo.Substring(iFirstBracket + 1, iLastBracket - iFirstBracket - 1);
+                        strDataSourceDriver = strMatchedValue.Substring(iFirstBracket + 1, iLastBracket - iFirstBracket - 1);
                     }
                 }
             }
@@ -869,6 +869,7 @@ namespace cscB1CRAddIn
             }
             catch (Exception)
             {
+                throw;
             }
 
             return false;
