@@ -149,6 +149,7 @@ namespace DalObjects
 			m_baseDim = m_dims.Find(dimId);
 			if (m_selattr.Count > 0)
 				m_selattr.Clear();
+			m_trees.Clear();
 			m_selattr.Add(null); // unused place for index 0
 			if (m_baseDim != null)
 			{
@@ -365,7 +366,7 @@ namespace DalObjects
 				root.SetAttribute("Name", att.Name);
 				root.SetAttribute("join", propName);
 				
-				m_trees.Add(DimId, doc);
+				m_trees[DimId] = doc;
 				return col;
 			}
 			catch
@@ -385,6 +386,7 @@ namespace DalObjects
 		public IIXLSet GetIXLSet()
 		{
 			IXLSet xls = new IXLSet(ProcessXml());
+			m_sErrors.Clear();
 			XmlNodeList errList = xls.GetErrorList;
 			foreach(XmlElement err in errList)
 			{
@@ -399,6 +401,7 @@ namespace DalObjects
 			get 
 			{
 				IXLSet xls = new IXLSet(ProcessXml());
+				m_sErrors.Clear();
 				XmlNodeList errList = xls.GetErrorList;
 				foreach(XmlElement err in errList)
 				{
@@ -524,7 +527,10 @@ namespace DalObjects
 
 		void SetLevel(XmlNodeList list, string joinedAttr, string attrLvl, bool fKeepAttr, string lvl)
 		{
-			foreach(XmlElement row in list)
+			ArrayList rows = new ArrayList();
+			foreach(XmlNode node in list)
+				rows.Add(node);
+			foreach(XmlElement row in rows)
 			{
 				if (!fKeepAttr)
 					row.RemoveAttribute(joinedAttr);
@@ -696,7 +702,7 @@ namespace DalObjects
 
 		public void Init(XmlReader reader)
 		{
-			m_xmlDoc.ReadNode(reader);
+			m_xmlDoc.Load(reader);
 			if (m_xmlDoc.DocumentElement == null)
 				return ;
 			m_maxRow = m_xmlDoc.DocumentElement.HasAttribute("MaxRowCount") ? Convert.ToInt32(m_xmlDoc.DocumentElement.GetAttribute("MaxRowCount")) : 0;
@@ -798,7 +804,7 @@ namespace DalObjects
 
 		public int IsComplete()
 		{
-			return ((m_maxRow == 0) || (RowCount() <= m_maxRow)) ? 1 : 0;
+			return ((m_maxRow == 0) || (m_xmlDoc.DocumentElement == null) || (m_xmlDoc.DocumentElement.GetElementsByTagName("row").Count <= m_maxRow)) ? 1 : 0;
 		}
 
 		public object ToArray
