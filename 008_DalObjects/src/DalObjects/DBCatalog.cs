@@ -218,7 +218,7 @@ namespace DalObjects {
             else {
                 adapter = new SqlDataAdapter((SqlCommand)cmd);
             }
-			adapter.TableMappings.Add(table, table);
+			adapter.TableMappings.Add("Table", table);
 			adapter.Fill(ds);
             return ds;
         }
@@ -393,7 +393,7 @@ namespace DalObjects {
                 }
                 return "TO_CHAR(" + OracleDate("'"+date[0]+"'") + ")";
             } else if (IsSQL2000() && val.IndexOf('-') > 0) {
-                string[] date = val.Split('-');
+                string[] date = val.Split('T')[0].Split('-');
                 val = date[0]+date[1].PadLeft(2, '0')+date[2].PadLeft(2, '0');
                 date = val.Split('T');
                 val = date[0];
