@@ -39,7 +39,7 @@ namespace DalObjects
 			}
 
 			SQLColumn col = new SQLColumn(attr.DimensionRef.IX_ID, attr.IX_Name, name, alias, attr.Type, acol.CType, acol.Nulls == EIXBoolean.True,
-				isAggregated, attr.Aggregate, acol.PadLength);
+				isAggregated, EIXAggregation.aggrDefault, acol.PadLength);
 			try
 			{
 				// If reading Aggregate throws, the column falls back to default aggregation
