@@ -191,10 +191,10 @@ namespace DalObjects
 		{
 			// Each XML fragment read is appended inside one <reader> element so that several rows
 			// still parse as a single document. ReadStartElement then moves past that element,
-			// leaving the reader on the first row. SQLstmt is not passed on, because the rows
-			// always come from ExecuteXML().
+			// leaving the reader on the first row. The rows come from running SQLstmt through
+			// ExecuteXML.
 			StringBuilder sb = new StringBuilder("<reader>");
-			IDataReader rd	= ExecuteXML();
+			IDataReader rd	= ExecuteXML(SQLstmt);
 			while (rd.Read())
 			{
 				sb.Append(rd.GetString(0));
@@ -433,8 +433,9 @@ namespace DalObjects
 					foreach(string vwName in cMod.ViewNames)
 					{
 						// A view name that never went into the tables gives a null collection
-						// here, and the foreach then throws.
+						// here, and that view is skipped.
 						sc = (StringCollection)htDimensions[vwName];
+						if (sc != null)
 						foreach(string name in sc)
 						{
 							// Dimensions are added before measures, and a name is kept only the
@@ -443,6 +444,7 @@ namespace DalObjects
 							if (!al.Contains(name)) al.Add(name);
 						}
 						sc = (StringCollection)htMeasures[vwName];
+						if (sc != null)
 						foreach(string name in sc)
 						{
 							if (!al.Contains(name)) al.Add(name);
