@@ -126,8 +126,14 @@ namespace DalObjects {
 								string cmdStr = "DELETE FROM "+m_dim.PrefixedTableName+" WHERE "+(m_fJoined ? m_dim.IdAttribute.ColumnName+DeleteForeignEntries(exec, sId) : oldValues.SQLSpecification(m_dim, sId));
 								foreach(XmlAttribute attr2 in valueNode2.Attributes) {
 									atr1 = m_dim.FindAttribute(attr2.Name);
+									if(atr1 == null) {
+										m_scErrors.Add("Invalid attribute " + attr2.Name);
+										cmdStr = null;
+										break;
+									}
 									if(!(m_fJoined && (object)atr1.LookupRef != null)) cmdStr += " AND "+atr1.ColumnName+"="+Executor.MakeSqlString(attr2.Value);
 								}
+								if(cmdStr == null) break;
 								result = exec.ExecuteToString(cmdStr);
 								m_scLog.Add("DELETE "+m_dim.PrefixedTableName+"."+sId+" - "+result);
 								if(result.StartsWith("<")) m_scErrors.Add(result);
@@ -317,6 +323,7 @@ namespace DalObjects {
 								m_scErrors.Add(exec.ExceptionXml(e));
 							}
 							newValues.Clear();
+							m_postExecute.Clear();
 						}
 
 					}
