@@ -142,6 +142,7 @@ namespace DalObjects
 		{
 			if ( m_Connection != null && m_Connection.State == System.Data.ConnectionState.Open)
                 m_Connection.Close();
+			m_Connection = null;
 		}
 
 		#region " Command preparation "
@@ -172,9 +173,7 @@ namespace DalObjects
 					else throw e;
 				}
 			}
-			m_strLastCommand = SQLstmts[SQLstmts.Length-1].Statement;
-			m_outFile.WriteLog(m_strLastCommand);
-			cmd = m_custom.Command(SQLstmts[SQLstmts.Length-1].Statement, m_Connection, m_Trans);
+			cmd = Command(SQLstmts[SQLstmts.Length-1]);
 			cmd.CommandTimeout = m_timeout;
 			return cmd.ExecuteReader();
 		}
@@ -452,6 +451,8 @@ namespace DalObjects
 		{
 			m_outFile.WriteHeader(GetConnectString(true));
 			IFSFactType ift = dim.IFSFact;
+			if (m_Connection == null)
+				Open();
 			if (ift != IFSFactType.No)
 			{
                 bool fCusInvoice = ift == IFSFactType.CusInvoice;
@@ -897,6 +898,8 @@ namespace DalObjects
 		{
 			if (m_Trans != null)
 				m_Trans.Rollback();
+			if (m_Connection == null)
+				Open();
 			m_Trans = m_custom.Transaction(m_Connection);
 		}
 		/// <summary>
