@@ -624,7 +624,7 @@ namespace DalObjects
 					else
 					{
 						tableWhere = TableSelect
-							+ "\r\n  " + String.Join(",\r\n  ", m_query.GetAlias(NoDefaultOrder))
+							+ "\r\n  " + String.Join(",\r\n  ", m_query.GetAlias(Aggregated))
 							+ "\r\nFROM " + DalConstants.PartnerTablesPrefix + "#" + m_strTempSuffix + " AS " + m_cixdim.BaseTableName
 							+ (groupAlias.Length > 0 ? "\r\nGROUP BY " + String.Join(",", groupAlias) : "\r\n")
 							+ m_query.TableSort;
@@ -716,7 +716,7 @@ namespace DalObjects
 				ReadSpecial(idr, ref resp);
 
 				foreach (SubsetReader lookup in m_lookups)
-					lookup.WriteXML(output, "lookup", lookup.Name);
+					resp.Write(lookup.XML("lookup", lookup.Name, true));
 
 				if (fIncludeInfo)
 					resp.Write(ColumnInfo());
@@ -808,6 +808,7 @@ namespace DalObjects
 
 				while (xmlReader.NodeType != XmlNodeType.EndElement)
 					resp.WriteNode(xmlReader, false);
+				xmlReader.Close();
 
 				m_timeRead = sw.Milliseconds;
 				sw.Reset();
@@ -842,6 +843,7 @@ namespace DalObjects
 
 			XmlDocument ret = new XmlDocument(); 
 			ret.InnerXml = outerXml.ToString();
+			Close();
 
 			return ret;
 		}
@@ -1072,16 +1074,17 @@ namespace DalObjects
 			foreach (string name in names)
 			{
 				string sortName = name.Trim();
+				bool descending = fDescendingOrder;
 
 				if (sortName.EndsWith("-"))
 				{
-					fDescendingOrder = true;
+					descending = true;
 					sortName = sortName.TrimEnd('-');
 				}
 				string[] parts = sortName.Split('.');
 				int colnr = (parts.Length == 2 ? AddColumn(parts[0], parts[1]) : AddColumn(sortName, "")) + 1;
 
-				ret &= (colnr != 0 && m_query.AddSort(fDescendingOrder ? colnr * -1 : colnr));
+				ret &= (colnr != 0 && m_query.AddSort(descending ? colnr * -1 : colnr));
 			}
 
 			return ret;
