@@ -216,7 +216,8 @@ namespace DalObjects
 					else
 					{
 						parentcodes.Remove(parentcodes[i]);
-						xmlCurrNode = xmlCurrNode.ParentNode;
+						if (m_type == trType.trtNested)
+							xmlCurrNode = xmlCurrNode.ParentNode;
 					}
 				}
 				if (isAtRefNode)
