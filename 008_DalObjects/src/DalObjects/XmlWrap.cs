@@ -245,7 +245,8 @@ namespace DalObjects
 
         public void Dispose()
         {
-            m_read.Dispose();
+            if ( m_read != null )
+                m_read.Dispose();
         }
 
         #endregion
