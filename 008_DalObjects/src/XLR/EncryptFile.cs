@@ -397,8 +397,8 @@ namespace XLR
 			// Convert bytes back into contents
 			string outputString;
 			outputString = "";
-			// Each decrypted byte becomes one char, so bytes are read as single-byte characters,
-			// not decoded as UTF-8.
+			// Each decrypted byte becomes one char. StreamWriter then writes ISO-8859-1, which maps
+			// every such char back to the same single byte.
 			for (int i = 0; i < DecryptedContent.Length; i++)
 				outputString = outputString + Convert.ToChar(DecryptedContent[i]);
 
@@ -406,7 +406,7 @@ namespace XLR
 			StreamWriter sw = null;
 			try
 			{
-				sw = new StreamWriter(strFilename);// write the file
+				sw = new StreamWriter(strFilename, false, Encoding.GetEncoding(28591));// write the file
 				sw.Write(outputString);
 			}
 			catch (Exception e) 	
@@ -616,6 +616,8 @@ namespace XLR
 			{
 				string strProp;
 				int pos = strIn.IndexOf("Password");
+				if (pos < 0)
+					return retStr;
 				// Skips the 8 letters of "Password" plus the two delimiter chars that follow
 				// before the quoted value.
 				pos += 10;	// Jump over Password tag
