@@ -210,6 +210,11 @@ namespace ExecLogger
 					oProcess.StartInfo = oProcessInfo;
 					oProcess.Start();
 
+					string strErrors = "";
+					System.IO.StreamReader oErrorStream = oProcess.StandardError;
+					System.Threading.Thread oErrorThread = new System.Threading.Thread( new System.Threading.ThreadStart( delegate() { strErrors = oErrorStream.ReadToEnd(); } ) );
+					oErrorThread.Start();
+
 					string strOutput;
 					// Standard output is read to its end before any error line, so all error lines
 					// follow all output lines in the log.
@@ -220,9 +225,11 @@ namespace ExecLogger
 							richLog.AppendText( strOutput + '\n' );
 					} while ( strOutput != null );
 
+					oErrorThread.Join();
+					System.IO.StringReader oErrorReader = new System.IO.StringReader( strErrors );
 					do 
 					{
-						strOutput = oProcess.StandardError.ReadLine();
+						strOutput = oErrorReader.ReadLine();
 						if ( strOutput != null )
 							richLog.AppendText( strOutput + "\r\n" );
 					} while ( strOutput != null );
