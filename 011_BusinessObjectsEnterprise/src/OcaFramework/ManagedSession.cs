@@ -438,7 +438,7 @@ namespace BusinessObjects.Enterprise.OcaFramework
 							LOG.Debug("(handleConnectionError:2):killing " + manServ);
 						}
 						manServ.kill(e);
-						killedServices.Add(manServ);
+						killedServices.Add(i.Current);
 					}
 					else if (!manServ.getSvr().isReplaceable())
 					{
@@ -454,8 +454,7 @@ namespace BusinessObjects.Enterprise.OcaFramework
 			// remove all kill()ed manageded services
 			foreach (Object t in killedServices)
 			{
-				manServ = (ManagedService)t;
-				m_services.Remove(manServ);
+				m_services.Remove(t);
 			}
 			
 			m_mgr.invalidateServer(spec, Uri);
@@ -482,7 +481,18 @@ namespace BusinessObjects.Enterprise.OcaFramework
 					{
 						spec.APS = newServerName;
 						if (!oldServerName.Equals(newServerName))
-							updateServiceMap();
+						{
+							LockModify();
+							try
+							{
+								m_aps = newServerName;
+								updateServiceMap();
+							}
+							finally
+							{
+								ReleaseLock();
+							}
+						}
 					}
 				}
 				catch (Exception e)
@@ -805,7 +815,16 @@ namespace BusinessObjects.Enterprise.OcaFramework
 								for (int i = 0; i < clusterMembers.Length; i++) 
 								{
 									string member = clusterMembers[i];
-									reconnectCMS(spec, member, numRetries - 1, false);
+									try
+									{
+										reconnectCMS(spec, member, numRetries - 1, false);
+										break;
+									}
+									catch (OCAFrameworkException.LogonFailoverException)
+									{
+										if (i == clusterMembers.Length - 1)
+											throw;
+									}
 								}
 							}
 						}
@@ -974,8 +993,9 @@ namespace BusinessObjects.Enterprise.OcaFramework
 				} 
 				catch (Exception e) 
 				{
-					if (j <= serverNames.Length) 
+					if (j > 0) 
 					{
+						Remove(service);
 						j -= 1;
 						if (j >= 0)
 							spec.Name = serverNames[j];
@@ -1094,7 +1114,7 @@ namespace BusinessObjects.Enterprise.OcaFramework
 			// changed it after the read lock was released.
 			LockModify();
 			try
-			{ if (m_state != EXPIRED)
+			{ if (m_state != EXPIRED && m_state != LOGGED_OFF)
 					m_state = EXPIRED;
 			}
 			finally
