@@ -87,7 +87,7 @@ namespace BusinessObjects.Enterprise.Ras21.Serialization.Oburl
 			// Sends every character through Write(int) so a bulk write is escaped the same way as
 			// a single one; the buffer bounds are not checked against cbuf.Length.
 			for (int i = off; i < off + len; i++)
-				Write(cbuf[i]);
+				Write((int) cbuf[i]);
 		}
 
 		/// <summary>
