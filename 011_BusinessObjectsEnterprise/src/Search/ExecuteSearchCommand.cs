@@ -367,8 +367,10 @@ public class ExecuteSearchCommand : Command
 		while (!parser.IsStartElement("qualifiers"))
 			parser.Read();
 		size = Convert.ToInt32(parser.GetAttribute("size", ""));
-		// Requires qualifiers to already be an ArrayList. When it is null, Clear throws; when it
-		// is another ICollection type, the cast throws. Parsing replaces its contents in place.
+		// Requires qualifiers to be null or an ArrayList. When it is null, a new list is created;
+		// when it is another ICollection type, the cast throws. Parsing replaces its contents in place.
+		if (qualifiers == null)
+			qualifiers = new ArrayList();
 		ArrayList al = (ArrayList) qualifiers;
 		al.Clear();
 		for (int i = 0; i < size; i++)
