@@ -344,8 +344,7 @@ public class SearchService : ISearchService
 
 
 	/// <summary>
-	/// Remote invocation failures are not rethrown. Instead this returns a fixed placeholder reply
-	/// string, which is then passed on to parserResult.
+	/// Remote invocation failures are logged and rethrown to the caller.
 	/// </summary>
 	private string executeRequest(string request)
 	{
@@ -353,7 +352,7 @@ public class SearchService : ISearchService
 		try {
 			s = m_stub.executeRequest(request);
 		}
-		catch (RemoteMethodInvocationException e) { Console.Error.WriteLine(e); return "not good"; }
+		catch (RemoteMethodInvocationException e) { Console.Error.WriteLine(e); throw; }
 		return s;
 	}
 
