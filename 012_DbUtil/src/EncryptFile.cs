@@ -321,9 +321,8 @@ namespace DbUtil
 			UnProtectData(ref Data,ref out_Ciphertext);
 
             string str_Ciphertext = "";
-            // Each byte becomes the char with the same code, so only 7-bit content keeps its bytes
-            // unchanged. StreamWriter then writes UTF-8, which turns bytes 0x80 and above into two
-            // bytes each.
+            // Each byte becomes the char with the same code. StreamWriter then writes ISO-8859-1,
+            // which maps every such char back to the same single byte.
             for (int a = 0; a <= out_Ciphertext.Length-1; a++)
             {
                 str_Ciphertext = str_Ciphertext + Convert.ToChar(out_Ciphertext[a]);
@@ -333,7 +332,7 @@ namespace DbUtil
             TextWriter outFile = null;
             try
             {
-                outFile=new StreamWriter(strFilename);
+                outFile=new StreamWriter(strFilename, false, Encoding.GetEncoding(28591));
                 outFile.Write(str_Ciphertext);
             } 
             catch (Exception ex)
