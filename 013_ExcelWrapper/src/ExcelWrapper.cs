@@ -263,13 +263,14 @@ namespace ExcelWrapper
                 pTable = pCache.CreatePivotTable(destRg, "PivotTable1", false, Excel.XlPivotTableVersionList.xlPivotTableVersion12);
 
                 CreatePivotChartFromPivotTable(pTable, Excel.XlChartType.xlColumnClustered, PIVOT_TABLE_CHART_WIDTH, PIVOT_TABLE_CHART_HEIGHT);
+                RemoveMDXConnectionCredentials(ref exMDXConnection, strConn);
 
                 s_errCode = ErrorType.noError;
             }
             catch (System.Exception)
             {
-                // The password is only removed from the workbook connection when building the
-                // pivot fails; on success the connection keeps the string as passed in.
+                // The password is removed from the workbook connection when building the
+                // pivot fails, as it is on success.
                 RemoveMDXConnectionCredentials(ref exMDXConnection, strConn);
                 // Initialize switched the thread culture to en-US; it is restored here because
                 // UnInitialize may not follow a failed connect.
