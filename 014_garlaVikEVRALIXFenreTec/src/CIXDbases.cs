@@ -72,12 +72,12 @@ namespace garlaVik.EVRALIX.FenreTec
          set
          {
             string s = ( value.StartsWith("\t") ) ? EasyDecrypt( value.Remove(0,1) ) : value;
-            // A string containing "Server" is parsed with the Server/Database keywords, any other
-            // with Data Source/Initial Catalog.
-            bool b = ( s.IndexOf( "Server" ) >= 0 )? true : false;
+            // A string without "Data Source" (in any letter case) is parsed with the Server/Database
+            // keywords, any other with Data Source/Initial Catalog.
+            bool b = ( s.IndexOf( "Data Source", StringComparison.OrdinalIgnoreCase ) < 0 )? true : false;
             // The offset 5 skips the keyword fragment; the value then runs from the next '=' to
             // the next ';' or the end of the string.
-            int iBegin = s.IndexOf( ( b ) ? "erver" : "ource", 0 ) + 5;
+            int iBegin = s.IndexOf( ( b ) ? "erver" : "ource", 0, StringComparison.OrdinalIgnoreCase ) + 5;
             int iVal   = s.IndexOf( "=", iBegin ) + 1;
             int iEnd   = s.IndexOf( ";", iVal );
                // When no ';' follows, the value runs to the end of the string.
@@ -89,7 +89,7 @@ namespace garlaVik.EVRALIX.FenreTec
             if( server.EndsWith( "'" ) )
                server = server.Substring( 0, server.Length-1 );
 
-            iBegin = s.IndexOf( ( b ) ? "tabase" : "atalog", 0 ) + 6;
+            iBegin = s.IndexOf( ( b ) ? "tabase" : "atalog", 0, StringComparison.OrdinalIgnoreCase ) + 6;
             iVal   = s.IndexOf( "=", iBegin ) + 1;
             iEnd   = s.IndexOf( ";", iVal );
                if( iEnd < iVal )
