@@ -122,6 +122,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
+				myCommand.Dispose();
+				throw;
 				// process it
 			}	
 			myCommand.Dispose();
@@ -162,6 +164,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				// Only the message is logged here, while the other calls log the whole exception.
 				Console.WriteLine("Exception: {0} ", e.Message);
+				myCommand.Dispose();
+				throw;
 				// process it
 			}
 			myCommand.Dispose();
