@@ -272,6 +272,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
