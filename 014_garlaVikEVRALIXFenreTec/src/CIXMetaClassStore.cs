@@ -576,8 +576,15 @@ namespace garlaVik.EVRALIX.FenreTec
 		{
 			System.Xml.XmlTextWriter writer = new System.Xml.XmlTextWriter(filename, new System.Text.UTF8Encoding(false));
 			writer.Formatting = System.Xml.Formatting.Indented;
-			CIXXmlGen gen = new CIXXmlGen(this, null);
-			gen.Export(writer,"",classes,enums,false,xlr2005);
+			try 
+			{
+				CIXXmlGen gen = new CIXXmlGen(this, null);
+				gen.Export(writer,"",classes,enums,false,xlr2005);
+			} 
+			finally 
+			{
+				writer.Close();
+			}
 		}
 
 		public void Import(String filename, bool classes,bool enums, bool overwrite, bool xlr2005) 
