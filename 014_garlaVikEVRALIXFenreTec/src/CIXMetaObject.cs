@@ -855,6 +855,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception p1)
 			{
 			Console.WriteLine("Exception: {0} ",p1);
+			cmd.Dispose();
+			throw;
 			}
 
 			cmd.Dispose();
@@ -901,6 +903,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception p1)
 			{
 				Console.WriteLine("Exception: {0} ",p1);
+				cmd.Dispose();
+				throw;
 			}
 
 			cmd.Dispose();
