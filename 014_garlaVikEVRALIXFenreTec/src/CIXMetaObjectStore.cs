@@ -263,6 +263,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			// The child must be saved first so it has an id before the parent stores a reference
 			// to it.
 			AddMetaObject(imonew);
+			if (m_objects[imonew.ID]!=imonew)
+			{
+				return 0;
+			}
 			parent.AddRef(propdefid,imonew,-1);
 			return imonew.ID;
 		}
@@ -277,6 +281,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			IIXMetaObject imo=mo;
 			imo.Name=objname;
 			AddMetaObject(imo);
+			if (m_objects[imo.ID]!=imo)
+			{
+				return 0;
+			}
 			return imo.ID;
 		}
 
@@ -414,7 +422,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			string sqlstm="select distinct \"objid\",\"propdefid\" from ¤SXRPR";
 			
 			OleDbCommand adc=m_conn.GetCommand(sqlstm);
-			OleDbDataReader adr;
+			OleDbDataReader adr=null;
 			// The procedure runs on a second connection, because the reader keeps the shared
 			// connection busy until it is closed.
 			OleDbConnection cn=new OleDbConnection(m_conn.Connection.ConnectionString);
@@ -456,6 +464,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			}
 			finally
 			{
+				if (adr!=null && !adr.IsClosed)
+				{
+					adr.Close();
+				}
 				cn.Close();
 			}
 			adc.Dispose();
@@ -468,7 +480,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			string sqlstm="select distinct \"objidfrom\",\"propdefid\" from ¤SXRRE";
 			
 			OleDbCommand adc=m_conn.GetCommand(sqlstm);
-			OleDbDataReader adr;
+			OleDbDataReader adr=null;
 			OleDbConnection cn=new OleDbConnection(m_conn.Connection.ConnectionString);
 			try
 			{
@@ -510,6 +522,11 @@ namespace garlaVik.EVRALIX.FenreTec
 			}
 			finally
 			{
+				if (adr!=null && !adr.IsClosed)
+				{
+					adr.Close();
+				}
+				adc.Dispose();
 				cn.Close();
 			}
 		}
