@@ -458,9 +458,10 @@ namespace garlaVik.EVRALIX.FenreTec
 			}
 			catch (Exception e)
 			{
-				// Failures are written to the console and swallowed, so callers get no signal that
-				// the row was not written.
+				// Failures are written to the console and passed on to the caller.
 				Console.WriteLine("Exception: {0} ", e);
+				oledbAuthorCmd.Dispose();
+				throw;
 			}
 			oledbAuthorCmd.Dispose();		
 		}
@@ -635,6 +636,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
+				oledbAuthorCmd.Dispose();
+				throw;
 			}
 			oledbAuthorCmd.Dispose();		
 		}
