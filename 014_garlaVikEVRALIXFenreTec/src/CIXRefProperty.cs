@@ -54,10 +54,10 @@ namespace garlaVik.EVRALIX.FenreTec
 
 		public override void RemoveRef(int seqno)
 		{
-			// seqno is 1-based; the entry is taken out of memory before the database row, so a
-			// failed delete leaves the two out of step.
-			m_refobjects.Remove(m_refobjects[seqno -1]);
+			// seqno is 1-based; the database row is deleted before the entry is taken out of
+			// memory, so a failed delete leaves both in place.
 			ADODeleteRelation(m_object.ID, m_propdef.ID, seqno);
+			m_refobjects.Remove(m_refobjects[seqno -1]);
 		}
 
 		
@@ -211,10 +211,11 @@ namespace garlaVik.EVRALIX.FenreTec
 			}
 			catch (Exception e)
 			{
-				// Database errors are written to the console and swallowed, so callers cannot tell
-				// a failed write from a good one.
+				// Database errors are written to the console and passed on to the caller.
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
+				myCommand.Dispose();
+				throw;
 			}	
 			myCommand.Dispose();
 		}
@@ -249,6 +250,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
+				myCommand.Dispose();
+				throw;
 			}
 			myCommand.Dispose();
 		}
