@@ -140,6 +140,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception exp)	
 			{
 				Console.WriteLine("Exception: {0} ",exp.Message);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
@@ -178,6 +180,8 @@ namespace garlaVik.EVRALIX.FenreTec
 				catch(Exception exp)	
 				{
 					Console.WriteLine("Exception: {0} ",exp.Message);
+					cmd.Dispose();
+					throw;
 				}
 
 				cmd.Dispose();
@@ -206,6 +210,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception exp)	
 			{
 				Console.WriteLine("Exception: {0} ",exp);
+				cmd.Dispose();
+				throw;
 			}
 
 			cmd.Dispose();
