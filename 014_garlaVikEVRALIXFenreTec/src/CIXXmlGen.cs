@@ -182,7 +182,7 @@ namespace garlaVik.EVRALIX.FenreTec
 
 		/// <summary>
 		/// Writes each root object with its aggregated branch. Any exception is printed and
-		/// swallowed, leaving the closing element unwritten.
+		/// passed on to the caller.
 		/// </summary>
 		internal void WriteObjects(XmlTextWriter wr,string access, bool xlr2005)
 		{
@@ -209,6 +209,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception ex)
 			{
 				Console.WriteLine("{0}",ex);
+				throw;
 			}
 		}
 
@@ -450,9 +451,8 @@ namespace garlaVik.EVRALIX.FenreTec
 					}
 					else	// the metaclass no longer exists or is not a rootclass
 					{
-						// Returning here skips every later sibling and also the association pass
-						// for this element.
-						return;
+						// Continuing here skips only this element; later siblings are still read.
+						continue;
 					}
 				}
 				imo2.ImportBranch(elt2,access);
@@ -488,13 +488,14 @@ namespace garlaVik.EVRALIX.FenreTec
 						IIXMetaClass imc = m_classstore.FindMetaClass(elt.LocalName);
 						// An unknown class stops the loop, so the siblings after it are not read.
 						if(imc==null) break;
+						IIXMetaObject cur = imo;
 						if(imo==null)
 						{
 							if(m_classstore.IsRootMetaClass(imc))
 							{
 
 								int newid = m_objectstore.AddRootObject(imc,name);
-								imo = m_objectstore[newid];
+								cur = m_objectstore[newid];
 							}
 						}
 						else	// imo != null
@@ -502,15 +503,15 @@ namespace garlaVik.EVRALIX.FenreTec
 							if(ipdef != null)
 							{
 								int newid = m_objectstore.AddChildObject(imo,ipdef.ID,name);
-								// imo becomes the new child, so a later sibling is added below it
-								// rather than below the original parent.
-								imo = m_objectstore[newid];
+								// cur becomes the new child, while imo stays the original parent
+								// for later siblings.
+								cur = m_objectstore[newid];
 							}
 						}
-						if(imo!=null)
+						if(cur!=null)
 						{
-							imo.ImportBranch(elt,access);
-							imo.ImportAssociations(elt,access);
+							cur.ImportBranch(elt,access);
+							cur.ImportAssociations(elt,access);
 						}
 					}
 				}
