@@ -30,6 +30,7 @@ namespace garlaVik.Meta {
 		public void 
 		ClearMetaClasses () {
 			m_metaclasses.Clear ();
+			m_rootclasses = new MetaClass[0];
 		}
 		public void 
 		ProcessMetaClasses (MetaClassFunc mcfunc) {
@@ -106,6 +107,7 @@ namespace garlaVik.Meta {
 					imc.Name = GetUniqueMetaClassName ();
 				}
 				m_metaclasses.Add (imc.ID, imc);
+				m_rootclasses = new MetaClass[0];
 			} catch {
 			}
 		}
@@ -144,6 +146,7 @@ namespace garlaVik.Meta {
 				break;
 			}
 			mc.AddPropertyDef (mpd);
+			m_rootclasses = new MetaClass[0];
 			return true;
 		}
 		public bool 
@@ -190,6 +193,7 @@ namespace garlaVik.Meta {
 				return false;
 			}
 			mc.RemovePropertyDef (mpd);
+			m_rootclasses = new MetaClass[0];
 			return true;
 		}
 		public bool 
@@ -230,6 +234,7 @@ namespace garlaVik.Meta {
 		RemoveMetaClass (MetaClass imc) {
 			try {
 				m_metaclasses.Remove (imc.ID);
+				m_rootclasses = new MetaClass[0];
 			} catch (Exception e) {
 				Console.WriteLine ("Exception: {0} ", e);
 			}
