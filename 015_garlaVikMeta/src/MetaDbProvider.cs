@@ -552,16 +552,16 @@ namespace garlaVik.Meta
             if (mpd.IsEnum)
             {
               // Enum values are stored in ivalue for integer enums but in cvalue as a string for
-              // byte enums. The writers here put enum values into ivalue, so byte enums depend on
-              // data written elsewhere. RelatedEnumType must be set, which requires LoadEnums
-              // before LoadClassDefs.
+              // byte enums. The writers here put enum values into ivalue, so a byte enum with an
+              // empty cvalue is read from ivalue. RelatedEnumType must be set, which requires
+              // LoadEnums before LoadClassDefs.
               switch (mpd.RelatedEnumType.Type)
               {
                 case EnumType.EnumTypeInteger:
                   val=GetInt32(rdr,3);
                   break;
                 case EnumType.EnumTypeByte:
-                  val=rdr.GetString(5);
+                  val=rdr.IsDBNull(5)||rdr.GetString(5)==""?(object)GetInt32(rdr,3):rdr.GetString(5);
                   break;
               }
             }
@@ -1657,7 +1657,7 @@ namespace garlaVik.Meta
         (mo.ID).ToString() + "\t"+
         (mv.PropertyDef.ID).ToString() + "\t"+
         ivalue.ToString() + "\t"+
-        fvalue.ToString() + "\t"+
+        fvalue.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\t"+
         (svalue=="" ? "\0" : svalue) + "\r\n";
         m_writer.Write(str);
       m_id++;
@@ -1710,8 +1710,8 @@ namespace garlaVik.Meta
     } // ObjectsToFile
     private void MetaObjectToStream(MetaObject mo)
     {
-      // created is written for both created and lastmodifi. The search string column is always
-      // written as the NUL marker rather than mo.SearchString.
+      // created is written for both created and lastmodifi. An empty search string is written as
+      // the NUL marker.
       string str=
         (mo.ID).ToString() + "\t"+
         (mo.MetaClass.ID).ToString() + "\t"+
@@ -1720,7 +1720,7 @@ namespace garlaVik.Meta
         mo.Created.ToString("u") + "\t"+
         mo.Created.ToString("u") + "\t"+
         (mo.Access==""?"\0":mo.Access) + "\t"+
-        "\0"+ "\r\n";
+        (mo.SearchString==""?"\0":mo.SearchString)+ "\r\n";
       m_writer.Write(str);
     } // MetaObjectToStream
     
