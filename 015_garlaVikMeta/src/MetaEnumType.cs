@@ -105,7 +105,7 @@ namespace garlaVik.Meta
 		}
 
 		/// <summary>
-		/// Maps value to key; two keys with the same value make ListDictionary.Add throw.
+		/// Maps value to key; when two keys share a value, the later key in sort order is kept.
 		/// </summary>
 		public System.Collections.Specialized.ListDictionary DataMap
 		{
@@ -113,7 +113,7 @@ namespace garlaVik.Meta
 			{
 				System.Collections.Specialized.ListDictionary lunamap = new System.Collections.Specialized.ListDictionary();
 				for (int i = 0; i < Count; i ++)
-					lunamap.Add(this.GetValue(i), this.GetKey(i));
+					lunamap[this.GetValue(i)] = this.GetKey(i);
 				return lunamap;
 			}
 		}
