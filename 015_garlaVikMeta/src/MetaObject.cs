@@ -36,10 +36,15 @@ namespace garlaVik.Meta {
 			//***************************
 			// allocate space for metavalues, associations and aggregations.
 			int n_metapropertydefs = m_metaclass.PropertyCount;
-			// With no property definitions the arrays stay null, so Close, FindMetaList, SetValue
-			// and the other loops over them throw on such an object.
-			if (n_metapropertydefs == 0)
+			// With no property definitions the arrays are allocated empty, so Close, FindMetaList,
+			// SetValue and the other loops over them see no entries on such an object.
+			if (n_metapropertydefs == 0) {
+				m_aggregates		= new MetaList[0];
+				m_associates		= new MetaList[0];
+				m_referringlists	= new ArrayList();
+				m_values			= new MetaValue[0];
 				return;
+			}
 			int n_aggregates	= m_metaclass.AggregateCount;
 			int n_associates	= m_metaclass.AssociateCount;
 			int n_values		= m_metaclass.ValueCount;
