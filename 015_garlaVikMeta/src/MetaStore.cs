@@ -240,9 +240,13 @@ namespace garlaVik.Meta {
 		/// </summary>
 		public void RemoveMetaObject(MetaObject mo) {
 			//******************************
-			foreach (MetaList ml in mo.Aggregates) 
+			foreach (MetaList ml in mo.Aggregates) {
+				System.Collections.ArrayList children = new System.Collections.ArrayList();
 				foreach (MetaObject moi in ml) 
+					children.Add(moi);
+				foreach (MetaObject moi in children) 
 					RemoveMetaObject(moi);
+			}
 			//******************************
 			m_objects.RemoveMetaObject(mo);
 			mo.Close();
