@@ -302,6 +302,7 @@ namespace garlaVik.Meta
 		private void LoadClassDef(MetaClasses mcs)
 		{
 			MetaClass mclass = new MetaClass();
+			bool empty = m_xmlreader.IsEmptyElement;
 			mclass.ID = XmlConvert.ToInt32(GetAttributeValue("id"));
 			mclass.Name = GetAttributeValue("name");
 			mclass.Description = GetAttributeValue("description");
@@ -310,7 +311,7 @@ namespace garlaVik.Meta
 			m_classcount++;
 
 			// read all property defs
-			while (m_xmlreader.Read() && m_xmlreader.IsStartElement("ixm:property"))
+			while (!empty && m_xmlreader.Read() && m_xmlreader.IsStartElement("ixm:property"))
 			{
 				LoadPropertyDef(mcs, mclass);
 			}
@@ -846,7 +847,7 @@ namespace garlaVik.Meta
 					pd = v.PropertyDef;
 					// Values are unqualified attributes; nulls are written as "", which the loader
 					// reads as zero or empty.
-					m_xmlwriter.WriteAttributeString(pd.Name, (v.Value == null)?"":v.Value.ToString());
+					m_xmlwriter.WriteAttributeString(pd.Name, (v.Value == null)?"":(v.Value is double)?XmlConvert.ToString((double)v.Value):v.Value.ToString());
 					// Object references are done below.
 				}
 
