@@ -655,11 +655,14 @@ namespace garlaVik.UDF
 			{
 				moduleViews = (string)module.GetValue("Views");
 				
-				// This is a substring test on the comma-separated list, so "View1" also matches a
-				// module listing "View10". The first module in list order wins.
-				if ( moduleViews.IndexOf( view ) >= 0 )
+				// Each entry of the comma-separated list is compared with the view name as a whole.
+				// The first module in list order wins.
+				foreach ( string listedView in moduleViews.Split( new char[] { ',' } ) )
 				{
-					return module;
+					if ( listedView.Trim() == view )
+					{
+						return module;
+					}
 				}
 			}
 
