@@ -122,7 +122,7 @@ namespace garlaVik.UDF
             // Three alternatives: an optionally owner-qualified table followed by an alias word,
             // or a bare comma, or end of input. Only the first fills the alias group, so a comma
             // or end match yields an empty alias.
-            regex = "[\\s,]+[a-zA-Z0-9_@\\$#]*\\x2E?" + tables + "[\\s]+(?<alias>[a-zA-Z0-9_@\\$#]+)[\\s]+|[,]|\\Z";
+            regex = "[\\s,]+(?:[a-zA-Z0-9_@\\$#]*\\x2E)?" + tables + "[\\s]+(?<alias>[a-zA-Z0-9_@\\$#]+)[\\s]+|[,]|\\Z";
             input.Substring(start); 
             // Only the first match after start counts; a comma ahead of the table ends the search
             // with no alias.
@@ -136,8 +136,7 @@ namespace garlaVik.UDF
                 upperAlias = upperAlias.Trim();
 
                 // A keyword directly after the table name is captured as if it were an alias;
-                // these words mean no alias was given. Other keywords such as ON or GROUP are
-                // returned as the alias.
+                // these words mean no alias was given.
                 switch (upperAlias)
                 {
                     case "WHERE":
@@ -147,6 +146,13 @@ namespace garlaVik.UDF
                         alias = string.Empty;
                         break;
                     case "UNION":
+                        alias = string.Empty;
+                        break;
+                    case "INNER":
+                    case "LEFT":
+                    case "ON":
+                    case "GROUP":
+                    case "ORDER":
                         alias = string.Empty;
                         break;
                     default:
@@ -190,7 +196,7 @@ namespace garlaVik.UDF
             tables = Utils.EscapeRegularExpresion(tableName);
             // Matches the table name bounded by whitespace or commas, optionally with an owner
             // prefix and dot, e.g. " dbo.OINV," or ",OINV".
-            regex = "([\\s]+|[,])[a-zA-Z0-9_@\\$#]*\\x2E?" + tables + "([\\s]+|[,]|\\Z)";
+            regex = "([\\s]+|[,])(?:[a-zA-Z0-9_@\\$#]*\\x2E)?" + tables + "([\\s]+|[,]|\\Z)";
             m = Regex.Matches(viewDefinition, regex, RegexOptions.IgnorePatternWhitespace | RegexOptions.IgnoreCase);
           
             if(m.Count > 0)
