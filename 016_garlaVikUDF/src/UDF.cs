@@ -439,6 +439,7 @@ namespace garlaVik.UDF
                         // These values are cleared for every Table so that an element missing from
                         // one Table does not take its value from the previous one.
                         strUDFID = "";
+                        iUdfId = 0;
                         strUDFDescription = "";
                         strAttributeType = "";
                         strModule = "";
