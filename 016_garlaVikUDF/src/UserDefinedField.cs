@@ -72,8 +72,7 @@ namespace garlaVik.UDF
                 string[] participatingtables = null;
                 string stringout = string.Empty;
 
-                // An empty list string still splits into one empty entry, which has no dot, so
-                // this getter throws instead of returning an empty string.
+                // Empty entries are skipped, so an empty list string returns an empty string.
                 participatingtables = getTablesFromViewTablesList(m_participatingViewTables);
                 if (participatingtables.Length > 0)
                 {
@@ -100,8 +99,7 @@ namespace garlaVik.UDF
                 string[] participatingviews = null;
                 string stringout = string.Empty;
 
-                // An empty list string still splits into one empty entry, which has no dot, so
-                // this getter throws instead of returning an empty string.
+                // Empty entries are skipped, so an empty list string returns an empty string.
                 participatingviews = getViewsFromViewTablesList(m_participatingViewTables);
                 if (participatingviews.Length > 0)
                 {
@@ -484,7 +482,7 @@ namespace garlaVik.UDF
 
             // Split the string whith , as the seperator
             alltables = new System.Collections.ArrayList();
-            splittedList = m_participatingViewTables.Split(',');
+            splittedList = m_participatingViewTables.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             // Loop throug the result and only add it to the list if it does not apear there already
             if (splittedList != null)
@@ -544,7 +542,7 @@ namespace garlaVik.UDF
 
             // Split the string whith , as the seperator
             allviews = new System.Collections.ArrayList();
-            splittedList = m_participatingViewTables.Split(',');
+            splittedList = m_participatingViewTables.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             // Loop throug the result and only add it to the list if it does not apear there already
             if (splittedList != null)
