@@ -18,6 +18,7 @@ namespace SAP.Reporting
 		/// </summary>
 		public NameValueNode()
 		{
+			m_nodes=new NameValueNodeList();
 		}
 
 		/// <summary>
