@@ -161,11 +161,11 @@ namespace SAP.Reporting
 			m = Regex.Matches(tmpString, regexpValue, RegexOptions.IgnoreCase 
 				| RegexOptions.IgnorePatternWhitespace); 
 
-			for (i=0; i < m.Count; i++)
+			for (i=m.Count - 1; i >= 0; i--)
 			{
 				indexValue = int.Parse(m[i].Groups["subindex"].Value);
-				// Match positions come from the original string, so after the first replacement
-				// later indexes refer to the unchanged text.
+				// Match positions come from the original string; replacing from the last match
+				// backwards keeps the earlier positions valid.
 				tmpString = tmpString.Substring(0, m[i].Groups["subindex"].Index-1) + "(" + 
 					((ParentheseHirarchy)m_subLevelStrings[indexValue]).ToString() + ")" + 
 					tmpString.Substring(m[i].Groups["subindex"].Index + 2);
