@@ -666,7 +666,7 @@ namespace SAP.Reporting
 				throw new ArgumentNullException("key");
 			}
 
-			ASCIIEncoding encoder = new ASCIIEncoding();
+			UTF8Encoding encoder = new UTF8Encoding();
 			byte[] keyBytes = encoder.GetBytes(key);
 
 			SHA1Managed sha = new SHA1Managed();
