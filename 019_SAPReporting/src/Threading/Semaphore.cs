@@ -84,8 +84,8 @@ namespace SAP.Reporting.Threading
 						return false;
 
 				m_count = m_count + count;
-				// One waiter is woken so a blocked Down can recheck the count.
-				Monitor.Pulse (m_lock);
+				// All waiters are woken so a blocked Down can recheck the count.
+				Monitor.PulseAll (m_lock);
 			}
 			return true;
 		}
@@ -123,8 +123,8 @@ namespace SAP.Reporting.Threading
 						return false;
 
 				m_count = m_count - count;
-				// Wakes one waiter, which may be an Up blocked on capacity.
-				Monitor.Pulse (m_lock);
+				// Wakes all waiters, which may include an Up blocked on capacity.
+				Monitor.PulseAll (m_lock);
 			}
 			return true;
 		}
