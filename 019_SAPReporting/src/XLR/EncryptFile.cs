@@ -356,7 +356,7 @@ namespace XLR
 			TextWriter ofile = null;
 			try
 			{
-				ofile = new StreamWriter(strFilename);
+				ofile = new StreamWriter(strFilename, false, Encoding.GetEncoding(28591));
 				ofile.Write(strOut);
 			}
 			catch(Exception e)
