@@ -59,6 +59,7 @@ namespace SAP.Reporting
 		public void Begin()
 		{
 			m_enum.Reset();
+			m_enum.MoveNext();
 		}
 
 		public bool MoveNext()
