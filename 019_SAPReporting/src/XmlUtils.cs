@@ -39,9 +39,12 @@ namespace SAP.Reporting
 			using (MemoryStream ms = new MemoryStream()) {
 				XmlTextWriter writer = new XmlTextWriter(ms, enc);
 				writer.Formatting = Formatting.Indented;
-				XmlUtils.Serialize(obj, overrides, writer.BaseStream);
+				XmlUtils.Serialize(obj, overrides, (object)writer);
+				writer.Flush();
 				ms.Close();
-				return enc.GetString(ms.ToArray());
+				byte[] bytes = ms.ToArray();
+				int skip = enc.GetPreamble().Length;
+				return enc.GetString(bytes, skip, bytes.Length - skip);
 			}
 		}
 
@@ -67,7 +70,7 @@ namespace SAP.Reporting
 
 		/// <summary>
 		/// Mapping the empty prefix to the empty namespace stops the serializer from adding its xsi
-		/// and xsd namespace declarations. Anything that is not a Stream is cast to TextWriter.
+		/// and xsd namespace declarations. Anything that is not a Stream or XmlWriter is cast to TextWriter.
 		/// </summary>
 		private static void Serialize(object obj, XmlAttributeOverrides overrides, object streamOrTextWriter)
 		{
@@ -77,6 +80,8 @@ namespace SAP.Reporting
 				serNs.Add("", "");
 				if (streamOrTextWriter is Stream) {
 					ser.Serialize((Stream)streamOrTextWriter, obj, serNs);
+				} else if (streamOrTextWriter is XmlWriter) {
+					ser.Serialize((XmlWriter)streamOrTextWriter, obj, serNs);
 				} else {
 					ser.Serialize((TextWriter)streamOrTextWriter, obj, serNs);
 				}
