@@ -47,7 +47,15 @@ namespace SAP.Reporting.SMTP
 			if(isValidIPAddress(hostAddress))
 			{
 				address = IPAddress.Parse(hostAddress);
-				entry = Dns.GetHostEntry(address);
+				try
+				{
+					entry = Dns.GetHostEntry(address);
+				}
+				catch(SocketException reverseLookupException)
+				{
+					Utils.TraceError(reverseLookupException);
+					return hostAddress;
+				}
 				if (entry != null)
 				{
 					name = entry.HostName;
