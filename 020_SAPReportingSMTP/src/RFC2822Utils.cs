@@ -68,30 +68,30 @@ namespace SAP.Reporting.SMTP
 							// Stop the search, we will not find any more matches
 							break; 
 						}
-						indexOfReplaceable = index;
+						if (m.Index > 0) indexOfReplaceable = m.Index;
 						index++;
 					}
 					if (indexOfReplaceable == -1)
 					{
 						// This should not happen.
 						indexOfReplaceable = maxLength;
-						lastChunk.Insert(maxLength, " ");
+						lastChunk = lastChunk.Insert(maxLength, " ");
 					}
 					else if (lastChunk[indexOfReplaceable] != ' ')
 					{
 						// We had a match, but it was not a SPACE.
 						// Therefor we add a space after this char.
 						indexOfReplaceable++;
-						lastChunk.Insert(indexOfReplaceable, " ");
+						lastChunk = lastChunk.Insert(indexOfReplaceable, " ");
 					}
 
-					foldedText = lastChunk.Substring(0, mc[indexOfReplaceable].Index);
+					foldedText = foldedText + lastChunk.Substring(0, indexOfReplaceable);
 					foldedText = foldedText + "\r\n";
-					lastChunk = lastChunk.Substring(mc[indexOfReplaceable].Index, lastChunk.Length - mc[indexOfReplaceable].Index);
+					lastChunk = lastChunk.Substring(indexOfReplaceable, lastChunk.Length - indexOfReplaceable);
 
 				}
 
-				foldedText = foldedText + lastChunk;
+				foldedText = foldedText + lastChunk + "\r\n ";
 			
 				// The added \r\n space sequence will be recieved by the receiving part,
 				// therefore we have to remove this from the unfolded part.
@@ -116,24 +116,31 @@ namespace SAP.Reporting.SMTP
 
 				foreach (Match m in mc)
 				{
-					if (m.Index > maxLength)
+					if (m.Index <= maxLength && m.Index > 0)
 					{
-						// Stop the search, we will not find any more matches
+						// Stop the search, this is the rightmost allowed split
+						indexOfReplaceable = m.Index;
 						break; 
 					}
-					indexOfReplaceable = index;
 					index++;
 				}
 				if (indexOfReplaceable == -1)
 				{
 					// This should not happen.
 					indexOfReplaceable = maxLength;
-					lastChunk.Insert(maxLength, " ");
+					lastChunk = lastChunk.Insert(maxLength, " ");
+				}
+				else if (lastChunk[indexOfReplaceable] != ' ')
+				{
+					// We had a match, but it was not a SPACE.
+					// Therefor we add a space after this char.
+					indexOfReplaceable++;
+					lastChunk = lastChunk.Insert(indexOfReplaceable, " ");
 				}
 
-				foldedText = lastChunk.Substring(0, mc[indexOfReplaceable].Index);
+				foldedText = foldedText + lastChunk.Substring(0, indexOfReplaceable);
 				foldedText = foldedText + "\r\n";
-				lastChunk = lastChunk.Substring(mc[indexOfReplaceable].Index, lastChunk.Length - mc[indexOfReplaceable].Index);
+				lastChunk = lastChunk.Substring(indexOfReplaceable, lastChunk.Length - indexOfReplaceable);
 				
 			}
 
