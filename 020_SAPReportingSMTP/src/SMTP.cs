@@ -878,21 +878,56 @@ namespace SAP.Reporting.SMTP
 				}
 			}
 
-			// Recieve the response from the smtp-server
-			data = new byte[numBytes];
-			numBytesReceived = hostConnection.Connection.Receive(data, numBytes, SocketFlags.None);
-
-			// Convert from byte to char-array
-			buffer = new char[numBytesReceived];
-			for (index=0; index<numBytesReceived; index++) 
+			// Recieve the response from the smtp-server until the last line of the reply has arrived
+			while (true)
 			{
-				buffer[index] = Convert.ToChar(data[index]);
+				data = new byte[numBytes];
+				numBytesReceived = hostConnection.Connection.Receive(data, numBytes, SocketFlags.None);
+
+				// Convert from byte to char-array
+				buffer = new char[numBytesReceived];
+				for (index=0; index<numBytesReceived; index++) 
+				{
+					buffer[index] = Convert.ToChar(data[index]);
+				}
+				// Convert char[] to string
+				responseStr = responseStr + new string(buffer);
+
+				if (numBytesReceived <= 0 || isCompleteReply(responseStr))
+				{
+					break;
+				}
+
+				// Wait for the rest of the reply
+				millisecondsWaited=0;
+				while (hostConnection.Connection.Available<=0 && millisecondsWaited<=millisecondsToWaitForResponse)
+				{
+					System.Threading.Thread.Sleep(10);
+					millisecondsWaited=millisecondsWaited+10;
+				}
+				numBytes = hostConnection.Connection.Available;
+				if (numBytes <= 0)
+				{
+					break;
+				}
 			}
-			// Convert char[] to string
-			responseStr = new string(buffer);
 			Utils.TraceInfo("The response from the server was: "+responseStr);
 			return responseStr;
 
+		}
+
+		/// <summary>
+		/// SMTP.isCompleteReply Checks if the last line of a reply has been received
+		/// </summary>
+		private static bool isCompleteReply(string response)
+		{
+			if (!response.EndsWith("\n"))
+			{
+				return false;
+			}
+			string trimmed = response.TrimEnd('\r', '\n');
+			string lastLine = trimmed.Substring(trimmed.LastIndexOf('\n') + 1);
+			return lastLine.Length < 4 || lastLine[3] != '-';
 		}
 		#endregion receiveResponse
 		
