@@ -83,6 +83,11 @@ namespace UDOFormManagement.FormUtility
             }
             else
             {
+                if (formSRF != m_SrfTemplate)
+                {
+                    ClearCollection();
+                    m_SrfTemplate = formSRF;
+                }
                 OpenNewForm(formSRF, queryKey, udoObjectType);
             }
         }
@@ -304,11 +309,11 @@ namespace UDOFormManagement.FormUtility
             try
             {
 
-                // Menu events carry no form UID, so every open form sees them. Only the last
-                // form's BubbleEvent value survives.
+                // Menu events carry no form UID, so only the active open form handles them.
+                string activeUID = m_app.Forms.ActiveForm.UniqueID;
                 foreach (UserDefinedFormBase form in m_OpenedList.Values)
                 {
-                    if (form != null)
+                    if (form != null && form.FormUID == activeUID)
                     {
                         form.OnHandleMenuEvent(ref pVal, out BubbleEvent);
                     }
