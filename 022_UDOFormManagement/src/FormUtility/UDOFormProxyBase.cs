@@ -710,8 +710,12 @@ namespace UDOFormManagement.FormUtility
                         }
                         else
                         {
-                            // With no rows, this sets LineId 1 on record 0 without inserting a
-                            // record first.
+                            // With no rows, this sets LineId 1 on record 0, inserting that record
+                            // first when the data source holds none.
+                            if (dataSource.Size == 0)
+                            {
+                                dataSource.InsertRecord(0);
+                            }
                             dataSource.SetValue("LineId", rowCnt, lineNum.ToString());
                         }
                         ActiveMatrix.LoadFromDataSourceEx(false);
