@@ -192,6 +192,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
+				myCommand.Dispose();
+				throw;
 			}
 			myCommand.Dispose();
 		}

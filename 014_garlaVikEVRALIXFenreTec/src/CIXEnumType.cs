@@ -311,6 +311,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
@@ -348,6 +350,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
@@ -372,6 +376,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
@@ -396,6 +402,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}
@@ -441,6 +449,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				cmd.Dispose();
+				throw;
 			}
 			cmd.Dispose();
 		}

@@ -552,6 +552,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
+				oledbAuthorCmd.Dispose();
+				throw;
 			}
 			oledbAuthorCmd.Dispose();		
 		}
@@ -672,6 +674,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
+				oledbAuthorCmd.Dispose();
+				throw;
 			}
 			oledbAuthorCmd.Dispose();		
 		}

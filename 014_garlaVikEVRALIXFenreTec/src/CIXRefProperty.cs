@@ -288,6 +288,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
+				myCommand.Dispose();
+				throw;
 			}
 			myCommand.Dispose();
 		}
@@ -315,6 +317,8 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
+				myCommand.Dispose();
+				throw;
 			}
 			myCommand.Dispose();
 		}
