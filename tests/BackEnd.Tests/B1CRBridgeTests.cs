@@ -51,6 +51,17 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void FormulaFromTheStyleKeepsItsBackslashes()
+		{
+			string report = Path.Combine(Priv.TempDir(), "formula.rpt.xml");
+			File.WriteAllText(report, File.ReadAllText(Report).Replace("<Text name=\"Caption\">",
+				"<Field name=\"F_5\" kind=\"FormulaField\" css='Formula=\"a\\\\b\";' left=\"0\" top=\"0\" width=\"100\" height=\"240\"/><Text name=\"Caption\">"));
+			RITM formula = ToPld.Convert(report, "RCRI0001").Find(i => i.ApplID == 5);
+			Assert.Equal(4, formula.DataSource);
+			Assert.Equal("a\\b", formula.ItemStr);
+		}
+
+		[Fact]
 		public void PrintPortCapturesLinesUnderTheFieldNames()
 		{
 			var doc = new ReportDocument();

@@ -34,9 +34,11 @@ namespace BackEnd.Tests
 				+ "<xsl:value-of select=\"sap:paddingAlign('ab', 5, '0', false())\"/>|"
 				+ "<xsl:value-of select=\"sap:upper(sap:left('hello', 3))\"/>|"
 				+ "<xsl:value-of select=\"sap:regexReplace('a1b22', '[0-9]+', '#')\"/>|"
-				+ "<xsl:for-each select=\"sap:split('x;y', ';')\"><xsl:value-of select='.'/>,</xsl:for-each>",
+				+ "<xsl:for-each select=\"sap:split('x;y', ';')\"><xsl:value-of select='.'/>,</xsl:for-each>|"
+				+ "<xsl:value-of select=\"sap:regexMatch('ab', 'a|b')\"/>|<xsl:value-of select=\"sap:regexMatch('xab', 'ab', 2)\"/>|"
+				+ "<xsl:value-of select=\"sap:regexFind('', 'x')\"/>",
 				"<r><a>0.1</a><a>0.2</a></r>");
-			Assert.Equal("0.3|31.01.2024|000ab|HEL|a#b#|x,y,", text);
+			Assert.Equal("0.3|31.01.2024|000ab|HEL|a#b#|x,y,|false|true|0", text);
 		}
 
 		[Fact]

@@ -43,6 +43,12 @@ namespace BackEnd.Tests
 			IIXMetaObject lines = conn.MetaObjectStore.FindByPath("Sales/INV1");
 			Assert.Equal(30, lines["Columns"].Value);
 			Assert.Equal("OINV", lines["Header"].GetRefObjects().Single().Name);
+
+			MetaObject sales = store.FindMetaObject("Sales");
+			int[] children = sales.Aggregates.SelectMany(l => l.Cast<MetaObject>()).Select(o => o.ID).ToArray();
+			Assert.Equal(2, children.Length);
+			store.RemoveMetaObject(sales);
+			Assert.All(children, id => Assert.Null(store.MetaObjects.FindById(id)));
 		}
 
 		[Fact]
@@ -57,10 +63,12 @@ namespace BackEnd.Tests
 
 			var store = new MetaStore();
 			Assert.True(new MetaConverter().MetaNetToMetaStore(again, store));
+			store.MetaClasses.AddMetaClass("Note");
 			string written = Path.Combine(dir, "store.xml");
 			store.ExportXML(written, "srv", "demo", "garlaVik+", true, true, true, true);
 			var reread = new MetaStore();
 			reread.ImportXML(written);
+			Assert.Equal(store.MetaClassCount, reread.MetaClassCount);
 			Assert.Equal(Paths(again), Paths(reread));
 			Assert.Equal("SAL", reread.FindMetaObject("Sales").Values.Cast<MetaValue>().Single().Value);
 		}

@@ -43,6 +43,12 @@ namespace BackEnd.Tests
 				Assert.Equal("reports@example.org", mail.From);
 				Assert.Contains("Plain text", mail.Data);
 				Assert.DoesNotContain("boundary", mail.Data);
+
+				string subject = string.Join(" ", Enumerable.Repeat("quarterly", 120));
+				new SMTP().SendSMTPTextMail("reports@example.org", "a@example.org", subject, "Plain text", "", "localhost", "", "", server.Port);
+				mail = server.Received.Last();
+				Assert.All(mail.Data.Split(new[] { "\r\n" }, StringSplitOptions.None), line => Assert.True(line.Length <= 998));
+				Assert.Contains("Subject: " + subject + "\r\n", mail.Data.Replace("\r\n ", " "));
 			}
 		}
 

@@ -218,6 +218,15 @@ namespace BackEnd.Tests
                 client.MessageBoxAnswer = 1;
                 client.Menus.Item("1283").Activate();
                 Assert.Empty(client.Database["@MYORDER"]);
+
+                client.Database["@MYORDER"].Add(Row("DocEntry", "6", "DocNum", "6"));
+                UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "6", 3);
+                Form shown = client.Forms.ActiveForm;
+                UDOFormManager.Instance.OpenForm("MYORDER", Srf("document.srf"), "", 3);
+                shown.Select();
+                client.MessageBoxAnswer = 2;
+                client.Menus.Item("1283").Activate();
+                Assert.Single(client.Database["@MYORDER"]);
             });
         }
 
