@@ -860,19 +860,10 @@ namespace cscB1CRAddIn
                 return false;
             }
 
-            try
-            {
-                this.SaveCurrentReport();
-                CompanyUtilImpl util = CompanyUtilImpl.Instance;
-                util.UpdateLangReport(_reportCode, _reportLang, this.reportFile, false, string.Empty);
-                return true;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-
-            return false;
+            this.SaveCurrentReport();
+            CompanyUtilImpl util = CompanyUtilImpl.Instance;
+            util.UpdateLangReport(_reportCode, _reportLang, this.reportFile, false, string.Empty);
+            return true;
         }
 
         [Conditional("DEBUG")]
