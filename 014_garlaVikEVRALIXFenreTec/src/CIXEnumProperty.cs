@@ -122,11 +122,13 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
-				myCommand.Dispose();
 				throw;
 				// process it
 			}	
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal override void ADOUpdate()
@@ -164,11 +166,13 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				// Only the message is logged here, while the other calls log the whole exception.
 				Console.WriteLine("Exception: {0} ", e.Message);
-				myCommand.Dispose();
 				throw;
 				// process it
 			}
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal override void ADODelete()
@@ -192,10 +196,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
-				myCommand.Dispose();
 				throw;
 			}
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 	}

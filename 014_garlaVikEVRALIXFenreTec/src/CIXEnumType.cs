@@ -272,10 +272,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		internal void ADOInsertId()
@@ -311,10 +313,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		internal void ADOUpdate()
@@ -350,10 +354,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		internal  void ADODelete()
@@ -376,10 +382,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		public void ADOClearEnumValues(CIXMetaConnection conn)
@@ -402,10 +410,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		public void ADOInsertEnumValue(CIXMetaConnection conn, string name, object value)
@@ -449,10 +459,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 	}
 }

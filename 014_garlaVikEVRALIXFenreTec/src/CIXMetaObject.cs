@@ -855,11 +855,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception p1)
 			{
 			Console.WriteLine("Exception: {0} ",p1);
-			cmd.Dispose();
 			throw;
 			}
-
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 		 
 		internal void ADOUpdate()
@@ -903,11 +904,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception p1)
 			{
 				Console.WriteLine("Exception: {0} ",p1);
-				cmd.Dispose();
 				throw;
 			}
-
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 

@@ -460,10 +460,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				// Failures are written to the console and passed on to the caller.
 				Console.WriteLine("Exception: {0} ", e);
-				oledbAuthorCmd.Dispose();
 				throw;
 			}
-			oledbAuthorCmd.Dispose();		
+			finally
+			{
+				oledbAuthorCmd.Dispose();
+			}
 		}
 
 		internal void ADOInsertId()
@@ -552,10 +554,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
-				oledbAuthorCmd.Dispose();
 				throw;
 			}
-			oledbAuthorCmd.Dispose();		
+			finally
+			{
+				oledbAuthorCmd.Dispose();
+			}
 		}
 
 		internal void ADOUpdate()
@@ -638,10 +642,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
-				oledbAuthorCmd.Dispose();
 				throw;
 			}
-			oledbAuthorCmd.Dispose();		
+			finally
+			{
+				oledbAuthorCmd.Dispose();
+			}
 		}
 
 		internal void ADODelete()
@@ -674,10 +680,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch (Exception e)
 			{
 				Console.WriteLine("Exception: {0} ", e);
-				oledbAuthorCmd.Dispose();
 				throw;
 			}
-			oledbAuthorCmd.Dispose();		
+			finally
+			{
+				oledbAuthorCmd.Dispose();
+			}
 		}
 
 		internal void ADODeleteDependentProperties()

@@ -214,10 +214,12 @@ namespace garlaVik.EVRALIX.FenreTec
 				// Database errors are written to the console and passed on to the caller.
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
-				myCommand.Dispose();
 				throw;
 			}	
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal void ADODeleteRelation(int objidfrom, int propdefid, int seqno)
@@ -250,10 +252,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
-				myCommand.Dispose();
 				throw;
 			}
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal override void ADOInsert()
@@ -288,10 +292,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
-				myCommand.Dispose();
 				throw;
 			}
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal override void ADOUpdate()
@@ -317,10 +323,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			{
 				Console.WriteLine("Exception: {0} ", e);
 				// process it
-				myCommand.Dispose();
 				throw;
 			}
-			myCommand.Dispose();
+			finally
+			{
+				myCommand.Dispose();
+			}
 		}
 
 		internal override void ADODelete()

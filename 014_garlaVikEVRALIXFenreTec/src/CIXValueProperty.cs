@@ -140,10 +140,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception exp)	
 			{
 				Console.WriteLine("Exception: {0} ",exp.Message);
-				cmd.Dispose();
 				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 		internal override void ADOUpdate()
 		{
@@ -180,11 +182,12 @@ namespace garlaVik.EVRALIX.FenreTec
 				catch(Exception exp)	
 				{
 					Console.WriteLine("Exception: {0} ",exp.Message);
-					cmd.Dispose();
 					throw;
 				}
-
-				cmd.Dispose();
+				finally
+				{
+					cmd.Dispose();
+				}
 		}
 		internal override void ADODelete()
 		{
@@ -210,11 +213,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception exp)	
 			{
 				Console.WriteLine("Exception: {0} ",exp);
-				cmd.Dispose();
 				throw;
 			}
-
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 	}
 }
