@@ -338,10 +338,16 @@ namespace DbUtil
 							strConnection = (Strings.Mid(sConnect, pos + 1, Strings.InStr(pos + 1, sConnect, "\"", CompareMethod.Binary) - pos - 1));
 							break;
 						case "cmd":
-							pos = Strings.InStr(arrArgs[argc], "\"", CompareMethod.Binary);
+							string sCommand = arrArgs[argc];
+							pos = Strings.InStr(sCommand, "\"", CompareMethod.Binary);
+							// A command may itself contain "/", as in a division; the following
+							// pieces are glued back on until the closing quote is in.
+							for (int n = argc + 1; n <= s && 0 == Strings.InStr(pos + 1, sCommand, "\"", CompareMethod.Binary); n++) {
+								sCommand = sCommand + "/" + arrArgs[n];
+							}
 							// /cmd uses the last quote rather than the next one, so the SQL text
 							// may contain quotes of its own.
-							strCommand = (Strings.Mid(arrArgs[argc], pos + 1, Strings.InStrRev(arrArgs[argc], "\"", - 1, CompareMethod.Binary) - pos - 1));
+							strCommand = (Strings.Mid(sCommand, pos + 1, Strings.InStrRev(sCommand, "\"", - 1, CompareMethod.Binary) - pos - 1));
 							break;
 						case "run":
 							pos = Strings.InStr(arrArgs[argc], "\"", CompareMethod.Binary);
@@ -374,9 +380,9 @@ namespace DbUtil
 				}
 				
 				try {
-					fRedirect = !strOutput.Equals("");
-					if (fRedirect) {
+					if (!strOutput.Equals("")) {
 						outFile = new StreamWriter(strOutput, false);
+						fRedirect = true;
 					}
 					
 					if (strConnection.Equals("")) {
@@ -449,7 +455,7 @@ namespace DbUtil
 								}
 							}
 							strLabel = "";
-							string strLine = objFile.ReadLine().Trim();
+							string strLine = (objFile.ReadLine() ?? "").Trim();
 							nScrLine ++;
 							// A separator line is never added to the command; it only triggers
 							// execution of the text gathered so far.

@@ -36,6 +36,11 @@ namespace BackEnd.Tests
 			string[] lines = File.ReadAllLines(Path.Combine(dir, "o t.txt"));
 			Assert.Equal("<<DbUtil Execution Error>>", lines[1]);
 			Assert.Contains("Script: my s.sql(0)", lines);
+
+			// A command with a division, and an output file that can't be made (a folder): the error block goes to the console.
+			Directory.CreateDirectory(Path.Combine(dir, "a dir"));
+			psi.Arguments = "/con \"Data Source=nowhere\" /cmd \"select 4 / 2\" /out \"a dir\"";
+			using (var p = Process.Start(psi)) { Assert.Contains("<<DbUtil Execution Error>>", p.StandardOutput.ReadToEnd()); p.StandardError.ReadToEnd(); p.WaitForExit(); }
 		}
 
 		[Fact]
