@@ -202,7 +202,8 @@ namespace B1WebBridge {
     private CookieContainer LoadCookies(string url) {
       CookieContainer wrGETURL_CookieContainer = new CookieContainer();
       foreach (Cookie cookie in ServerConnectionManager.GetInstance().cookies) {
-        if (cookie.Name == "JSESSIONID") {
+        // The session cookie goes only to the host of the server it belongs to.
+        if (cookie.Name == "JSESSIONID" && string.Compare(new Uri(url).Host, new Uri(ServerConnectionManager.GetInstance().url).Host, true) == 0) {
           wrGETURL_CookieContainer.Add(new Uri(url), cookie);
         }
       }

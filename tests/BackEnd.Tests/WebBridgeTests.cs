@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -71,6 +72,18 @@ namespace BackEnd.Tests
 				conn.SetConnectionType(0);
 				Assert.Equal(0, conn.Open(server.Url, "SBODEMO", "manager", "1234", 9, false));
 				Assert.Equal("de-DE", server.Language);
+				// A page's binary fetch from another host does not carry the session cookie.
+				var other = new HttpListener();
+				other.Prefixes.Add("http://localhost:" + FreePort() + "/");
+				other.Start();
+				string guid = null;
+				var fetch = System.Threading.Tasks.Task.Run(() => new ServerInvoke().RetriveBinary("<r><Url>" + other.Prefixes.Single() + "f</Url><Guid>g1</Guid></r>", ref guid));
+				var call = other.GetContextAsync();
+				Assert.True(call.Wait(20000), fetch.IsCompleted ? fetch.Result : "no request");
+				Assert.Null(call.Result.Request.Cookies["JSESSIONID"]);
+				call.Result.Response.Close();
+				Assert.Equal("", fetch.Result);
+				other.Stop();
 				conn.Close();
 			}
 		}
