@@ -430,8 +430,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		} 
           
 		internal void ADOInsertId()
@@ -462,8 +466,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		} 
            
 		internal  void ADOUpdate()

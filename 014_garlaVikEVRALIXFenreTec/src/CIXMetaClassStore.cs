@@ -81,7 +81,7 @@ namespace garlaVik.EVRALIX.FenreTec
 
 		/// <summary>
 		/// A clashing name is replaced before Insert, so the stored name can differ from the one
-		/// requested. Any exception here is swallowed and the caller gets no signal.
+		/// requested. A failure is written to the console and passed on to the caller.
 		/// </summary>
 		public void AddMetaClass(IIXMetaClass imc) 
 		{
@@ -94,12 +94,15 @@ namespace garlaVik.EVRALIX.FenreTec
 				imc.Insert();
 				m_metaclasses.Add(imc.ID, imc);
 			} 
-			catch 
+			catch(Exception e) 
 			{
+				Console.WriteLine("Exception: {0} ",e);
+				throw;
 			}
 		}
 		/// <summary>
-		/// Returns false only when the name is already present. True means the add was attempted.
+		/// Returns false when the name is already present and true when the class was added; a
+		/// failed add throws.
 		/// </summary>
 		public bool AddMetaClass(string classname) 
 		{

@@ -160,9 +160,9 @@ namespace garlaVik.EVRALIX.FenreTec
 		}
 		private void PropertyDefToMetaNet(garlaVik.Meta.MetaClass mo,garlaVik.Meta.MetaPropertyDef mpd)
 		{
-			// Classes are found by name. AddMetaClass renames a clashing class, so a renamed class
-			// is not what this lookup returns.
-			IIXMetaClass imc = m_metaconn.MetaClassStore.FindMetaClass(mo.Name);
+			// Classes are found by ID, which ClassToMetaNet copies before adding, so a class that
+			// AddMetaClass renamed for a clashing name is still found.
+			IIXMetaClass imc = m_metaconn.MetaClassStore[mo.ID];
 			IIXPropertyDef ipd = m_metaconn.MetaClassStore.CreatePropertyDef(imc);
 			ipd.ID = mpd.ID;
 			ipd.SeqNo = mpd.SeqNo;
@@ -175,7 +175,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			}
 			if(mpd.RelatedMetaClass != null)
 			{
-				ipd.RelatedMetaClass = m_metaconn.MetaClassStore.FindMetaClass(mpd.RelatedMetaClass.Name);
+				ipd.RelatedMetaClass = m_metaconn.MetaClassStore[mpd.RelatedMetaClass.ID];
 			}
 			imc.AddPropertyDef(ipd);
 		}

@@ -49,6 +49,17 @@ namespace BackEnd.Tests
 			Assert.Equal(2, children.Length);
 			store.RemoveMetaObject(sales);
 			Assert.All(children, id => Assert.Null(store.MetaObjects.FindById(id)));
+
+			// A class converted in beside one of the same name is renamed, and keeps its own property definitions.
+			var more = new MetaStore();
+			var module = new MetaClass { ID = 9, Name = "Module" };
+			more.MetaClasses.AddMetaClass(module);
+			module.AddPropertyDef(new MetaPropertyDef(module, more.MetaClasses) { ID = 50, SeqNo = 1, Name = "Owner", PropertyType = garlaVik.Meta.PropType.PropTypeAssociate, RelatedMetaClass = module });
+			Assert.True(new MetaConverter().MetaStoreToMetaNet(conn, more));
+			IIXMetaClass renamed = conn.MetaClassStore[9];
+			Assert.NotEqual("Module", renamed.Name);
+			Assert.Same(renamed, renamed["Owner"].RelatedMetaClass);
+			Assert.Null(conn.MetaClassStore["Module"]["Owner"]);
 		}
 
 		[Fact]
