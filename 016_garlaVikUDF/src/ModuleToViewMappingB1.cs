@@ -493,9 +493,18 @@ namespace garlaVik.UDF
             ViewToModuleMap[new string("IXVF_1".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("SO") };
             ViewToModuleMap[new string("IXVF_ORPC".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PO") };
             ViewToModuleMap[new string("IXVF_3".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("SO") };
-            // IXVOPRC maps back to "PROFITCENTERS". PROFIT_CENTERS above lists both IXVOPRC and
-            // IXVOOCR, but only IXVOPRC has a reverse entry in this list.
+            // IXVOPRC and IXVOOCR map back to "PROFITCENTERS", as PROFIT_CENTERS above lists them.
             ViewToModuleMap[new string("IXVOPRC".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PROFITCENTERS") };
+            ViewToModuleMap[new string("IXVOOCR".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PROFITCENTERS") };
+            ViewToModuleMap[new string("IXVF_ODPI".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("SO") };
+            ViewToModuleMap[new string("IXVF_DPI1".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("SO") };
+            ViewToModuleMap[new string("IXVF_DPI4".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("SO") };
+            ViewToModuleMap[new string("IXVF_ODPO".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PO") };
+            ViewToModuleMap[new string("IXVF_DPO1".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PO") };
+            ViewToModuleMap[new string("IXVF_DPO4".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("PO") };
+            ViewToModuleMap[new string("IXVBANKCHH1FACT".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("BANK") };
+            ViewToModuleMap[new string("IXVBANKCHO1FACT".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("BANK") };
+            ViewToModuleMap[new string("IXVBANKVPM4FACT".ToCharArray())] = new garlaVik.UDF.Module[] { new Module("BANK") };
         }
     }
 }

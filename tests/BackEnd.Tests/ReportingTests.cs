@@ -55,6 +55,7 @@ namespace BackEnd.Tests
 			Assert.True(tables.IsTableInModule("OSTA", Module.SALES_TAXAUTH));
 			Assert.Equal(new[] { "BPCONTACTPERSON", "BUSINESSPARTNERS" }, tables.GetModulesForTable("OCRD").Select(m => m.Name));
 			Assert.Equal(new[] { "IXVSALESTAXAUTH" }, new ModuleToViewMappingB1().GetViewsForModule(Module.SALES_TAXAUTH));
+			Assert.Equal(new[] { Module.BANKING }, new ModuleToViewMappingB1().GetModulesForView("IXVBANKVPM4FACT").Select(m => m.Name));
 		}
 	}
 }
