@@ -2075,7 +2075,6 @@ namespace garlaVik.UDF {
 			for (i = 0; i < Count; i++) {
 				uField = (UserDefinedField)List[i];
 				uField.MetaName = string.Empty;
-				uField.EditStatus = UDFEditTypes.UNALTERED;
 				List[i] = uField;
 			}
 
