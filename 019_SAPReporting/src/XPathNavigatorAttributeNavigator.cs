@@ -56,10 +56,10 @@ namespace SAP.Reporting
 			get { return (m_enum.Current as XmlAttribute).Value; }
 		}
 
-		public void Begin()
+		public bool Begin()
 		{
 			m_enum.Reset();
-			m_enum.MoveNext();
+			return m_enum.MoveNext();
 		}
 
 		public bool MoveNext()
@@ -95,9 +95,9 @@ namespace SAP.Reporting
 			get { return m_nav.Value; }
 		}
 
-		public void Begin()
+		public bool Begin()
 		{
-			m_nav.MoveToFirstAttribute();
+			return m_nav.MoveToFirstAttribute();
 		}
 
 		public bool MoveNext()

@@ -7,7 +7,7 @@ namespace SAP.Reporting
 	{
 		string Name { get;}
 		string Value { get;}
-		void Begin();
+		bool Begin();
 		bool MoveNext();
 		void End();
 	}
@@ -26,7 +26,9 @@ namespace SAP.Reporting
 		public static void Build(object obj, IAttributeNavigator nav, IFieldInfoProvider fiProvider)
 		{
 			Type t = obj.GetType();
-			nav.Begin();
+			// An element without attributes has nothing to copy, and the navigator stays where it is.
+			if (!nav.Begin())
+				return;
 			do {
 				object v;
 				FieldInfo fi = fiProvider.GetField(nav.Name);

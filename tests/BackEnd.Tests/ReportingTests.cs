@@ -29,6 +29,26 @@ namespace BackEnd.Tests
 			Assert.Equal("B1:B3,B7", range);
 		}
 
+		class Cell { public int m_row; public string m_name; }
+
+		[Fact]
+		public void ObjectBuilderCopiesAnElementsAttributesOntoFields()
+		{
+			var doc = new System.Xml.XmlDocument();
+			doc.LoadXml("<cells><cell row=\"3\" name=\"A\"/><cell/></cells>");
+			System.Xml.XPath.XPathNavigator nav = doc.DocumentElement.FirstChild.CreateNavigator();
+			var cell = new Cell();
+			XmlObjectBuilder.Build(cell, new XPathNavigatorAttributeNavigator(nav), new StandardFieldInfoProvider(typeof(Cell), "m_"));
+			Assert.Equal(3, cell.m_row);
+			Assert.Equal("A", cell.m_name);
+
+			// An element without attributes leaves the fields, and the navigator on the element.
+			Assert.True(nav.MoveToNext());
+			XmlObjectBuilder.Build(cell, new XPathNavigatorAttributeNavigator(nav), new StandardFieldInfoProvider(typeof(Cell), "m_"));
+			Assert.Equal("A", cell.m_name);
+			Assert.Equal("cell", nav.Name);
+		}
+
 		[Fact]
 		public void SqlParserFindsTheMainFromAliasesAndJoinedTables()
 		{
