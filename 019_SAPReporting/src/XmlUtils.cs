@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -8,8 +9,32 @@ namespace SAP.Reporting
 {
 	public class XmlUtils
 	{
+		/// <summary>
+		/// Serializers made with overrides or a root are not cached by the framework, and each
+		/// loads an assembly of its own; they are kept here by type and root name, or by type and
+		/// the overrides given. The overrides that name a root are kept by type and root name, so
+		/// they are the same each time.
+		/// </summary>
+		private static readonly Hashtable s_serializers = new Hashtable();
+		private static readonly Hashtable s_rootOverrides = new Hashtable();
+
 		private XmlUtils()
 		{
+		}
+
+		private static XmlSerializer GetSerializer(Type type, XmlAttributeOverrides overrides, string rootElement)
+		{
+			if (overrides == null && rootElement == null)
+				return new XmlSerializer(type);
+			object key = rootElement != null ? (object)(type.AssemblyQualifiedName + "\n" + rootElement) : new DictionaryEntry(type, overrides);
+			lock (s_serializers) {
+				XmlSerializer ser = (XmlSerializer)s_serializers[key];
+				if (ser == null) {
+					ser = rootElement != null ? new XmlSerializer(type, new XmlRootAttribute(rootElement)) : new XmlSerializer(type, overrides);
+					s_serializers[key] = ser;
+				}
+				return ser;
+			}
 		}
 
 		public static string Serialize(object obj)
@@ -19,10 +44,18 @@ namespace SAP.Reporting
 
 		public static string Serialize(object obj, string rootElement)
 		{
-			XmlAttributes attrs = new XmlAttributes();
-			XmlAttributeOverrides overrides = new XmlAttributeOverrides();
-			attrs.XmlRoot = new XmlRootAttribute(rootElement);
-			overrides.Add(obj.GetType(), attrs);
+			string key = obj.GetType().AssemblyQualifiedName + "\n" + rootElement;
+			XmlAttributeOverrides overrides;
+			lock (s_rootOverrides) {
+				overrides = (XmlAttributeOverrides)s_rootOverrides[key];
+				if (overrides == null) {
+					XmlAttributes attrs = new XmlAttributes();
+					overrides = new XmlAttributeOverrides();
+					attrs.XmlRoot = new XmlRootAttribute(rootElement);
+					overrides.Add(obj.GetType(), attrs);
+					s_rootOverrides[key] = overrides;
+				}
+			}
 			return Serialize(obj, overrides, Encoding.UTF8);
 		}
 
@@ -75,7 +108,7 @@ namespace SAP.Reporting
 		private static void Serialize(object obj, XmlAttributeOverrides overrides, object streamOrTextWriter)
 		{
 			try {
-				XmlSerializer ser = new XmlSerializer(obj.GetType(), overrides);
+				XmlSerializer ser = GetSerializer(obj.GetType(), overrides, null);
 				XmlSerializerNamespaces serNs = new XmlSerializerNamespaces();
 				serNs.Add("", "");
 				if (streamOrTextWriter is Stream) {
@@ -122,8 +155,7 @@ namespace SAP.Reporting
 			try {
 				StringReader sr = new StringReader(xml);
 				// A null rootElement keeps the root name the type declares.
-				XmlRootAttribute xra = rootElement == null ? null : new XmlRootAttribute(rootElement);
-				XmlSerializer ser = new XmlSerializer(objType, xra);
+				XmlSerializer ser = GetSerializer(objType, null, rootElement);
 				return ser.Deserialize(sr);
 			} catch (Exception e) {
 				Exception ie = e.InnerException;
@@ -137,7 +169,7 @@ namespace SAP.Reporting
 		public static object Deserialize(object xmlReaderOrTextReader, Type objType, XmlAttributeOverrides overrides)
 		{
 			try {
-				XmlSerializer ser = new XmlSerializer(objType, overrides);
+				XmlSerializer ser = GetSerializer(objType, overrides, null);
 				if (xmlReaderOrTextReader is XmlReader) {
 					return ser.Deserialize((XmlReader)xmlReaderOrTextReader);
 				} else {
