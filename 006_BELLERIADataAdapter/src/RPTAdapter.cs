@@ -332,7 +332,10 @@ namespace BELLERIA.Data.Adapter
                     }
                 }
             }
-            catch {}
+            catch {
+                // A failure reaches GetRPTTree, which reports the tree as unreadable.
+                throw;
+            }
             
             return current;
         }
