@@ -10,10 +10,9 @@ namespace SAP.Reporting
 	public class XmlUtils
 	{
 		/// <summary>
-		/// Serializers made with overrides or a root are not cached by the framework, and each
-		/// loads an assembly of its own; they are kept here by type and root name, or by type and
-		/// the overrides given. The overrides that name a root are kept by type and root name, so
-		/// they are the same each time.
+		/// Serializers made with overrides are not cached by the framework, and each loads an
+		/// assembly of its own; they are kept here by type and overrides. The overrides that name
+		/// a root are kept by type and root name, so they are the same each time.
 		/// </summary>
 		private static readonly Hashtable s_serializers = new Hashtable();
 		private static readonly Hashtable s_rootOverrides = new Hashtable();
@@ -22,18 +21,34 @@ namespace SAP.Reporting
 		{
 		}
 
-		private static XmlSerializer GetSerializer(Type type, XmlAttributeOverrides overrides, string rootElement)
+		private static XmlSerializer GetSerializer(Type type, XmlAttributeOverrides overrides)
 		{
-			if (overrides == null && rootElement == null)
+			if (overrides == null)
 				return new XmlSerializer(type);
-			object key = rootElement != null ? (object)(type.AssemblyQualifiedName + "\n" + rootElement) : new DictionaryEntry(type, overrides);
+			DictionaryEntry key = new DictionaryEntry(type, overrides);
 			lock (s_serializers) {
 				XmlSerializer ser = (XmlSerializer)s_serializers[key];
 				if (ser == null) {
-					ser = rootElement != null ? new XmlSerializer(type, new XmlRootAttribute(rootElement)) : new XmlSerializer(type, overrides);
+					ser = new XmlSerializer(type, overrides);
 					s_serializers[key] = ser;
 				}
 				return ser;
+			}
+		}
+
+		private static XmlAttributeOverrides RootOverrides(Type type, string rootElement)
+		{
+			string key = type.AssemblyQualifiedName + "\n" + rootElement;
+			lock (s_rootOverrides) {
+				XmlAttributeOverrides overrides = (XmlAttributeOverrides)s_rootOverrides[key];
+				if (overrides == null) {
+					XmlAttributes attrs = new XmlAttributes();
+					overrides = new XmlAttributeOverrides();
+					attrs.XmlRoot = new XmlRootAttribute(rootElement);
+					overrides.Add(type, attrs);
+					s_rootOverrides[key] = overrides;
+				}
+				return overrides;
 			}
 		}
 
@@ -44,19 +59,7 @@ namespace SAP.Reporting
 
 		public static string Serialize(object obj, string rootElement)
 		{
-			string key = obj.GetType().AssemblyQualifiedName + "\n" + rootElement;
-			XmlAttributeOverrides overrides;
-			lock (s_rootOverrides) {
-				overrides = (XmlAttributeOverrides)s_rootOverrides[key];
-				if (overrides == null) {
-					XmlAttributes attrs = new XmlAttributes();
-					overrides = new XmlAttributeOverrides();
-					attrs.XmlRoot = new XmlRootAttribute(rootElement);
-					overrides.Add(obj.GetType(), attrs);
-					s_rootOverrides[key] = overrides;
-				}
-			}
-			return Serialize(obj, overrides, Encoding.UTF8);
+			return Serialize(obj, RootOverrides(obj.GetType(), rootElement), Encoding.UTF8);
 		}
 
 		public static string Serialize(object obj, XmlAttributeOverrides overrides)
@@ -108,7 +111,7 @@ namespace SAP.Reporting
 		private static void Serialize(object obj, XmlAttributeOverrides overrides, object streamOrTextWriter)
 		{
 			try {
-				XmlSerializer ser = GetSerializer(obj.GetType(), overrides, null);
+				XmlSerializer ser = GetSerializer(obj.GetType(), overrides);
 				XmlSerializerNamespaces serNs = new XmlSerializerNamespaces();
 				serNs.Add("", "");
 				if (streamOrTextWriter is Stream) {
@@ -155,7 +158,7 @@ namespace SAP.Reporting
 			try {
 				StringReader sr = new StringReader(xml);
 				// A null rootElement keeps the root name the type declares.
-				XmlSerializer ser = GetSerializer(objType, null, rootElement);
+				XmlSerializer ser = GetSerializer(objType, rootElement == null ? null : RootOverrides(objType, rootElement));
 				return ser.Deserialize(sr);
 			} catch (Exception e) {
 				Exception ie = e.InnerException;
@@ -169,7 +172,7 @@ namespace SAP.Reporting
 		public static object Deserialize(object xmlReaderOrTextReader, Type objType, XmlAttributeOverrides overrides)
 		{
 			try {
-				XmlSerializer ser = GetSerializer(objType, overrides, null);
+				XmlSerializer ser = GetSerializer(objType, overrides);
 				if (xmlReaderOrTextReader is XmlReader) {
 					return ser.Deserialize((XmlReader)xmlReaderOrTextReader);
 				} else {
