@@ -252,9 +252,12 @@ namespace garlaVik.EVRALIX.FenreTec
          catch( Exception e )
          {
             Console.WriteLine( "Exception: {0} ", e );
+            throw;
          }
-
-         cmd.Dispose();
+         finally
+         {
+            cmd.Dispose();
+         }
       }
 
       internal override void Update( string key, Dbase n )
@@ -281,9 +284,12 @@ namespace garlaVik.EVRALIX.FenreTec
          catch( Exception e )
          {
             Console.WriteLine( "Exception: {0} ", e );
+            throw;
          }
-
-         cmd.Dispose();
+         finally
+         {
+            cmd.Dispose();
+         }
       }
 
       internal override void Delete( string key )
@@ -292,8 +298,7 @@ namespace garlaVik.EVRALIX.FenreTec
          OleDbCommand cmd = m_conn.GetCommand( qc );
          cmd.CommandType = CommandType.Text;
          cmd.Parameters.AddWithValue( "@key", (object)key ?? "" );
-         // Failures are only written to the console; the cache is left as it was and the caller is
-         // not told.
+         // A failure is written to the console and passed on; the cache is left as it was.
          try
          {
             cmd.ExecuteNonQuery();
@@ -302,8 +307,12 @@ namespace garlaVik.EVRALIX.FenreTec
          catch( Exception e )
          {
             Console.WriteLine( "Exception: {0} ", e );
+            throw;
          }
-         cmd.Dispose();
+         finally
+         {
+            cmd.Dispose();
+         }
       }
    }
 }

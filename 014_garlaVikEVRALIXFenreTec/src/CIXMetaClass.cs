@@ -527,8 +527,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		} 
 
 		private void ADODeleteAllPropertyDefs()
@@ -552,8 +556,12 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception e)
 			{
 				System.Console.WriteLine("Exception: {0} ",e);
+				throw;
 			}
-			cmd.Dispose();
+			finally
+			{
+				cmd.Dispose();
+			}
 		} 
     }
 }
