@@ -684,8 +684,14 @@ namespace garlaVik.EVRALIX.FenreTec
 			UTF8Encoding utf8=new UTF8Encoding(false);
 			XmlTextWriter w=new System.Xml.XmlTextWriter(filename,utf8);
 			CIXXmlGen xml=new CIXXmlGen(m_classstore,this);
-			xml.ExportBranch(imo,w,access);
-			w.Close();
+			try
+			{
+				xml.ExportBranch(imo,w,access);
+			}
+			finally
+			{
+				w.Close();
+			}
 		}
 
 

@@ -76,8 +76,7 @@ namespace garlaVik.EVRALIX.FenreTec
 		/// </summary>
 		internal void ExportBranch(IIXMetaObject imo, XmlTextWriter wr, string access)
 		{
-			// Any failure is written to the console and swallowed, so a caller gets no exception
-			// and may be left with a partial file.
+			// Any failure is written to the console and passed on to the caller.
 			try
 			{
 				wr.WriteStartDocument(); 
@@ -92,6 +91,7 @@ namespace garlaVik.EVRALIX.FenreTec
 			catch(Exception ex)
 			{
 				Console.WriteLine("{0}",ex);
+				throw;
 			}
 
 		}

@@ -68,6 +68,9 @@ namespace BackEnd.Tests
 			string dir = Priv.TempDir();
 			string exported = Path.Combine(dir, "export.xml");
 			Open(Repository).MetaObjectStore.Export(exported, "garlaVik+", true, true, true, false);
+			IIXMetaObjectStore objects = Open(Repository).MetaObjectStore;
+			// Writing the branch fails on an access string with no right in it, and the caller is told.
+			Assert.Throws<System.IndexOutOfRangeException>(() => objects.ExportBranch(objects.FindByPath("Sales"), "", Path.Combine(dir, "branch.xml")));
 			CIXMetaConnection again = Open(exported);
 			Assert.Equal(new[] { "Sales", "Sales/INV1", "Sales/OINV" }, Paths(again));
 			Assert.Equal("OINV", again.MetaObjectStore.FindByPath("Sales/INV1")["Header"].GetRefObjects().Single().Name);
