@@ -177,10 +177,9 @@ namespace DbUtil
 					catch (Exception exception) {
 						ProjectData.SetProjectError(exception);
 						Exception e = exception;
-						// Any failure while reading a select's rows is swallowed and reported as a
-						// row count instead of as an error.
-						DisplayRowsAffected(r);
-						ProjectData.ClearProjectError();
+						// A failure while reading a select's rows is passed to the handler below,
+						// like any other failed command.
+						throw;
 					}
 				}
 				else {
