@@ -67,8 +67,8 @@ namespace BackEnd.Tests
 		{
 			string dir = Priv.TempDir();
 			string exported = Path.Combine(dir, "export.xml");
-			Open(Repository).MetaObjectStore.Export(exported, "garlaVik+", true, true, true, false);
 			IIXMetaObjectStore objects = Open(Repository).MetaObjectStore;
+			objects.Export(exported, "garlaVik+", true, true, true, false);
 			// Writing the branch fails on an access string with no right in it, and the caller is told.
 			Assert.Throws<System.IndexOutOfRangeException>(() => objects.ExportBranch(objects.FindByPath("Sales"), "", Path.Combine(dir, "branch.xml")));
 			CIXMetaConnection again = Open(exported);
